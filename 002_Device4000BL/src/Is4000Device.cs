@@ -1,0 +1,86 @@
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.Device;
+using SOLRELIO.Feature;
+using SOLRELIO.Util;
+using DTM4000;
+
+namespace Device4000BL
+{
+    public class Is4000Device : FeatureBase
+    {
+        #region Constructor
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public Is4000Device(string name, string value, IDeviceBase device, ILogger log) : 
+            base(name, device, log)
+        {
+        }
+        public override void Read()
+        {
+            if (_Device == null)
+                return;
+
+            IsInitialized = true;
+            OnFeatureInitialized(_Name);
+
+            if (_Device != null && _Device is IClientDevice) // update features in WebCilent Mode
+            {
+                InitializeFeatureVariables();
+            }
+        }
+
+        /// <summary>
+        /// Initilize any data variables required for checking features here.
+        /// </summary>
+        private void InitializeFeatureVariables()
+        {
+            IClientDevice clientDevice = _Device as SOLRELIO.Device.IClientDevice;
+            
+            IVariable DPRevison = clientDevice.GetOrCreateVariable("SoftwareRevision");
+            if (DPRevison != null)
+            {               
+                DPRevison.ValueChanged += OnSoftwareRevisionChanged;
+            }
+        }
+
+        /// <summary>
+        /// Triggers a feature update when a software revison variable changed
+        /// </summary>
+        private void OnSoftwareRevisionChanged(object sender, ValueChangedEventArgs args)
+        {
+            if (args != null && args.Value != null)
+            {
+                if (!int.TryParse(args.Value.ToString(), out DTM4000DeviceFinder._SoftwareRevision))
+                {
+                    _Log.Error("Is4000Device :: OnSoftwareRevisionChanged : Failed to convert the revision parameter", LogType.INTERNAL);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// This method returns whether the Feature is enabled or not
+        /// </summary>
+        public override bool IsFeatureEnabled(string name)
+        {
+            bool enabled = false;
+            switch (name)
+            {
+                case "IsDevice4000":
+                    enabled = DTM4000DeviceFinder._SoftwareRevision == 40 ? true : false;
+                    break;
+                case "IsDP4000Device":
+                    enabled = DTM4000DeviceFinder._SoftwareRevision == 50 ? true : false;
+                    break;
+                case "IsTT4000Device":
+                    enabled = DTM4000DeviceFinder._SoftwareRevision == 45 ? true : false;
+                    break;
+            }
+            return enabled;
+        }
+        #endregion
+    }
+}//End of Device4000BL namespace

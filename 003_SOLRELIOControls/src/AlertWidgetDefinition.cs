@@ -1,0 +1,10 @@
+namespace SOLRELIO.Controls
+{
+    using System;
+
+    [Serializable]
+    public class AlertWidgetDefinition : WidgetDefinition
+    {
+        public AlertWidgetDefinition() { }        
+    }
+}

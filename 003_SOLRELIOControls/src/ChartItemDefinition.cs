@@ -1,0 +1,8 @@
+namespace SOLRELIO.Controls
+{
+    [System.Serializable]
+    public class ChartItemDefinition : SOLRELIO.Common.ControlDefinition
+    {
+        public ChartItemDefinition() { }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+
+namespace SOLRELIO.Controls
+{
+    [Serializable]
+    public class DataPointDefinition : ControlDefinition
+    {
+        public DataPointDefinition()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+
+
+namespace SOLRELIO.Controls
+{
+    [Serializable]
+    public class FreeTankTableDefinition : ControlDefinition
+    {
+        public FreeTankTableDefinition()
+        {
+        }
+    }
+}

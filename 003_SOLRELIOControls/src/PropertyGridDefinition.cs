@@ -1,0 +1,12 @@
+namespace SOLRELIO.Controls
+{
+    using System;
+
+    [Serializable]
+    public class PropertyGridDefinition : SOLRELIO.Common.LayoutDefinition
+    {
+        public PropertyGridDefinition()
+        {   
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace SOLRELIO.Controls
+{
+    using System;
+
+    /// <summary>
+    /// Defines the behavior of a widget associated with Select
+    /// </summary>
+    [Serializable]
+    public class SelectDefinition : SOLRELIO.Common.ControlDefinition
+    {
+        public SelectDefinition() : base() { }        
+    }
+}

@@ -1,0 +1,13 @@
+namespace SOLRELIO.Controls
+{
+    using System;
+    using SOLRELIO.Configuration;
+
+    [Serializable]
+    public class TableRowDefinition : SOLRELIO.Common.ControlDefinition
+    {
+        public TableRowDefinition()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace SOLRELIO.Controls
+{
+    using System;
+
+    /// <summary>
+    /// Defines the behavior of a wave parameter control using Text Box
+    /// </summary>
+    [Serializable]
+    public class WaveOptionSetDefinition : WaveControlDefinition
+    {
+        public WaveOptionSetDefinition() : base() { }
+    }
+}

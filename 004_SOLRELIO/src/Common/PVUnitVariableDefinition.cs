@@ -1,0 +1,14 @@
+using System;
+
+namespace SOLRELIO.Common
+{
+    [Serializable]
+    public class PVUnitVariableDefinition : EnumVariableDefinition
+    {
+        public PVUnitVariableDefinition()
+        {
+            TypeOf = "PVUnitVariable";
+            UpdateOnWrite = true;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace SOLRELIO.Common
+{
+    [Serializable]
+    public class PVVariableDefinition : EnumVariableDefinition
+    {
+        public PVVariableDefinition()
+        {
+         
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace SOLRELIO.Core
+{
+    /// <summary>
+    /// This enumeration determines the level of the priority assigned to 
+    /// the subscribed item.
+    /// </summary>
+    [Flags]
+    public enum Priorities
+    {
+        Critical = 0,
+        High,
+        Medium,
+        Low,
+        None
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace SOLRELIO.Core
+{
+    public class ResponseParameterCollection : List<IParameter>
+    {
+          public ResponseParameterCollection()
+            : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace SOLRELIO.Delegates
+{
+    public delegate void FeatureReadDelegate(object sender, Feature.FeatureChangedEventArgs args);
+}

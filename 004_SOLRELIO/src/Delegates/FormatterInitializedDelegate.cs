@@ -1,0 +1,5 @@
+namespace SOLRELIO.Delegates
+{
+    public delegate void FormatterInitializedDelegate();
+
+}

@@ -1,0 +1,4 @@
+namespace SOLRELIO.Delegates
+{
+    public delegate void ShowMethodOverlayDelegate(string methodPopupName);
+}

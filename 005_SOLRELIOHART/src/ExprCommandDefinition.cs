@@ -1,0 +1,12 @@
+using SOLRELIO.Configuration;
+
+namespace SOLRELIO.HART
+{
+    public class ExprCommandDefinition : ConfigurationElement
+    {
+        public ExprCommandDefinition()
+        { 
+        
+        }
+    }
+}
