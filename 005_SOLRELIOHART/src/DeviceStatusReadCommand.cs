@@ -146,5 +146,17 @@ namespace SOLRELIO.HART
 
         }
 
+        /// <summary>
+        /// The device status is derived from other items and can not be written
+        /// </summary>
+        /// <returns>StatusCode.Bad</returns>
+        public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo)
+        {
+            results = null;
+            diagnosticInfo = null;
+            _Log.Error("DeviceStatusReadCommand::Write: The device status can not be written");
+            return StatusCode.Bad;
+        }
+
     }
 }

@@ -1,5 +1,4 @@
 using SOLRELIO.Data;
-using DPI.Services;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
 

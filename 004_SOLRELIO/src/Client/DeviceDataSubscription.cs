@@ -7,11 +7,6 @@ using SOLRELIO.Data;
 
 namespace SOLRELIO.Client
 {
-	#region delegates
-	
-	public delegate void DeviceSubscriptionEventDelegate(object sender, SubscriptionEvent e);
-	#endregion
-
 	public abstract class DeviceDataSubscription : IDeviceDataSubscription, IDisposable
 	{
 		#region protected members

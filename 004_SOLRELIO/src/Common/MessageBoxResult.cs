@@ -38,6 +38,14 @@ namespace SOLRELIO.Common
         /// <summary>
         /// Response is No.
         /// </summary>
-        buttonNo = 6
+        buttonNo = 6,
+
+        Yes = buttonYes,
+
+        YES = buttonYes,
+
+        No = buttonNo,
+
+        CANCEL = buttonCancel
     }
 }

@@ -34,6 +34,16 @@ namespace SOLRELIO.Common
         /// <summary>
         /// Yes, No and Cancel buttons
         /// </summary>
-        buttonsYesNoCancel = 5
+        buttonsYesNoCancel = 5,
+
+        OK = buttonsOk,
+
+        Ok = buttonsOk,
+
+        YesNo = buttonsYesNo,
+
+        YesNoCancel = buttonsYesNoCancel,
+
+        YESNOCANCEL = buttonsYesNoCancel
     };
 }

@@ -38,6 +38,18 @@ namespace SOLRELIO.Common
         /// <summary>
         /// No is the default command button.
         /// </summary>
-        buttonNo = 6
+        buttonNo = 6,
+
+        One = 7,
+
+        Second = 8,
+
+        Third = 9,
+
+        Button1 = One,
+
+        YES = buttonYes,
+
+        CANCEL = buttonCancel
     };
 }

@@ -23,6 +23,18 @@ namespace SOLRELIO.Common
         /// <summary>
         /// The Message contains cristical data, requiring user action
         /// </summary>
-        messageStop = 3
+        messageStop = 3,
+
+        Error = messageStop,
+
+        Critical = messageStop,
+
+        Warning = messageExclamation,
+
+        EXCLAMATION = messageExclamation,
+
+        Information = messageInformation,
+
+        INFO = messageInformation
     };
 }

@@ -10,6 +10,17 @@ namespace SOLRELIO.Common
     public enum OperationMode
     {
         Offline = 0,
-        Online
+        Online = 1,
+        Cached = 2,
+        Synchronous = 4,
+        Demand = 8,
+        Active = 16,
+        RunTime = 32,
+        Physical = 64,
+        UpdateDeviceValues = 128,
+        OFFLINE = Offline,
+        OFF = Offline,
+        Cache = Cached,
+        Sync = Synchronous
     }
 }

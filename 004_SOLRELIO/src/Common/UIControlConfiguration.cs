@@ -1,10 +1,8 @@
 using System;
 using SOLRELIO.Configuration;
 using SOLRELIO.Util;
-using SOLRELIO.UI.Validation;
 using System.Windows.Media;
 using System.Windows;
-using SOLRELIO.UI.Controls;
 
 namespace SOLRELIO.Common
 {

@@ -13,7 +13,7 @@ namespace SOLRELIO.Configuration
         protected IConfiguration _Configuration = null;
 
         [NonSerialized()]
-        protected ILogger _logger = null;
+        protected ILogger _Log = null;
         #endregion
 
         #region Constructors
@@ -24,7 +24,7 @@ namespace SOLRELIO.Configuration
         public Section(string name, IConfiguration configuration, ILogger logger)
             : base(name)
         {
-            this._logger = logger;
+            this._Log = logger;
             this._Configuration = configuration;
         }
 

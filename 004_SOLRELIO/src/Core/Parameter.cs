@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using global::SOLRELIO.Util;
 using SOLRELIO.Client;
+using DatatType = SOLRELIO.Util.DPIDataType;
 
 using System.Globalization;
 

@@ -13,6 +13,16 @@ namespace SOLRELIO.Core
         High,
         Medium,
         Low,
-        None
+        None,
+        Override,
+        UserInitiated,
+        CurrentUserRequest,
+        Driver,
+        BackgroundHigh,
+        Monitor,
+        HIGH = High,
+        Normal = Medium,
+        NORMAL = Normal,
+        Default = Medium
     }
 }

@@ -481,8 +481,8 @@ namespace SOLRELIO.DataAccess
                     OperationContext context = new OperationContext();
                     ItemValue item = new ItemValue(itm.Name, variableDef.DefaultValue);
                     
-                    ItemResult[] result = null;
-                    DiagnosticInfo[] diagnosticInfo = null; 
+                    ItemResult result = null;
+                    DiagnosticInfo diagnosticInfo = null; 
                     // Defaults go through Write so they are stored as text in the same way as
                     // later writes.
                     StatusCode statusCode = Write(context, item, out result, out diagnosticInfo);

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
-using System.Windows;
 
 namespace SOLRELIO.Device
 {
@@ -182,8 +181,8 @@ namespace SOLRELIO.Device
             _RequestQueueLock = new Object();
             _RequestQueue = new IntervalHeap<Prio<Request>>();
 
-            _ResourceProvider = _SOLRELIOContainer.Resolve<ResourceProvider>();
-            _SOLRELIOContainer.RegisterInstanceWithLifetimeManager<IResourceProvider>(_ResourceProvider);
+            _ResourceProvider = _DPIContainer.Resolve<ResourceProvider>();
+            _DPIContainer.RegisterInstanceWithLifetimeManager<IResourceProvider>(_ResourceProvider);
         }
         #endregion
 
@@ -1457,7 +1456,7 @@ namespace SOLRELIO.Device
             {
                 _Isstopped = true;
                 this.Stop();
-                _SOLRELIOContainer.Dispose();
+                _DPIContainer.Dispose();
                 if (_ConfigChangeManager != null)
                 {
                     _ConfigChangeManager.DeviceConfigurtionChanged -= new DeviceConfigurationChangeEventDelegate(OnDeviceConfigurationChanged);

@@ -7,10 +7,8 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Client;
 using SOLRELIO.Data;
 using SOLRELIO.Common;
-using SOLRELIO.Device.Command;
 using SOLRELIO.Core;
 using SOLRELIO.Formatters;
-using DPI.Constants;
 using System.ComponentModel;
 
 namespace SOLRELIO.Device

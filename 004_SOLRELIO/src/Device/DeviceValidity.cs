@@ -16,6 +16,12 @@ namespace SOLRELIO.Device
         /// <summary>
         /// DPI Device is invalid.
         /// </summary>
-        Invalid     
+        Invalid,
+
+        Warning,
+
+        VALID = Valid,
+
+        INVALID = Invalid
     }
 }

@@ -15,7 +15,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Configuration;
 using System.Diagnostics;
 using Microsoft.Practices.Unity;
-using DPI.Interfaces;
 #endregion
 
 namespace SOLRELIO.Network

@@ -6,6 +6,24 @@ namespace SOLRELIO.Util
     public enum LogType
     {
         Application = 0,
-        Traffic = 1
+        Traffic = 1,
+        FILE,
+        FileOnly,
+        FileAndServer,
+        FileAndConsole,
+        ConsoleFile,
+        CONSOLE,
+        Local,
+        INTERNAL,
+        System,
+        Both,
+        Major,
+        Communication,
+        CONFIG,
+        ErrorLog,
+        ERROR,
+        Error = ERROR,
+        FATAL,
+        ULTRA
     }
 }

@@ -7,6 +7,7 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Util;
 using SOLRELIO.Data;
 using SOLRELIO.Core;
+using SOLRELIO.Client;
 
 namespace SOLRELIO.Validators
 {

@@ -2,10 +2,6 @@ using SOLRELIO.Util;
 
 namespace SOLRELIO.Validators
 {
-    #region delegates
-    public delegate void ValidatorInitializedDelegate(bool result);
-    #endregion
-
     public abstract class Validator : IValidator
     {
         protected bool _IsInitialized;
