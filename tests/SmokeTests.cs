@@ -1,0 +1,12 @@
+namespace SOLRELIO.Tests
+{
+    using Xunit;
+    public class SmokeTests
+    {
+        [Fact]
+        public void Runs()
+        {
+            Assert.Equal("Bit", SOLRELIO.Util.DPIDataType.Bit);
+        }
+    }
+}
