@@ -510,7 +510,7 @@ namespace SOLRELIO.HART
                         if (dataBuffer.Length >= 3)
                         {
                             uint tempBitValue = 0;
-                            for (int cnt = 1; cnt < _Length; cnt++)
+                            for (int cnt = 0; cnt < _Length; cnt++)
                             {
                                 tempBitValue <<= 8;
                                 tempBitValue |= dataBuffer[cnt];
@@ -523,7 +523,7 @@ namespace SOLRELIO.HART
                         if (dataBuffer.Length >= 4)
                         {
                             uint tempBitValue = 0;
-                            for (int cnt = 1; cnt < _Length; cnt++)
+                            for (int cnt = 0; cnt < _Length; cnt++)
                             {
                                 tempBitValue <<= 8;
                                 tempBitValue |= dataBuffer[cnt];
@@ -531,8 +531,8 @@ namespace SOLRELIO.HART
                             }
                         }
                     }
-                    byte temp = 0;
-                    bool isParsed = byte.TryParse(_Value.ToString(), out temp);
+                    uint temp = 0;
+                    bool isParsed = uint.TryParse(_Value.ToString(), out temp);
                     if (!isParsed)
                     {
                         _Value = false;
@@ -569,7 +569,7 @@ namespace SOLRELIO.HART
                         tempInt24Value |= dataBuffer[j];
                         j++;
                     }
-                    _Value = tempInt24Value;
+                    _Value = ((int)tempInt24Value << 8) >> 8;
                     return;
 
                 case "UInt24":
@@ -593,7 +593,7 @@ namespace SOLRELIO.HART
                         tempInt32Value |= dataBuffer[l];
                         l++;
                     }
-                    _Value = tempInt32Value;
+                    _Value = (int)tempInt32Value;
                     return;
 
                 case "UInt32":
@@ -687,7 +687,7 @@ namespace SOLRELIO.HART
                     for (int a = 1; a < dataBuffer.Length; a++)
                         tempVal = (tempVal << 8) + dataBuffer[a];
 
-                    int dateSum = (int)tempVal / 32000, hour, min, sec;
+                    int dateSum = (int)(tempVal / 32000), hour, min, sec;
                     hour = dateSum / 3600;
                     dateSum = dateSum % 3600;
                     min = dateSum / 60;

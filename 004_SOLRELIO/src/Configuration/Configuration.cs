@@ -139,7 +139,7 @@ namespace SOLRELIO.Configuration
 						}
 					}
 				}
-				while(configXmlReader.Read())
+				while ((configXmlReader.IsStartElement() && HasSection(configXmlReader.Name)) || configXmlReader.Read())
 				{
 					if (configXmlReader.IsStartElement())
 					{
