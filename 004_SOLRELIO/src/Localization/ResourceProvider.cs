@@ -196,7 +196,6 @@ namespace SOLRELIO.Localization
             }
 
             GC.Collect();
-            GC.WaitForFullGCComplete();
         }
         #endregion
 
@@ -335,8 +334,7 @@ namespace SOLRELIO.Localization
                 nav = null;
 
                 GC.Collect();
-                GC.WaitForFullGCComplete();
-
+    
                 ret = true;
             }
 

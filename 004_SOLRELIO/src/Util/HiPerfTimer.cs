@@ -5,16 +5,22 @@ using System.Threading;
 namespace SOLRELIO.Util
 {
 	/// <summary>
-	/// Timer functions using the Win32 QueryPerformanceCounter and
-	/// QueryPerformanceFrequency functions.
+	/// Timer functions using the high-resolution performance counter
+	/// (System.Diagnostics.Stopwatch), which every platform has.
 	/// </summary>
 	public class HiPerfTimer
 	{
-		[DllImport("Kernel32.dll")]
-		private static extern bool QueryPerformanceCounter(out long lpPerformanceCount);
+		private static bool QueryPerformanceCounter(out long lpPerformanceCount)
+		{
+			lpPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+			return true;
+		}
 
-		[DllImport("Kernel32.dll")]
-		private static extern bool QueryPerformanceFrequency(out long lpFrequency);
+		private static bool QueryPerformanceFrequency(out long lpFrequency)
+		{
+			lpFrequency = System.Diagnostics.Stopwatch.Frequency;
+			return true;
+		}
 
 		long _startTime;
 		long _expiryTime, _frequency;

@@ -1,0 +1,145 @@
+namespace SOLRELIO.Tests
+{
+    using System;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
+    using HartTransmitter;
+    using SOLRELIO.Common;
+    using SOLRELIO.Core;
+    using SOLRELIO.Data;
+    using SOLRELIO.DeviceRegister;
+    using SOLRELIO.HART;
+    using SOLRELIO.Localization;
+    using SOLRELIO.Network;
+    using SOLRELIO.UI;
+    using SOLRELIO.Util;
+    using Xunit;
+
+    public class PackageTests
+    {
+        static readonly string Dir = Path.GetDirectoryName(new Uri(typeof(PackageTests).Assembly.CodeBase).LocalPath);
+
+        public PackageTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        /// <summary>The 4000 package beside the test, checked against the token the DTM names.</summary>
+        static DPIPackage Package(ILogger log)
+        {
+            var package = new DPIPackage(new AssemblyPackageInformation("Device4000Package", "1.0.2", "1c16dc678a8257c3", Dir), log);
+            Assert.True(package.Load());
+            return package;
+        }
+
+        /// <summary>HART data source whose channel is the simulated transmitter.</summary>
+        class SimulatedChannel : HartDataSource
+        {
+            SimulatedTransmitter _Transmitter;
+
+            public SimulatedChannel(IDPIContainer container, ILogger log, SimulatedTransmitter transmitter) : base(container, log)
+            {
+                _Transmitter = transmitter;
+            }
+
+            public override IAsyncResult ExecuteCommand(IChannelQuery query)
+            {
+                byte[] request = (byte[])query.Data;
+                int header = request[0] == 0x1F ? 3 : 1;
+                int command = header == 3 ? (request[1] << 8) | request[2] : request[0];
+                HartReply reply = _Transmitter.Transact(command, request.Skip(header).ToArray());
+                return new AsyncQueryResult { IsCompleted = true, Response = new ChannelResponse { Data = reply.Data, StatusCode = new StatusCode(reply.ResponseCode) } };
+            }
+        }
+
+        [Fact]
+        public void Registry_and_strings_load_from_the_signed_package()
+        {
+            var log = new CoreTests.Log();
+            var package = Package(log);
+            var registry = new DeviceRegistry(package, log);
+            Assert.True(registry.Load());
+
+            Assert.Equal(new[] { "Zendazo Series 4000 HART", "Zendazo Series TT-4000 HART", "Zendazo Series DP-4000 HART" }, registry.GetDeviceDefinitions().Select(d => d.Name));
+            DeviceDefinition dp = registry.GetDeviceDefinition("Zendazo Series DP-4000 HART");
+            Assert.Equal(new object[] { "24609", "57633", 50, 50, "50" }, new object[] { dp.VendorCode, dp.DeviceTypeCode, dp.MinVersion, dp.MaxVersion, dp.SerialNumber });
+            Assert.Equal("HART4000.xml", dp.GetDataSource("HartDataSource").ConfigurationPath);
+            Assert.Equal("DTM4000.DTM4000UIDevice, DTM4000", dp.ClientDeviceDefinition.Type);
+            foreach (string file in new[] { dp.ClientDeviceDefinition.FDAConfigurationPath, dp.ClientDeviceDefinition.UIConfigurationPath, dp.ClientDeviceDefinition.ResourceDictionary, dp.ImagePath })
+            {
+                Assert.NotNull(package.GetFileStream(file));
+            }
+
+            var strings = new ResourceProvider(log, package);
+            Assert.True(strings.Load("_1033.Application.lang"));
+            Assert.Equal("The connected transmitter has software revision 41, which this DTM does not support.", string.Format(strings.GetString("Invalid_Transmitter_Revision"), 41));
+        }
+
+        [Fact]
+        public void Every_device_variable_is_read_and_written_by_a_HART_command_and_has_a_label()
+        {
+            var log = new CoreTests.Log();
+            var package = Package(log);
+            var fda = new FDADeviceConfiguration(new TypeLoader(package, log), log);
+            var hart = new HartConfiguration(null, new TypeLoader(package, log), log);
+            var strings = new ResourceProvider(log, package);
+            Assert.True(fda.Load("FDA4000.xml"));
+            Assert.True(hart.Load("HART4000.xml"));
+            hart.Initialize();
+            strings.Load("_1033.Application.lang");
+
+            var variables = fda.GetSection("variableSection").Children.OfType<VariableDefinition>().Where(v => v.Source == "Device").ToList();
+            Assert.Equal(301, variables.Count);
+            foreach (VariableDefinition variable in variables)
+            {
+                Assert.True(hart.GetReadCommandNameForItem(variable.Name) != string.Empty, variable.Name);
+                Assert.True(variable.Access == "Read" || hart.GetWriteCommandNameForItem(variable.Name) != string.Empty, variable.Name);
+                Assert.True(strings.GetString(variable.Label) != variable.Label, variable.Label);
+            }
+            Assert.Equal("WritePVUnits", hart.GetWriteCommandNameForItem("PressureUnit"));
+            foreach (string item in fda.GetUploadItemCollection().Concat(fda.GetDownloadItemCollection()).Select(i => i.Name)
+                .Concat(fda.GetSection("changeCounterConfigurationSection").GetElement("ConfigChangeCounter").Children.Select(c => c.Name)))
+            {
+                Assert.True(fda.GetVariableDefinition(item) != null, item);
+            }
+        }
+
+        [Fact]
+        public void Read_commands_of_the_package_round_trip_against_the_simulated_transmitter()
+        {
+            var log = new CoreTests.Log();
+            var package = Package(log);
+            var container = new SOLRELIOContainer(log);
+            container.RegisterInstance<ILogger>(log);
+            container.RegisterInstance<IDPIPackage>(package);
+            container.RegisterInstance<ITypeLoader>(new TypeLoader(package, log));
+            var source = new SimulatedChannel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device4000.xml")));
+            try
+            {
+                source.Initialize(new DataSourceDefinition { Name = "HartDataSource", ConfigurationPath = "HART4000.xml" });
+                var expected = new[]
+                {
+                    "Manufacturer=24609", "DeviceType=57633", "SoftwareRevision=40", "ConfigChangeCounter=0", "Tag=PT-101",
+                    "Message=SERIES 4000 TRANSMITTER", "Date=2024-01-15", "PVDamping=0.5", "PVLowerSensorLimit=-1",
+                    "languageISO_CODE_1=DE", "MaxUpdatePeriod_3=960000", "FreeTankValuesY0=2.5", "DPFreeTankValuesX0=100"
+                };
+                var items = new ItemCollection();
+                foreach (string pair in expected)
+                {
+                    items.Add(new Item(pair.Split('=')[0]));
+                }
+
+                ItemValueResultCollection values;
+                DiagnosticInfoCollection diagnostics;
+                Assert.True(StatusCode.IsGood(source.Read(new OperationContext(), items, out values, out diagnostics)));
+                Assert.Equal(expected, values.Select(v => v.Name + "=" + (v.Value is DateTime ? ((DateTime)v.Value).ToString("yyyy-MM-dd") : Convert.ToString(v.Value, CultureInfo.InvariantCulture))));
+            }
+            finally
+            {
+                source.Stop();
+            }
+        }
+    }
+}
