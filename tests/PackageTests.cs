@@ -26,10 +26,10 @@ namespace SOLRELIO.Tests
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
-        /// <summary>The 4000 package beside the test, checked against the token the DTM names.</summary>
-        static DPIPackage Package(ILogger log)
+        /// <summary>A package beside the test (the 4000's unless named), checked against the token the DTM names.</summary>
+        static DPIPackage Package(ILogger log, string name = "Device4000Package", string version = "1.0.2", string token = "1c16dc678a8257c3")
         {
-            var package = new DPIPackage(new AssemblyPackageInformation("Device4000Package", "1.0.2", "1c16dc678a8257c3", Dir), log);
+            var package = new DPIPackage(new AssemblyPackageInformation(name, version, token, Dir), log);
             Assert.True(package.Load());
             return package;
         }
@@ -106,25 +106,31 @@ namespace SOLRELIO.Tests
             }
         }
 
-        [Fact]
-        public void Read_commands_of_the_package_round_trip_against_the_simulated_transmitter()
+        [Theory]
+        [InlineData("4000", "1.0.2", "1c16dc678a8257c3", new[]
+        {
+            "Manufacturer=24609", "DeviceType=57633", "SoftwareRevision=40", "ConfigChangeCounter=0", "Tag=PT-101",
+            "Message=SERIES 4000 TRANSMITTER", "Date=2024-01-15", "PVDamping=0.5", "PVLowerSensorLimit=-1",
+            "languageISO_CODE_1=DE", "MaxUpdatePeriod_3=960000", "FreeTankValuesY0=2.5", "DPFreeTankValuesX0=100"
+        })]
+        [InlineData("2000", "1.0.1", "5e5db293d40fc81e", new[]
+        {
+            "Manufacturer=24609", "DeviceType=57632", "SoftwareRevision=5", "PressureUnit=12", "PrimaryVariable=0.25",
+            "LoopCurrent=5.6", "LoopCurrentMode=1", "TransferFunction=0", "PVUpperRangeValue=2.5", "PVDamping=0.5",
+            "WriteProtect=0", "Distributor=33", "SensorType=1", "TANK_H2_D=2", "TANK_H2_L=1.5"
+        })]
+        public void Read_commands_of_the_package_round_trip_against_the_simulated_transmitter(string series, string version, string token, string[] expected)
         {
             var log = new CoreTests.Log();
-            var package = Package(log);
+            var package = Package(log, "Device" + series + "Package", version, token);
             var container = new SOLRELIOContainer(log);
             container.RegisterInstance<ILogger>(log);
             container.RegisterInstance<IDPIPackage>(package);
             container.RegisterInstance<ITypeLoader>(new TypeLoader(package, log));
-            var source = new SimulatedChannel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device4000.xml")));
+            var source = new SimulatedChannel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device" + series + ".xml")));
             try
             {
-                source.Initialize(new DataSourceDefinition { Name = "HartDataSource", ConfigurationPath = "HART4000.xml" });
-                var expected = new[]
-                {
-                    "Manufacturer=24609", "DeviceType=57633", "SoftwareRevision=40", "ConfigChangeCounter=0", "Tag=PT-101",
-                    "Message=SERIES 4000 TRANSMITTER", "Date=2024-01-15", "PVDamping=0.5", "PVLowerSensorLimit=-1",
-                    "languageISO_CODE_1=DE", "MaxUpdatePeriod_3=960000", "FreeTankValuesY0=2.5", "DPFreeTankValuesX0=100"
-                };
+                source.Initialize(new DataSourceDefinition { Name = "HartDataSource", ConfigurationPath = "HART" + series + ".xml" });
                 var items = new ItemCollection();
                 foreach (string pair in expected)
                 {
