@@ -1,4 +1,3 @@
-using SOLRELIO.Common.Provider;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;

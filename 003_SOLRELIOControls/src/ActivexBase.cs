@@ -175,7 +175,7 @@ namespace SOLRELIO.Controls
         protected virtual bool BuildDevice()
         {
             bool result = false;
-            SOLRELIOPackage package = new SOLRELIOPackage(GetPackageAssemblyInfo(), _Log);
+            DPIPackage package = new DPIPackage(GetPackageAssemblyInfo(), _Log);
             result = package.Load();
 
             if (!result)

@@ -9,7 +9,6 @@ namespace SOLRELIO.Controls
     using SOLRELIO.Configuration;
     using SOLRELIO.Data;
     using SOLRELIO.Device;
-    using SOLRELIO.Helper.Common;
     using SOLRELIO.Localization;
     using SOLRELIO.UI;
     using SOLRELIO.Util;

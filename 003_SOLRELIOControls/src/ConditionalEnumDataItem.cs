@@ -4,6 +4,7 @@ namespace SOLRELIO.Controls
     using System.Collections.Generic;
     using System.Text;
 
+    using SOLRELIO.Client;
     using SOLRELIO.Common;
     using SOLRELIO.Configuration;
     using SOLRELIO.Device;

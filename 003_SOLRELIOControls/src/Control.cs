@@ -17,11 +17,10 @@ using SOLRELIO.Device;
 using SOLRELIO.Localization;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using SOLRELIO.Interactions.Input;
 
 namespace SOLRELIO.Controls
 {
-    public class Control : UserControl, IControl
+    public class Control : UserControl, IControl, INotifyPropertyChanged
     {
         #region Events
 

@@ -10,8 +10,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Device;
 using SOLRELIO.Util;
 using SOLRELIO.Localization;
-using SOLRELIO.VersionInfo;
-using SOLRELIO.Core.Processor;
 
 namespace SOLRELIO.Controls
 {

@@ -570,12 +570,12 @@ namespace SOLRELIO.Controls
     /// class to overwrite the calender watermark text
     /// datepicker retrive the format date , So overwrite
     /// </summary>
-    public class DatePickerControl : Microsoft.Windows.Controls.DatePicker
+    public class DatePickerControl : System.Windows.Controls.DatePicker
     {
         /// <summary>
-        /// TextBox stays null until OnRender has run and found the toolkit's private text box.
+        /// TextBox stays null until OnRender has run and found the picker's private text box.
         /// </summary>
-        public Microsoft.Windows.Controls.Primitives.DatePickerTextBox TextBox;
+        public System.Windows.Controls.Primitives.DatePickerTextBox TextBox;
 
         protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
         {
@@ -583,14 +583,14 @@ namespace SOLRELIO.Controls
 
             // The private "_textBox" field is read by reflection. If it is not found, TextBox
             // stays null and only the outer picker is recoloured.
-            System.Reflection.FieldInfo textBoxField = typeof(Microsoft.Windows.Controls.DatePicker).GetField("_textBox", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            System.Reflection.FieldInfo textBoxField = typeof(System.Windows.Controls.DatePicker).GetField("_textBox", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             if (textBoxField != null)
             {
-                TextBox = (Microsoft.Windows.Controls.Primitives.DatePickerTextBox)textBoxField.GetValue(this);
+                TextBox = (System.Windows.Controls.Primitives.DatePickerTextBox)textBoxField.GetValue(this);
 
                 // Setting the non-public Watermark to an empty string removes the prompt text from
                 // an empty box. This runs on every render, not only the first.
-                System.Reflection.PropertyInfo watermarkProperty = typeof(Microsoft.Windows.Controls.Primitives.DatePickerTextBox).GetProperty("Watermark", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                System.Reflection.PropertyInfo watermarkProperty = typeof(System.Windows.Controls.Primitives.DatePickerTextBox).GetProperty("Watermark", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
                 if (watermarkProperty != null)
                 {

@@ -1,4 +1,3 @@
-using SOLRELIO.Common.Controls;
 using SOLRELIO.Controls;
 using SOLRELIO.Device;
 using SOLRELIO.UI;

@@ -743,6 +743,10 @@ namespace SOLRELIO.Controls
                     btnCancel.IsEnabled = false;
                     break;
 
+                case MethodPageButtonState.AbortButtonEnabled:
+                    btnCancel.IsEnabled = true;
+                    break;
+
                 case MethodPageButtonState.Finish:
                     btnBack.Visibility = Visibility.Hidden;
                     btnNext.Visibility = Visibility.Hidden;

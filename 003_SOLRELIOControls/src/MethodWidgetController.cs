@@ -8,9 +8,6 @@ namespace SOLRELIO.Controls
     using SOLRELIO.Data;
     using SOLRELIO.Delegates;
     using SOLRELIO.Device;
-    using SOLRELIO.Device.Implementation;
-    using SOLRELIO.Helper.Common;
-    using SOLRELIO.Managers;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
 

@@ -25,8 +25,6 @@ namespace SOLRELIO.Controls
 {
     #region Event args
 
-    public delegate void CloseOverlayEventHandler(Overlay sender);
-
     #endregion
 
     /// <summary>

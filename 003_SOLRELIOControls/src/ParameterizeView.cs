@@ -19,12 +19,9 @@ using SOLRELIO.Device;
 using SOLRELIO.Localization;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using TextBox = SOLRELIO.UI.TextBox;
 
 namespace SOLRELIO.Controls
 {
-    public delegate void CloseEventDelegate();
-    
     public partial class ParameterizeView : UserControl, IDisposable, IActiveXView, IComponentConnector, IStyleConnector
     {
         #region Delegates
@@ -404,7 +401,7 @@ namespace SOLRELIO.Controls
                         "res_ApplicationTitle", MessageButtons.YesNo, MessageType.Information,
                         MessageDefault.Second, false);
 
-                    if (result == MessageBoxResult.Yes)
+                    if (result == SOLRELIO.Common.MessageBoxResult.Yes)
                     {
                         foreach (IWidget item in widgets)
                         {
@@ -645,7 +642,7 @@ namespace SOLRELIO.Controls
                                     _CheckNavigation = true;
                                     var response = _Device.ShowUserDialog("res_ApplyMsgbox", "res_ApplicationTitle", MessageButtons.YesNoCancel, MessageType.Information,
                                                                           MessageDefault.Second, false);
-                                    if (response == MessageBoxResult.No)
+                                    if (response == SOLRELIO.Common.MessageBoxResult.No)
                                     {
                                         currentMenu.IsLauncher = false;
                                         _SelectedMenu.IsLauncher = true;
@@ -658,7 +655,7 @@ namespace SOLRELIO.Controls
                                         this.OnCancelTreeviewSelection(_SelectedMenu);
                                         return;
                                     }
-                                    else if (response == MessageBoxResult.Yes)
+                                    else if (response == SOLRELIO.Common.MessageBoxResult.Yes)
                                     {
                                         WriteAllWidgetItems();
                                     }
@@ -1216,7 +1213,6 @@ namespace SOLRELIO.Controls
             {
                 _Log.Error("ParameterizeView::WriteActiveWidgetItems: Write operation failed. Validation before write is failed. ", LogType.FileOnly);
                 ClearHotItems();
-                IControlLauncher vmSelectedLauncher = ViewModel.SelectedLauncher;
             }
         }
 
@@ -1394,7 +1390,6 @@ namespace SOLRELIO.Controls
                     {
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            IControlLauncher vmSelectedLauncher = ViewModel.SelectedLauncher;
                             this.SetActionAreaStatus();
 
                         }));

@@ -7,13 +7,7 @@
  * changes to the limit items re-run SetGuageType on the UI thread, and SetLimits re-pushes the
  * current value so the pointer is redrawn against the new scale.
  */
-using Device4000Common.Components;
-using Device4000ICommon.Interface;
-using SOLRELIO.Controls.Application.ApplicationCommon;
-using SOLRELIO.Controls.ViewModel;
-using SOLRELIO.Controls.WindowApp;
 using SOLRELIO.Device;
-using SOLRELIO.Diagnostics.LoggingPlus.Interfaces;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -6,7 +6,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Controls;
 using System.ComponentModel;
 using SOLRELIO.Common;
-using SOLRELIO.Device4000.Configuration;
 using System.Linq;
 using SOLRELIO.Core;
 using SOLRELIO.Util;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SOLRELIO.Controls;
 using SOLRELIO.Core;
-using SOLRELIO.Device4000.Configuration;
 using SOLRELIO.Util;
 namespace SOLRELIO.Controls
 {

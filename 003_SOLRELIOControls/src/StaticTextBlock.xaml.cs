@@ -180,17 +180,17 @@ namespace SOLRELIO.Controls
             {
                 case ("normal"):
                     {
-                        this.FontWeight = FontWeights.Normal;
+                        this.FontWeight = System.Windows.FontWeights.Normal;
                         break;
                     }
                 case ("semibold"):
                     {
-                        this.FontWeight = FontWeights.SemiBold;
+                        this.FontWeight = System.Windows.FontWeights.SemiBold;
                         break;
                     }
                 case ("bold"):
                     {
-                        this.FontWeight = FontWeights.Bold;
+                        this.FontWeight = System.Windows.FontWeights.Bold;
                         break;
                     }
             }

@@ -175,17 +175,17 @@ namespace SOLRELIO.Controls
             {
                 case ("Normal"):
                     {
-                        this.FontWeight = FontWeights.Normal;
+                        this.FontWeight = System.Windows.FontWeights.Normal;
                         break;
                     }
                 case ("SemiBold"):
                     {
-                        this.FontWeight = FontWeights.SemiBold;
+                        this.FontWeight = System.Windows.FontWeights.SemiBold;
                         break;
                     }
                 case ("Bold"):
                     {
-                        this.FontWeight = FontWeights.Bold;
+                        this.FontWeight = System.Windows.FontWeights.Bold;
                         break;
                     }
             }

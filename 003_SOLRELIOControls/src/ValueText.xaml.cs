@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
-using SOLRELIO.Util.Messaging;
 
 
 

@@ -21,7 +21,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using SOLRELIO.Resources;
 using SOLRELIO.Util;
 using SOLRELIO.Device;
 using SysDebugger = System.Diagnostics.Debugger;

@@ -9,7 +9,6 @@ namespace SOLRELIO.Controls
     using SOLRELIO.Common;
     using SOLRELIO.Configuration;
     using SOLRELIO.Device;
-    using SOLRELIO.Device.Implementation;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
 

@@ -308,7 +308,7 @@ namespace SOLRELIO.Controls
             {
                 return;
             }
-            SubscribeItem(new DataItem(itemName));
+            SubscribeItem(new Item(itemName));
         }
         /// <summary>
         /// Subscribe the device item
@@ -613,7 +613,7 @@ namespace SOLRELIO.Controls
              }
              if (_Subscriptions.Where(S => S.UpdatedOnce == false).FirstOrDefault() == null)
              {
-                 if (this.Device.DeviceCommunicationStatus == DeviceCommunicationStatus.Online)
+                 if (this.Device.DeviceCommunicationStatus == CommunicationStatus.Online)
                  {
                      this.Widget.SetEnableState(true);
                  }
@@ -2241,7 +2241,7 @@ namespace SOLRELIO.Controls
                      OnAfterRead(response);
                      if ((_Subscriptions != null) && (_Subscriptions.Count == 0) && (this.Device != null))
                      {
-                         if (this.Device.DeviceCommunicationStatus == DeviceCommunicationStatus.Online)
+                         if (this.Device.DeviceCommunicationStatus == CommunicationStatus.Online)
                          {
                              this.Widget.SetEnableState(true);
                          }

@@ -281,7 +281,7 @@ namespace SOLRELIO.HART
             }
 
             byte[] unpackBuffer = null;
-            if (_CommandNumber > 255)
+            if (_CommandNumber > 255 && dataBuffer.Length >= 2)
             {
                 unpackBuffer = new byte[dataBuffer.Length - 2];
                 Array.Copy(dataBuffer, 2, unpackBuffer, 0, unpackBuffer.Length);

@@ -9,13 +9,11 @@
 using System;
 using System.Windows.Controls;
 using System.Windows;
-using SOLRELIO.Device.DTM;
 using SOLRELIO.Controls;
 using SOLRELIO.HART;
 using DTM4000;
 using System.Windows.Media.Imaging;
 using SOLRELIO.Util;
-using DPI.PluginComponents;
 
 
 namespace DTM4000

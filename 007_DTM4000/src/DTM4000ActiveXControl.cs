@@ -61,7 +61,7 @@ namespace DTM4000
         public DTM4000ActiveXControl()
         {
             InitializeComponent();
-            _AbsolutePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            _AbsolutePath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             if (_AbsolutePath.Contains("file:\\"))
             {
                 _AbsolutePath = _AbsolutePath.Replace("file:\\", string.Empty);
@@ -98,9 +98,9 @@ namespace DTM4000
 
             // The container already holds itself and the DTM before InvokeActiveX builds the
             // device and views.
-            _DPIContainer = new DPIContainer(_Log);
-            _DPIContainer.RegisterInstanceWithLifetimeManager<IDPIContainer>(_DPIContainer);
-            _DPIContainer.RegisterInstanceWithLifetimeManager<I4000DeviceDTM>(_DtmBO);
+            _SOLRELIOContainer = new SOLRELIOContainer(_Log);
+            _SOLRELIOContainer.RegisterInstanceWithLifetimeManager<IDPIContainer>(_SOLRELIOContainer);
+            _SOLRELIOContainer.RegisterInstanceWithLifetimeManager<I4000DeviceDTM>(_DtmBO);
             _FdtContainer = _DtmBO.GetFrameContainer();
             _SystemTag = _DtmBO.GetDTMData("SystemTag", "");
             _FunctionCall = functionCall;
@@ -166,7 +166,7 @@ namespace DTM4000
 
             // Wrapping the WPF view in an element host docked to fill the panel is how WPF content
             // appears inside this Windows Forms control.
-            _CtrlHost = new DPIElementHost()
+            _CtrlHost = new SOLRELIOElementHost()
             {
                 Child = _View as FrameworkElement,
                 Dock = DockStyle.Fill
@@ -485,9 +485,9 @@ namespace DTM4000
             base.Dispose(disposing);
             if (disposing)
             {
-                if (_DPIContainer != null)
+                if (_SOLRELIOContainer != null)
                 {
-                    _DPIContainer.Dispose();
+                    _SOLRELIOContainer.Dispose();
                 }
 
                 _View = null;

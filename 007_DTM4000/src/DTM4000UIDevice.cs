@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using DPI.DTM.Parsers;
 using System;
 using SOLRELIO;
+using Jigfdt.Fdt100;
 
 namespace DTM4000
 {

@@ -17,6 +17,7 @@ using SOLRELIO.Util;
 using System.IO;
 using SOLRELIO.Delegates;
 using SOLRELIO.Device;
+using SOLRELIO.Common;
 
 namespace DTM4000
 {
@@ -35,7 +36,7 @@ namespace DTM4000
         /// </summary>
         public Device4000ConfigDTM()
         {
-            _DTMPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            _DTMPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             if (_DTMPath.Contains("file:\\"))
             {
                 _DTMPath = _DTMPath.Replace("file:\\", "");
@@ -229,7 +230,7 @@ namespace DTM4000
         /// <returns></returns>
         protected override AssemblyPackageInformation GetPackageAssemblyInfo()
         {
-            return new AssemblyPackageInformation("Device4000Package", "1.0.2", "d75c93610f553d1c", _DTMPath);
+            return new AssemblyPackageInformation("Device4000Package", "1.0.2", "1c16dc678a8257c3", _DTMPath);
         }
 
         /// <summary>
@@ -239,7 +240,7 @@ namespace DTM4000
         {
             //To resolve locked log file issue when multiple instances of dtm is used.
             //Bug35707
-            string dtmPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string dtmPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             // The directory is resolved the same way as in the constructor, and logConfig.xml is
             // read from it.
             if (dtmPath.Contains("file:\\"))

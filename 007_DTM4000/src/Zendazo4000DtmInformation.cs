@@ -5,7 +5,6 @@
  * AddDeviceDtmType writes dtmDevTypeID chosen by variant and dtmDevTypeIDVersion taken from
  * DeviceType. It then updates the path attribute of the element's DeviceIcon child.
  */
-using SOLRELIO.Common.Utilities;
 using SOLRELIO.Core;
 using DPI.DTM.Parsers;
 using SOLRELIO.Util;
@@ -76,7 +75,7 @@ namespace DTM4000
 
             // Under FDT 1.2 neither ID attribute is written, and success is still false when the
             // icon step runs.
-            if (_FdtReleaseVersion != (int)SOLRELIO.DTM.DTMResource.FdtReleaseVersion.FDT12)
+            if (_FdtReleaseVersion != (int)DPI.DTM.DTMResource.FdtReleaseVersion.FDT12)
             {
                 // SerialNumber picks the ID: "40" maps to _DtmDevTypeID4000 and "45" to
                 // _DtmDevTypeIDTT. Any other value, including null, maps to _DtmDevTypeIDDP.

@@ -164,14 +164,14 @@ namespace DTM4000
             FdtXmlParser deviceIDParser;
             // Both sides are lower-cased before comparing, so an id that differs from the
             // description only in case still selects the wireless branch.
-            if (protocolId.ToLower().ToString() == EnumUtility.GetEnumDescription(SOLRELIO.DTM.Protocols.NoHart).ToLower().ToString())//Resource/Wireless
+            if (protocolId.ToLower().ToString() == EnumUtility.GetEnumDescription(DPI.DTM.Protocols.NoHart).ToLower().ToString())//Resource/Wireless
             {
                 deviceIDresourcePath = GetResourcePath("GetWirelessDeviceIdentification");
 
                 // The folder name is _FrameSchemaPath with the upper-cased description appended
                 // directly, with no separator added, so _FrameSchemaPath must end with a directory
                 // separator for the folder to sit inside it.
-                string WirelessSchemaPath = string.Format("{0}{1}", _FrameSchemaPath, EnumUtility.GetEnumDescription(SOLRELIO.DTM.Protocols.NoHart).ToUpper().ToString());
+                string WirelessSchemaPath = string.Format("{0}{1}", _FrameSchemaPath, EnumUtility.GetEnumDescription(DPI.DTM.Protocols.NoHart).ToUpper().ToString());
                 // Schema files are copied only when the folder is first created; once it exists,
                 // the else branch uses _FrameSchemaPath itself rather than the wireless folder.
                 if (!Directory.Exists(WirelessSchemaPath))
@@ -183,7 +183,7 @@ namespace DTM4000
                     {
                         // Directory.GetFiles throws if the source folder under the package's
                         // AppData DTM path does not exist, and that exception is not caught here.
-                        string[] schemaFilePath = Directory.GetFiles(string.Format("{0}{1}", pluginPath, EnumUtility.GetEnumDescription(SOLRELIO.DTM.Protocols.NoHart).ToString()));
+                        string[] schemaFilePath = Directory.GetFiles(string.Format("{0}{1}", pluginPath, EnumUtility.GetEnumDescription(DPI.DTM.Protocols.NoHart).ToString()));
                         foreach (string _fileName in schemaFilePath)
                         {
 
@@ -421,10 +421,13 @@ namespace DTM4000
                                 // responsive. PushFrame returns once the worker sets Continue to
                                 // false. The worker overwrites the captured status, so afterwards
                                 // it holds the live read's result, not the collective read's.
+                                Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
                                 ThreadPool.QueueUserWorkItem(state =>
                                 {                                        
                                     status = Read(context, itemToRead, ref onlineValue, ref diagInfo);
                                     dispatcherFrame.Continue = false;
+                                    // Mono's dispatcher does not wake up on Continue alone.
+                                    dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() => { }));
                                 });
                                 Dispatcher.PushFrame(dispatcherFrame);
                                 if (StatusCode.IsGood(status))

@@ -38,7 +38,7 @@ namespace DTM4000
         /// Starts the upload data exchange operation.
         /// </summary>
         /// <param name="cancelToken">Cancellation token to observe/respect cancellation request</param>
-        public override void Start(SOLRELIO.DTM.CancellationToken cancelToken)
+        public override void Start(DPI.DTM.CancellationToken cancelToken)
         {
             if (!Initialize(cancelToken))
             {

@@ -103,6 +103,13 @@ namespace SOLRELIO.Common
                 return new StatusCode(5100);
             }
         }
+
+        /// <summary>
+        /// HART response codes on which a method asks for the value again:
+        /// passed parameter too large (3) and too small (4).
+        /// </summary>
+        public const int Request_Rejected = 3;
+        public const int Device_Busy = 4;
         #region Status code query functions
         public static bool IsGood(StatusCode code)
         {

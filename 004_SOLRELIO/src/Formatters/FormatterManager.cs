@@ -92,6 +92,7 @@ namespace SOLRELIO.Formatters
             }
 
             //Loop tru the fomatter section to create formatter
+            result = true;
             foreach (FormatterDefinition FormatDefinition in FormatterSection.Children)
             {
                 if(FormatDefinition == null)
@@ -155,7 +156,7 @@ namespace SOLRELIO.Formatters
 
             //Add the feature in the dictionary
             _FormatterDictionary.Add(definition.Name, NewFormatter);
-            return result;
+            return true;
         }
 
         /// <summary>
