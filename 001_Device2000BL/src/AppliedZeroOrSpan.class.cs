@@ -1,4 +1,3 @@
-using DPI.App.Interfaces;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.Device;

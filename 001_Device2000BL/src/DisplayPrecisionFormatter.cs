@@ -412,9 +412,6 @@ namespace Device2000BL
                 }
             }));
 
-            itemsToRead.Clear();
-            itemsToRead = null;
-
         }
         /// <summary>
         /// Function to format the value 

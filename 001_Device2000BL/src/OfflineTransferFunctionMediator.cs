@@ -20,7 +20,7 @@ namespace Device2000BL
     /// This Mediator Class is Activated when the Widget is Selected in the TreeView and Offline Database is Opened.
     /// This Mediator works on Offline Data.
     /// </summary>
-    internal class OfflineTransferFunctionMediator : WidgetMediatorBase
+    internal class OfflineTransferFunctionMediator : WidgetMediatorBase, SOLRELIO.UI.IWidgetMediator, IDisposable
     {
         /// <summary>
         /// Constructor

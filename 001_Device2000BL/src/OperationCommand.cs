@@ -85,7 +85,7 @@ namespace Device2000BL
                         {
                             foreach (IParameter parameter in _Requests)
                             {
-                                Parameter myParameter = parameter as Parameter;
+                                IParameter myParameter = parameter as IParameter;
                                 if (myParameter != null && readResults.Contains(myParameter.Name))
                                 {
                                     myParameter.Value = readResults[myParameter.Name].Value;

@@ -20,7 +20,7 @@ namespace Device2000BL
     /// Mediator with no fields of its own; _Device, _WidgetController and _Log used below come from
     /// WidgetMediatorBase.
     /// </summary>
-    internal class TransferFunctionMediator : WidgetMediatorBase
+    internal class TransferFunctionMediator : WidgetMediatorBase, SOLRELIO.UI.IWidgetMediator, IDisposable
     {
 
         /// <summary>

@@ -77,7 +77,7 @@ namespace Device2000BL
                return;
             }
 
-            analogvaluedacgainitem.SetValue(string.Format("{0:0.00}", Math.Round(loopcurrentvalue), 3));
+            analogvaluedacgainitem.SetValue(string.Format("{0:0.00}", Math.Round(loopcurrentvalue, 3)));
             Wizard.SetActionButtonState(MethodPageButtonState.CancelEnable);
             Wizard.IsWidgetEnabled = true;
          }

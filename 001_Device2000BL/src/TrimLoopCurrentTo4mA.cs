@@ -71,7 +71,7 @@ namespace Device2000BL
                _Log.Error("TrimLoopCurrentTo4mA :: Enter : Loop Current value conversion is failed", LogType.FileOnly);
                return;
             }
-            analogvaluedaczeroitem.SetValue(string.Format("{0:0.00}", Math.Round(loopcurrentvalue), 2));
+            analogvaluedaczeroitem.SetValue(string.Format("{0:0.00}", Math.Round(loopcurrentvalue, 2)));
             Wizard.SetActionButtonState(MethodPageButtonState.CancelEnable);
             Wizard.IsWidgetEnabled = true;                                                    
          }

@@ -2,7 +2,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using DPI.Interfaces;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using DTM4000;

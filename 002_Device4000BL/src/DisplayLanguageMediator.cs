@@ -5,13 +5,10 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
-using DPI.Cui.Dispatch;
 using SOLRELIO.Data;
 using SOLRELIO.Device;
-using SOLRELIO.Device.DD;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Mediators;
 using SOLRELIO.Util;
 
 namespace Device4000BL

@@ -5,7 +5,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Data;
 using DPI.DTM;
 using SOLRELIO.Util;
-using SOLRELIO.Device.DD;
 using SOLRELIO.Configuration;
 
 namespace Device4000BL
@@ -95,7 +94,7 @@ namespace Device4000BL
                     if (readResponse.ResultCollection.Contains("DisplayLanguage") && readResponse.ResultCollection["DisplayLanguage"].Value != null)
                     {
                         Int32.TryParse(readResponse.ResultCollection["DisplayLanguage"].Value.ToString(), out displayCode);
-                        base.SetValue(displayCode.ToString());
+                        base.SetValue(_Device.FDADeviceConfiguration.GetEnumLabel("DisplayLanguage", displayCode.ToString()));
                     }
 
                     _Status = readResponse.Status;

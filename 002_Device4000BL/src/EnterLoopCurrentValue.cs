@@ -5,7 +5,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
-using DPI.DTMCommon;
 using SOLRELIO.Common.Enums;
 namespace Device4000BL
 {

@@ -2,7 +2,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using DPI.DTM;
-using DPI.Interfaces;
 using SOLRELIO.Util;
 using DTM4000;
 

@@ -7,7 +7,6 @@ using SOLRELIO.Data;
 using SOLRELIO.HART;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
-using DPI.Validate;
 
 namespace Device4000BL
 {

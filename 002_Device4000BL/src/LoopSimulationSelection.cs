@@ -1,6 +1,7 @@
 using System;
 
 using SOLRELIO.Common;
+using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Delegates;
@@ -112,7 +113,7 @@ namespace Device4000BL
                 }
                 if (this.Controller.GetObject("use_abort_method").Equals(0))
                 {
-                    if (writeResponse.Status.Code != StatusCode.Good && writeResponse.Status.Code != StatusCode.Request_Rejected && writeResponse.Status.Code != StatusCode.Device_Busy)
+                    if (writeResponse.Status.Code != StatusCode.Good.Code && writeResponse.Status.Code != StatusCode.Request_Rejected && writeResponse.Status.Code != StatusCode.Device_Busy)
                     {
                         this._Log.Error(string.Format("LoopSimulationSelection :: OnNext : Write is Failed, Response code : {0}", writeResponse.Status.Code), LogType.FileOnly);
                         this.Wizard.RemoveAllPages();
@@ -120,7 +121,7 @@ namespace Device4000BL
                         this.Wizard.LoadAbortOrErrorPageAfterWriteFail(writeResponse, string.Empty, "AbortLastReturnErrorPage", "ErrorPage", this._Callback);
                         return;
                     }
-                    else if (writeResponse.Status.Code == StatusCode.Good)
+                    else if (writeResponse.Status.Code == StatusCode.Good.Code)
                     {
                         this.Wizard.RemoveAbortMethod("ReturnToNormalAbortPage");
                         this.Controller.SetObject("IsReturnToNormalAbortRemoved", true);

@@ -2,11 +2,9 @@ using System;
 
 using SOLRELIO.Client;
 using SOLRELIO.Controls;
-using DPI.Cui.Dispatch;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Mediators;
 using SOLRELIO.Util;
 
 namespace Device4000BL

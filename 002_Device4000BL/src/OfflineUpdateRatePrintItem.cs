@@ -4,7 +4,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using DPI.DTM;
-using DPI.Interfaces;
 using SOLRELIO.Util;
 using DTM4000;
 using System;
@@ -16,7 +15,7 @@ namespace Device4000BL
     /// <summary>
     /// Principal class to read variables for offline print
     /// </summary>
-    public class OfflineUpdateRatePrintItem : SOLRELIO.DTM.PrintItem
+    public class OfflineUpdateRatePrintItem : PrintItem
     {
         #region Constructor & Public Methods
 

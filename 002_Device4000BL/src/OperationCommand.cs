@@ -96,7 +96,7 @@ namespace Device4000BL
                     {
                         foreach (var item in _Requests)
                         {
-                            var parameter = item as Parameter;
+                            var parameter = item as IParameter;
                             if (parameter != null && readValues.Contains(parameter.Name))
                             {
                                 parameter.Value = readValues[parameter.Name].Value;

@@ -4,7 +4,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
-using DPI.AM;
 using DTM4000;
 using SOLRELIO.Common.Enums;
 namespace Device4000BL

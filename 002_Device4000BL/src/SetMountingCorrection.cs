@@ -5,9 +5,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
-using DPI.AM;
-using DPI.DTMCommon.AMPageHandler;
-using DPI.DTMCommon;
 
 namespace Device4000BL
 {

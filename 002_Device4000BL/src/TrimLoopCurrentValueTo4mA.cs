@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using Controls = SOLRELIO.Controls;
 using SOLRELIO.Client;
 using SOLRELIO.Common;

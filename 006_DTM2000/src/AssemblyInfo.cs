@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using DpiLibrary;
 using System.Resources;
 
 #if NOT_DNCE

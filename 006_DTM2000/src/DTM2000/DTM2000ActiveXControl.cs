@@ -67,7 +67,7 @@ namespace DTM2000
         {
             InitializeComponent();
 
-            _AbsolutePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            _AbsolutePath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 
             if( _AbsolutePath.Contains("file:\\") )
             {
@@ -94,12 +94,12 @@ namespace DTM2000
             _DtmBO = dtm as I2000DeviceDTM;
 
             _Log = new DTM2000Logger( _DtmBO );
-            _DPIContainer = new SOLRELIO.Core.DPIContainer( _Log );
+            _SOLRELIOContainer = new SOLRELIO.Core.SOLRELIOContainer( _Log );
             // The container registers itself and the back-end object, so that views and devices it
             // resolves can reach both.
-            _DPIContainer.RegisterInstanceWithLifetimeManager<SOLRELIO.UI.IDPIContainer>( _DPIContainer );
+            _SOLRELIOContainer.RegisterInstanceWithLifetimeManager<SOLRELIO.UI.IDPIContainer>( _SOLRELIOContainer );
 
-            _DPIContainer.RegisterInstanceWithLifetimeManager<I2000DeviceDTM>( _DtmBO );
+            _SOLRELIOContainer.RegisterInstanceWithLifetimeManager<I2000DeviceDTM>( _DtmBO );
 
             _FdtContainer = _DtmBO.GetFrameContainer();
 
@@ -161,7 +161,7 @@ namespace DTM2000
 
             // The WPF view is placed inside a WinForms host that fills the panel. If _View is not
             // a FrameworkElement, the cast gives null and the host has no child.
-            _CtrlHost = new SOLRELIO.Controls.DPIElementHost()
+            _CtrlHost = new SOLRELIO.Controls.SOLRELIOElementHost()
             {
                 Child = _View as System.Windows.FrameworkElement,
                 Dock = DockStyle.Fill
@@ -214,7 +214,7 @@ namespace DTM2000
 
         protected override SOLRELIO.Core.AssemblyPackageInformation GetPackageAssemblyInfo()
         {
-            return new SOLRELIO.Core.AssemblyPackageInformation( "Device2000Package", "1.0.1", "d9434aa858cb4aea", _AbsolutePath );
+            return new SOLRELIO.Core.AssemblyPackageInformation( "Device2000Package", "1.0.1", "5e5db293d40fc81e", _AbsolutePath );
         }
 
 
@@ -417,7 +417,10 @@ namespace DTM2000
 
             if(disposing)
             {
-                _DPIContainer.Dispose();
+                if( _SOLRELIOContainer != null )
+                {
+                    _SOLRELIOContainer.Dispose();
+                }
                 _View = null;
                 _DtmBO = null;
                 _Log = null;

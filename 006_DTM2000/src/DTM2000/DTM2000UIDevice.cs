@@ -7,21 +7,12 @@
  * for its state and go ahead only when it reports Online. Launching a method and closing the
  * overlay set and clear the DTM's MethodProgress flag.
  */
-using DollarMonad;
 using SOLRELIO;
 using SOLRELIO.Common;
-using DPI.Config;
 using SOLRELIO.Data;
 using SOLRELIO.Device;
-using SOLRELIO.Device.IOS;
-using DPI.IOS;
-using DPI.Launcher.Application;
-using DPI.MultipleLanguages;
-using DPI.Project.ComWrapper;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using DPI.VariableMap;
-using DPI.VariableMap.COM;
 using Jigfdt.Fdt100;
 using System;
 using System.Collections.Generic;

@@ -30,10 +30,8 @@ namespace DTM2000
     {
         public Device2000ConfigDTM()
         {
-            _DTMPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+            _DTMPath = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 
-            // The value stays a URI-style string until the "file:\" prefix is taken out, so only
-            // then can it be used as a plain folder path.
             if( _DTMPath.Contains("file:\\") )
             {
                 _DTMPath = _DTMPath.Replace( "file:\\","" );
@@ -59,7 +57,7 @@ namespace DTM2000
                 string uiApplicationID = "ZENDAZO.DTM2000.UI.V1";
                 SOLRELIO.Core.IDPIPackage pck = new SOLRELIO.Core.DPIPackage( pckInfo, _Log );
 
-                _DtmBase = new SOLRELIO.HARTDTM.HartDeviceDTMBase( _Log, pck, deviceDTMGuid, uiApplicationID );
+                _DtmBase = new HartDeviceDTMBase( _Log, pck, deviceDTMGuid, uiApplicationID );
 
                 status = _DtmBase.Initialize( this );
 
@@ -183,7 +181,7 @@ namespace DTM2000
         /// </summary>
         protected override SOLRELIO.Core.AssemblyPackageInformation GetPackageAssemblyInfo()
         {
-            return new SOLRELIO.Core.AssemblyPackageInformation( "Device2000Package", "1.0.1", "d9434aa858cb4aea", _DTMPath );
+            return new SOLRELIO.Core.AssemblyPackageInformation( "Device2000Package", "1.0.1", "5e5db293d40fc81e", _DTMPath );
         }
 
 
@@ -194,7 +192,7 @@ namespace DTM2000
         /// </summary>
         protected override void InitializeLogger()
         {
-            string absoluteDTMPath = System.IO.Path.GetDirectoryName( System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase );
+            string absoluteDTMPath = System.IO.Path.GetDirectoryName( new Uri( System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase ).LocalPath );
 
             if( absoluteDTMPath.Contains( "file:\\" ) )
             {
@@ -218,7 +216,7 @@ namespace DTM2000
             {
                 return;
             }
-            foreach( SOLRELIO.DTM.IDeviceDTMActiveXControl control in _DtmBase.ActiveXControlMap.Values )
+            foreach( IDeviceDTMActiveXControl control in _DtmBase.ActiveXControlMap.Values )
             {
                 if( control == null )
                 {
@@ -264,9 +262,9 @@ namespace DTM2000
 
             // The protocol category key is named after the description attribute of the HART enum
             // value, and its default value is the enum member's name.
-            string progId = SOLRELIO.Util.EnumUtility.GetEnumDescription(SOLRELIO.DTM.Protocols.HART);
+            string progId = SOLRELIO.Util.EnumUtility.GetEnumDescription(Protocols.HART);
             Microsoft.Win32.RegistryKey HARTKey = rootKey.CreateSubKey(progId, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
-            HARTKey.SetValue("", SOLRELIO.DTM.Protocols.HART.ToString() );
+            HARTKey.SetValue("", Protocols.HART.ToString() );
             HARTKey.Close();
         }
 
