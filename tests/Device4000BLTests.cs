@@ -35,8 +35,8 @@ namespace SOLRELIO.Tests
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
-        /// <summary>HART data source of the 4000 package whose channel is the simulated transmitter.</summary>
-        class Channel : HartDataSource
+        /// <summary>HART data source of a package whose channel is the simulated transmitter.</summary>
+        internal class Channel : HartDataSource
         {
             SimulatedTransmitter _Transmitter;
 

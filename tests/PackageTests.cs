@@ -34,26 +34,6 @@ namespace SOLRELIO.Tests
             return package;
         }
 
-        /// <summary>HART data source whose channel is the simulated transmitter.</summary>
-        class SimulatedChannel : HartDataSource
-        {
-            SimulatedTransmitter _Transmitter;
-
-            public SimulatedChannel(IDPIContainer container, ILogger log, SimulatedTransmitter transmitter) : base(container, log)
-            {
-                _Transmitter = transmitter;
-            }
-
-            public override IAsyncResult ExecuteCommand(IChannelQuery query)
-            {
-                byte[] request = (byte[])query.Data;
-                int header = request[0] == 0x1F ? 3 : 1;
-                int command = header == 3 ? (request[1] << 8) | request[2] : request[0];
-                HartReply reply = _Transmitter.Transact(command, request.Skip(header).ToArray());
-                return new AsyncQueryResult { IsCompleted = true, Response = new ChannelResponse { Data = reply.Data, StatusCode = new StatusCode(reply.ResponseCode) } };
-            }
-        }
-
         [Fact]
         public void Registry_and_strings_load_from_the_signed_package()
         {
@@ -127,7 +107,7 @@ namespace SOLRELIO.Tests
             container.RegisterInstance<ILogger>(log);
             container.RegisterInstance<IDPIPackage>(package);
             container.RegisterInstance<ITypeLoader>(new TypeLoader(package, log));
-            var source = new SimulatedChannel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device" + series + ".xml")));
+            var source = new Device4000BLTests.Channel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device" + series + ".xml")));
             try
             {
                 source.Initialize(new DataSourceDefinition { Name = "HartDataSource", ConfigurationPath = "HART" + series + ".xml" });
