@@ -281,7 +281,7 @@ namespace DTM4000
             return new AssemblyPackageInformation(
                 "Device4000Package",
                 "1.0.2",
-                "d75c93610f553d1c",
+                "1c16dc678a8257c3",
                 _AbsolutePath);
         }
 

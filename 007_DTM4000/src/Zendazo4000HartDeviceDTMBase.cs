@@ -460,7 +460,7 @@ namespace DTM4000
                                         // labelled Dtm and the value from the live read is
                                         // labelled Device.
                                         string values = string.Format("Dtm value = {0}, Device value = {1}", onlineTempValue, offlineValue);
-                                        onlineDiagCompare.SetStatusEntry(entryCount, onlineValue.Name, values);
+                                        onlineDiagCompare.SetStatusEntry(entryCount++, onlineValue.Name, values);
                                     }
                                 }
                                 else

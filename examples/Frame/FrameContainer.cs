@@ -24,6 +24,11 @@ namespace Frame
         /// </summary>
         public Action SaveHandler;
 
+        /// <summary>
+        /// The transmitter on the frame's channel; another master may write to it.
+        /// </summary>
+        public SimulatedTransmitter Transmitter;
+
         public bool SaveRequest(string systemTag)
         {
             Console.WriteLine("event: save request ({0})", systemTag);
@@ -57,9 +62,9 @@ namespace Frame
 
         public void OnProgress(string systemTag, string title, int percentage, bool show) { }
 
-        public void OnStartTransaction(string systemTag) { }
+        public void OnStartTransaction(string systemTag) { Console.WriteLine("event: audit sequence started"); }
 
-        public void OnEndTransaction(string systemTag) { }
+        public void OnEndTransaction(string systemTag) { Console.WriteLine("event: audit sequence ended"); }
 
         public void OnAuditTrailEvent(string systemTag, string logEntry) { Console.WriteLine("event: audit trail: {0}", logEntry); }
 

@@ -5,7 +5,8 @@
  *
  *   Frame.exe [--series 4000|2000] [--device FILE] [--data FILE] [--type DTMNAME] STEP...
  *   steps: info | identify [HART|NoHart] | connect | read NAME... | write NAME=VALUE... | upload |
- *          download | compare | print | functions | open FUNCTION | disconnect
+ *          download | compare | print [REPORT] | functions | open FUNCTION | audit NAME=VALUE... |
+ *          other NAME=VALUE... (another master writes to the transmitter) | disconnect
  */
 using System;
 using System.Collections.Generic;
@@ -13,6 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Xml.Linq;
 using DPI.DTM;
 using HartTransmitter;
 using Jigfdt.Fdt100;
@@ -24,7 +26,7 @@ namespace Frame
 {
     public static class Program
     {
-        private static readonly string[] _Steps = { "info", "identify", "connect", "read", "write", "upload", "download", "compare", "print", "functions", "open", "disconnect" };
+        private static readonly string[] _Steps = { "info", "identify", "connect", "read", "write", "upload", "download", "compare", "print", "functions", "open", "audit", "other", "disconnect" };
 
         public static int Main(string[] args)
         {
@@ -92,7 +94,14 @@ namespace Frame
                         Console.WriteLine(dtm.Compare());
                         break;
                     case "print":
-                        Console.WriteLine(dtm.GetDocumentation(operands.Count > 0 ? operands[0] : "DeviceReport"));
+                        Console.WriteLine(dtm.GetDocumentation(operands.Count > 0 ? operands[0] : online ? "DeviceReport" : "OfflineDeviceReport"));
+                        break;
+                    case "audit":
+                        result |= Audit(dtm, online, operands);
+                        break;
+                    case "other":
+                        foreach (string assignment in operands)
+                            container.Transmitter.Write(assignment.Substring(0, assignment.IndexOf('=')), assignment.Substring(assignment.IndexOf('=') + 1));
                         break;
                     case "functions":
                         Console.WriteLine(dtm.GetFunctions());
@@ -131,7 +140,8 @@ namespace Frame
             dtm.Config(FDTUserLevel.Maintenance);
             bool loaded = dataFile != null && File.Exists(dataFile) ? dtm.Load(File.ReadAllText(dataFile)) : dtm.InitNew(dtmName);
             Console.WriteLine("dataset: {0}", loaded ? "ready" : "failed");
-            dtm.SetCommunication(new TransmitterChannel(SimulatedTransmitter.Load(deviceFile ?? Path.Combine(appDir, "Device" + series + ".xml"))));
+            container.Transmitter = SimulatedTransmitter.Load(deviceFile ?? Path.Combine(appDir, "Device" + series + ".xml"));
+            dtm.SetCommunication(new TransmitterChannel(container.Transmitter));
             return dtm;
         }
 
@@ -205,6 +215,27 @@ namespace Frame
             int status = dtm.Write(Context(online), Serializer<ItemValueCollection>.Serialize(items), out results, out diagnostics);
             Console.WriteLine("write: {0}", status == 0 ? "good" : "status " + status);
             return status == 0 ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Does what the DTM's user interface does when the user applies values (the interface
+        /// can't run here): writes them inside an audit sequence and hands the DTM the changed
+        /// variables, old and new value, as a VariableAuditTrail entry, which the DTM passes on to
+        /// the frame.
+        /// </summary>
+        public static int Audit(GenericDeviceDTM2 dtm, bool online, List<string> assignments)
+        {
+            ItemValueResultCollection before;
+            Read(dtm, online, assignments.Select(A => A.Substring(0, A.IndexOf('='))).ToList(), out before);
+            dtm.StartAuditSequence();
+            int result = Write(dtm, online, assignments);
+            XNamespace fdt = "x-schema:DTMAuditTrailSchema.xml";
+            if (result == 0)
+                dtm.AuditTrailEvent(new XElement(fdt + "FDT", new XElement(fdt + "AuditTrail", new XElement(fdt + "VariableEvents",
+                    before.Select((value, index) => new XElement(fdt + "VariableEvent", new XAttribute("name", value.Name), new XAttribute("oldValue", value.Value ?? string.Empty),
+                        new XAttribute("newValue", assignments[index].Substring(assignments[index].IndexOf('=') + 1))))))).ToString(SaveOptions.DisableFormatting));
+            dtm.EndAuditSequence();
+            return result;
         }
 
         private static string Context(bool online)

@@ -109,6 +109,16 @@ namespace HartTransmitter
             return reply;
         }
 
+        /// <summary>
+        /// A write by another master: stores the value and counts the configuration change.
+        /// </summary>
+        public void Write(string name, string value)
+        {
+            _Values[name] = value;
+            _Values["ConfigChangeCounter"] = ((ushort)(Number("ConfigChangeCounter") + 1)).ToString(_Invariant);
+            _DeviceStatus |= ConfigurationChanged;
+        }
+
         private static int Position(XElement field)
         {
             return (int)field.Attribute("position");
