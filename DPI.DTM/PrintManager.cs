@@ -75,6 +75,8 @@ namespace DPI.DTM
                 {
                     SOLRELIO.Delegates.AllFeaturesReadCompleteDelegate handler = () => featuresRead.Set();
                     _Device.FeatureManager.AllFeaturesReadComplete += handler;
+                    // Read afresh: a value written since the last read may have changed a feature.
+                    _Device.FeatureManager.Expire();
                     _Device.FeatureManager.ReadAll();
                     featuresRead.WaitOne();
                     _Device.FeatureManager.AllFeaturesReadComplete -= handler;

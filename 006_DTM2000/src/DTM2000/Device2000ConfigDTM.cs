@@ -207,7 +207,7 @@ namespace DTM2000
 
         /// <summary>
         /// Quietly does nothing when there is no base or control map. Entries that are null, or
-        /// that are not DTM2000ActiveXControl, are skipped, so only this family's controls get the
+        /// that are not IDTM2000ActiveControl, are skipped, so only this family's controls get the
         /// event.
         /// </summary>
         public override void NotifyDTMEventToUI( string eventName, string eventParameter )
@@ -223,7 +223,7 @@ namespace DTM2000
                     continue;
                 }
 
-                DTM2000ActiveXControl DTM2000ActiveXControl = control as DTM2000ActiveXControl;
+                IDTM2000ActiveControl DTM2000ActiveXControl = control as IDTM2000ActiveControl;
                 if( DTM2000ActiveXControl != null )
                 {
                     DTM2000ActiveXControl.NotifyDTMBOEvent( eventName, eventParameter );
