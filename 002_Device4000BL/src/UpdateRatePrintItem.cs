@@ -48,6 +48,7 @@ namespace Device4000BL
                     if (readResponse == null || readResponse.ResultCollection == null)
                     {
                         _Log.Error("UpdateRatePrintItem :: Read :  readResponse or readResponse.ResultCollection is Null", LogType.Both);
+                        callback(StatusCode.Bad);
                         return;
                     }
                     if (readResponse.ResultCollection.Contains("UpdatePeriod_1") && readResponse.ResultCollection["UpdatePeriod_1"].Value != null &&
@@ -124,6 +125,7 @@ namespace Device4000BL
                     else
                     {
                         _Log.Error("OfflineUpdateRateMediator :: Read : eventArgs does not have max update rate and update rate items", LogType.Both);
+                        callback(StatusCode.Bad);
                         return;
                     }
 

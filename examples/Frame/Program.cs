@@ -94,7 +94,7 @@ namespace Frame
                         Console.WriteLine(dtm.Compare());
                         break;
                     case "print":
-                        Console.WriteLine(dtm.GetDocumentation(operands.Count > 0 ? operands[0] : online ? "DeviceReport" : "OfflineDeviceReport"));
+                        Console.WriteLine(dtm.GetDocumentation(operands.Count > 0 ? operands[0] : "DeviceReport"));
                         break;
                     case "audit":
                         result |= Audit(dtm, online, operands);
