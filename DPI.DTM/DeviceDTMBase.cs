@@ -86,7 +86,6 @@ namespace DPI.DTM
         protected CancellationToken _CancelToken = new CancellationToken();
         private Dictionary<string, IDeviceDTMActiveXControl> _ActiveXControlMap = new Dictionary<string, IDeviceDTMActiveXControl>();
         private ManualResetEvent _OnlineSignal = new ManualResetEvent(false);
-        private DeviceValidationDelegate _DeviceValidate;
 
         /// <summary>
         /// The user interface functions the DTM offers: id, then the view it opens.
@@ -115,11 +114,7 @@ namespace DPI.DTM
         /// <summary>
         /// Asked when a device has been connected; anything but a Valid result refuses it.
         /// </summary>
-        public event DeviceValidationDelegate DeviceValidate
-        {
-            add { _DeviceValidate += value; }
-            remove { _DeviceValidate -= value; }
-        }
+        public event DeviceValidationDelegate DeviceValidate;
 
         /// <summary>
         /// Time in ms to wait for the channel's answer to a connect and a disconnect.
@@ -311,11 +306,12 @@ namespace DPI.DTM
         /// </summary>
         protected bool ValidateDevice()
         {
-            if (_DeviceValidate == null)
+            DeviceValidationDelegate deviceValidate = DeviceValidate;
+            if (deviceValidate == null)
             {
                 return true;
             }
-            DeviceValidationResult result = _DeviceValidate();
+            DeviceValidationResult result = deviceValidate();
             if (result != null && result.DeviceValidity == DeviceValidity.Valid)
             {
                 return true;
@@ -527,11 +523,6 @@ namespace DPI.DTM
                 }
             }
             return dataset;
-        }
-
-        public string GetParameters(string parameterPath)
-        {
-            return HandleGetParameters(parameterPath);
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace DPI.DTM
     /// InitializeLogger, then Initialize, which the subclass overrides to create _DtmBase.
     /// </summary>
     [ComVisible(true)]
-    public abstract class GenericDeviceDTM2 : IDeviceDtm, IDtm, IDtmInformation2, IDtmOnlineParameter, IDtmOnlineDiagnosis, IDtmParameter,
+    public abstract class GenericDeviceDTM2 : IDeviceDtm, IDtm, IDtmInformation2, IDtmOnlineParameter, IDtmOnlineDiagnosis,
         IDtmDocumentation, IDtmActiveXInformation, IPersistXML
     {
         #region Members
@@ -40,20 +40,7 @@ namespace DPI.DTM
         /// <summary>
         /// Passes a DTM event to every registered user interface.
         /// </summary>
-        public virtual void NotifyDTMEventToUI(string eventName, string eventParameter)
-        {
-            if (_DtmBase == null)
-            {
-                return;
-            }
-            foreach (IDeviceDTMActiveXControl control in _DtmBase.ActiveXControlMap.Values)
-            {
-                if (control != null)
-                {
-                    control.NotifyDTMBOEvent(eventName, eventParameter);
-                }
-            }
-        }
+        public abstract void NotifyDTMEventToUI(string eventName, string eventParameter);
         #endregion
 
         #region IDtm
@@ -113,15 +100,10 @@ namespace DPI.DTM
         }
         #endregion
 
-        #region IDtmInformation2, IDtmParameter, IPersistXML
+        #region IDtmInformation2, IPersistXML
         public string GetDeviceIdentificationInformation(string request, string protocolId)
         {
             return _DtmBase.GetDeviceIdentificationInformation(request, protocolId);
-        }
-
-        public string GetParameters(string parameterPath)
-        {
-            return _DtmBase.GetParameters(parameterPath);
         }
 
         public string Save()

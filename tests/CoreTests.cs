@@ -56,7 +56,7 @@ namespace SOLRELIO.Tests
         }
 
         /// <summary>Package holding one file; assemblies are found by name.</summary>
-        class Package : IDPIPackage
+        public class Package : IDPIPackage
         {
             public string Content;
             public string AppplicationPath => "none";

@@ -56,16 +56,16 @@ namespace SOLRELIO.Tests
                 return new AsyncQueryResult { IsCompleted = true, Response = new ChannelResponse { Data = reply.Data, StatusCode = new StatusCode(reply.ResponseCode) } };
             }
 
-            public static Channel Open(ILogger log)
+            /// <summary>The channel of a series' package (the 4000's unless named) and transmitter.</summary>
+            public static Channel Open(ILogger log, string series = "4000", string version = "1.0.2", string token = "1c16dc678a8257c3")
             {
-                var package = new DPIPackage(new AssemblyPackageInformation("Device4000Package", "1.0.2", "1c16dc678a8257c3", Dir), log);
-                Assert.True(package.Load());
+                var package = PackageTests.Package(log, "Device" + series + "Package", version, token);
                 var container = new SOLRELIOContainer(log);
                 container.RegisterInstance<ILogger>(log);
                 container.RegisterInstance<IDPIPackage>(package);
                 container.RegisterInstance<ITypeLoader>(new TypeLoader(package, log));
-                var source = new Channel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device4000.xml")));
-                source.Initialize(new DataSourceDefinition { Name = "HartDataSource", ConfigurationPath = "HART4000.xml" });
+                var source = new Channel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device" + series + ".xml")));
+                source.Initialize(new DataSourceDefinition { Name = "HartDataSource", ConfigurationPath = "HART" + series + ".xml" });
                 return source;
             }
 

@@ -2,7 +2,6 @@ namespace SOLRELIO.Tests
 {
     using System;
     using System.Collections.Generic;
-    using System.IO;
     using System.Linq;
     using DPI.DTM;
     using DPI.HARTDTM;
@@ -40,19 +39,6 @@ namespace SOLRELIO.Tests
             "    <add typeof='Err' name='NotImplemented' code='64' classification='Error' messageID='notImplemented'/>\n" +
             "   </add>\n  </add>\n </commandSection>\n</cfg>\n";
 
-        /// <summary>Package holding the HART configuration; assemblies are found by name.</summary>
-        class Package : IDPIPackage
-        {
-            public string AppplicationPath => "none";
-            public string GetFileAbsoultePath(string relativePath) => Path.Combine("none", relativePath);
-            public StreamReader GetFileStreamReader(string relativePath) => null;
-            public Stream GetFileStream(string relativePath) => null;
-            public string GetFileContent(string relativePath) => Hart;
-            public byte[] GetFileBinaryData(string relationPath) => null;
-            public string GetAssemblyFullName(string name) => name;
-            public bool Load() => true;
-        }
-
         /// <summary>Channel that answers each transaction at once with the given code and data.</summary>
         class Channel : IFdtCommunication
         {
@@ -69,7 +55,7 @@ namespace SOLRELIO.Tests
             {
                 Command = commandNumber;
                 Request = requestData;
-                DataSource.OnTransactionResponse(invokeId, ResponseCode, 0, ResponseData);
+                DataSource.OnTransactionResponse(invokeId, ResponseCode, ResponseData);
                 return true;
             }
         }
@@ -97,7 +83,7 @@ namespace SOLRELIO.Tests
         public void Command_goes_through_the_channel_and_its_response_is_unpacked(byte responseCode, string data, bool good)
         {
             var log = new CoreTests.Log();
-            var package = new Package();
+            var package = new CoreTests.Package { Content = Hart };
             var container = new SOLRELIOContainer(log);
             container.RegisterInstance<ILogger>(log);
             container.RegisterInstance<IDPIPackage>(package);

@@ -5,7 +5,6 @@ namespace SOLRELIO.Tests
     using System.IO;
     using System.Linq;
     using System.Threading;
-    using HartTransmitter;
     using SOLRELIO.Common;
     using SOLRELIO.Core;
     using SOLRELIO.Data;
@@ -27,7 +26,7 @@ namespace SOLRELIO.Tests
         }
 
         /// <summary>A package beside the test (the 4000's unless named), checked against the token the DTM names.</summary>
-        static DPIPackage Package(ILogger log, string name = "Device4000Package", string version = "1.0.2", string token = "1c16dc678a8257c3")
+        internal static DPIPackage Package(ILogger log, string name = "Device4000Package", string version = "1.0.2", string token = "1c16dc678a8257c3")
         {
             var package = new DPIPackage(new AssemblyPackageInformation(name, version, token, Dir), log);
             Assert.True(package.Load());
@@ -102,15 +101,9 @@ namespace SOLRELIO.Tests
         public void Read_commands_of_the_package_round_trip_against_the_simulated_transmitter(string series, string version, string token, string[] expected)
         {
             var log = new CoreTests.Log();
-            var package = Package(log, "Device" + series + "Package", version, token);
-            var container = new SOLRELIOContainer(log);
-            container.RegisterInstance<ILogger>(log);
-            container.RegisterInstance<IDPIPackage>(package);
-            container.RegisterInstance<ITypeLoader>(new TypeLoader(package, log));
-            var source = new Device4000BLTests.Channel(container, log, SimulatedTransmitter.Load(Path.Combine(Dir, "Device" + series + ".xml")));
+            var source = Device4000BLTests.Channel.Open(log, series, version, token);
             try
             {
-                source.Initialize(new DataSourceDefinition { Name = "HartDataSource", ConfigurationPath = "HART" + series + ".xml" });
                 var items = new ItemCollection();
                 foreach (string pair in expected)
                 {

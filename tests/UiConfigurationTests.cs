@@ -43,8 +43,7 @@ namespace SOLRELIO.Tests
         public void Menu_tree_reaches_every_method_page_and_mediator_of_Device4000BL()
         {
             var log = new CoreTests.Log();
-            var package = new DPIPackage(new AssemblyPackageInformation("Device4000Package", "1.0.2", "1c16dc678a8257c3", Dir), log);
-            Assert.True(package.Load());
+            var package = PackageTests.Package(log);
             var ui = new UIConfiguration(new TypeLoader(package, log), log);
             Assert.True(ui.Load("UI4000.xml"));
 

@@ -30,7 +30,6 @@ namespace SOLRELIO.Controls
         private System.Windows.Controls.TextBox _TextBox;
         private ButtonBase _IncreaseButton;
         private ButtonBase _DecreaseButton;
-        private bool _IsEditable = true;
 
         /// <summary>
         /// True while the text box is being written from Value, so that text change is not parsed
@@ -54,22 +53,11 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Gets or sets whether the user may type and spin; false makes the text box read-only.
+        /// Gets whether the user may type and spin; the time is always editable.
         /// </summary>
         public bool IsEditable
         {
-            get
-            {
-                return _IsEditable;
-            }
-            set
-            {
-                _IsEditable = value;
-                if (_TextBox != null)
-                {
-                    _TextBox.IsReadOnly = !value;
-                }
-            }
+            get { return true; }
         }
 
         public event RoutedPropertyChangedEventHandler<object> ValueChanged
@@ -93,7 +81,6 @@ namespace SOLRELIO.Controls
 
             if (_TextBox != null)
             {
-                _TextBox.IsReadOnly = !_IsEditable;
                 UpdateText();
                 _TextBox.TextChanged += new System.Windows.Controls.TextChangedEventHandler(OnTextBoxTextChanged);
             }
@@ -145,7 +132,7 @@ namespace SOLRELIO.Controls
         private void OnButtonClick(object sender, RoutedEventArgs e)
         {
             int step = (e.OriginalSource == _IncreaseButton) ? 1 : (e.OriginalSource == _DecreaseButton) ? -1 : 0;
-            if (step == 0 || !_IsEditable || !IsEnabled)
+            if (step == 0 || !IsEnabled)
             {
                 return;
             }

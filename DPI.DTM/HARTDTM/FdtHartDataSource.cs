@@ -70,10 +70,9 @@ namespace DPI.HARTDTM
         }
 
         /// <summary>
-        /// The channel's answer to a transaction; the device status byte has no place in the
-        /// command's response and is left out.
+        /// The channel's answer to a transaction.
         /// </summary>
-        public void OnTransactionResponse(string invokeId, byte responseCode, byte deviceStatus, byte[] data)
+        public void OnTransactionResponse(string invokeId, byte responseCode, byte[] data)
         {
             AsyncQueryResult result = TakePending(invokeId);
             if (result == null)

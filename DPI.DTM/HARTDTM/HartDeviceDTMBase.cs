@@ -103,11 +103,11 @@ namespace DPI.HARTDTM
             _ConnectResponse.Set();
         }
 
-        public void OnTransactionResponse(string invokeId, byte responseCode, byte deviceStatus, byte[] data)
+        public void OnTransactionResponse(string invokeId, byte responseCode, byte[] data)
         {
             if (_HartDataSource != null)
             {
-                _HartDataSource.OnTransactionResponse(invokeId, responseCode, deviceStatus, data);
+                _HartDataSource.OnTransactionResponse(invokeId, responseCode, data);
             }
         }
 

@@ -19,11 +19,6 @@ namespace DPI.DTM.Parsers
         protected IDPIPackage _Package;
 
         /// <summary>
-        /// Folder of the frame's FDT schemas that the document's schema references resolve to.
-        /// </summary>
-        protected string _SchemaPath;
-
-        /// <summary>
         /// When set, Build writes it into the protocolId attribute of the document's first element.
         /// </summary>
         protected string _ProtocolId;
@@ -39,7 +34,6 @@ namespace DPI.DTM.Parsers
 
         public FdtXmlParser(string schemaPath, string protocolId, IDPIPackage package, ILogger logger)
         {
-            _SchemaPath = schemaPath;
             _ProtocolId = protocolId;
             _Package = package;
             _Log = logger;

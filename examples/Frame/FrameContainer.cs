@@ -103,7 +103,7 @@ namespace Frame
             if (_Callback == null)
                 return false;
             HartReply reply = _Transmitter.Transact(commandNumber, requestData);
-            _Callback.OnTransactionResponse(invokeId, reply.ResponseCode, reply.DeviceStatus, reply.Data);
+            _Callback.OnTransactionResponse(invokeId, reply.ResponseCode, reply.Data);
             return true;
         }
 

@@ -46,10 +46,7 @@ namespace C5
 
         public bool Add(ref IPriorityQueueHandle<T> handle, T item)
         {
-            Handle entry = handle as Handle;
-            if (entry != null && _Items.Contains(entry))
-                throw new InvalidOperationException("Handle already in use");
-            entry = new Handle { Item = item };
+            Handle entry = new Handle { Item = item };
             _Items.Add(entry);
             handle = entry;
             return true;

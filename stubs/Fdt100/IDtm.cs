@@ -80,14 +80,6 @@ namespace Jigfdt.Fdt100
     }
 
     /// <summary>
-    /// The dataset as FDT parameter XML.
-    /// </summary>
-    public interface IDtmParameter
-    {
-        string GetParameters(string parameterPath);
-    }
-
-    /// <summary>
     /// Documentation (print report) for a print function.
     /// </summary>
     public interface IDtmDocumentation

@@ -35,10 +35,10 @@ namespace Jigfdt.Fdt100
         void OnConnectResponse(string invokeId, bool success);
 
         /// <summary>
-        /// The device's answer to a transaction: HART response code, device status byte and the
-        /// data bytes (for commands above 255 starting with the two-byte command echo).
+        /// The device's answer to a transaction: HART response code and the data bytes (for
+        /// commands above 255 starting with the two-byte command echo).
         /// </summary>
-        void OnTransactionResponse(string invokeId, byte responseCode, byte deviceStatus, byte[] data);
+        void OnTransactionResponse(string invokeId, byte responseCode, byte[] data);
 
         void OnDisconnectResponse(string invokeId);
     }

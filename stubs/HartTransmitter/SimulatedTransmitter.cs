@@ -4,8 +4,7 @@
  * fields and the request fields a write stores. Transact decodes a request by its command number,
  * stores what is written and answers from its state; a write's reply echoes the stored fields. The
  * encodings are those of SOLRELIO.HART.HartParameter, all big-endian. Each write increments the
- * configuration change counter (ConfigChangeCounter) and sets the "configuration changed" bit
- * (0x40) of the device status until command 38 resets it. An unknown command is answered with
+ * configuration change counter (ConfigChangeCounter). An unknown command is answered with
  * response code 64, a request too short for any field it stores with 5. The identity (manufacturer,
  * device type, revision) is data too, so another data file simulates another device.
  */
@@ -18,13 +17,12 @@ using System.Xml.Linq;
 namespace HartTransmitter
 {
     /// <summary>
-    /// A transmitter's answer: response code, device status and the data field (for command
-    /// numbers above 255 it starts with the 2-byte big-endian command number).
+    /// A transmitter's answer: response code and the data field (for command numbers above 255 it
+    /// starts with the 2-byte big-endian command number).
     /// </summary>
     public class HartReply
     {
         public byte ResponseCode;
-        public byte DeviceStatus;
         public byte[] Data;
     }
 
@@ -33,12 +31,10 @@ namespace HartTransmitter
     /// </summary>
     public class SimulatedTransmitter
     {
-        private const byte ConfigurationChanged = 0x40;
         private static readonly CultureInfo _Invariant = CultureInfo.InvariantCulture;
 
         private Dictionary<string, string> _Values = new Dictionary<string, string>();
         private Dictionary<int, XElement> _Commands = new Dictionary<int, XElement>();
-        private byte _DeviceStatus;
 
         /// <summary>
         /// Loads the values and commands of a transmitter from its data file.
@@ -68,7 +64,6 @@ namespace HartTransmitter
             if (!_Commands.TryGetValue(command, out definition))
             {
                 reply.ResponseCode = 64;
-                reply.DeviceStatus = _DeviceStatus;
                 return reply;
             }
 
@@ -79,7 +74,6 @@ namespace HartTransmitter
                 if (stored.Count == 0)
                 {
                     reply.ResponseCode = 5;
-                    reply.DeviceStatus = _DeviceStatus;
                     return reply;
                 }
                 foreach (XElement field in stored)
@@ -87,11 +81,6 @@ namespace HartTransmitter
                     _Values[(string)field.Attribute("name")] = Decode(field, requestData);
                 }
                 _Values["ConfigChangeCounter"] = ((ushort)(Number("ConfigChangeCounter") + 1)).ToString(_Invariant);
-                _DeviceStatus |= ConfigurationChanged;
-            }
-            if (command == 38)
-            {
-                _DeviceStatus &= unchecked((byte)~ConfigurationChanged);
             }
 
             List<XElement> fields = (definition.Element("reply") ?? request).Elements("field").ToList();
@@ -105,7 +94,6 @@ namespace HartTransmitter
                 data = new byte[] { (byte)(command >> 8), (byte)command }.Concat(data).ToArray();
             }
             reply.Data = data;
-            reply.DeviceStatus = _DeviceStatus;
             return reply;
         }
 
@@ -116,7 +104,6 @@ namespace HartTransmitter
         {
             _Values[name] = value;
             _Values["ConfigChangeCounter"] = ((ushort)(Number("ConfigChangeCounter") + 1)).ToString(_Invariant);
-            _DeviceStatus |= ConfigurationChanged;
         }
 
         private static int Position(XElement field)

@@ -22,7 +22,6 @@ namespace SOLRELIO.Common
     /// </summary>
     public enum StorageTypeEnum
     {
-        Static,
-        Dynamic
+        Static
     }
 }
