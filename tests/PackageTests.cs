@@ -78,6 +78,7 @@ namespace SOLRELIO.Tests
                 Assert.True(strings.GetString(variable.Label) != variable.Label, variable.Label);
             }
             Assert.Equal("WritePVUnits", hart.GetWriteCommandNameForItem("PressureUnit"));
+            Assert.Equal("SOLRELIO.Controls.DateDataItem", fda.GetConfigElementType(fda.GetVariableDefinition("Date").TypeOf).FullName);
             foreach (string item in fda.GetUploadItemCollection().Concat(fda.GetDownloadItemCollection()).Select(i => i.Name)
                 .Concat(fda.GetSection("changeCounterConfigurationSection").GetElement("ConfigChangeCounter").Children.Select(c => c.Name)))
             {

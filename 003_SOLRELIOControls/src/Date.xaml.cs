@@ -293,8 +293,6 @@ namespace SOLRELIO.Controls
                     this.DataItem.PropertyChanged -= DataItemPropertyChanged;
                 }
 
-                // Removing a handler that was never attached does nothing, so these lines are
-                // harmless either way.
                 DateText.PreviewTextInput -= OnDatePreviewTextInput;
                 DateText.SelectedDateChanged -= OnComboSelectionChanged;
             }

@@ -967,7 +967,7 @@ namespace SOLRELIO.Controls
             _WidgetStack.Clear();
             if (_MenuSelected != null)
             {
-                TreeView tv = e.Source as TreeView;
+                TreeView tv = sender as TreeView;
 
                 if (tv != null && tv.SelectedItem != null && ViewModel != null && !_CheckNavigation)
                 {
