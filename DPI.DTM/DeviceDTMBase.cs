@@ -219,7 +219,7 @@ namespace DPI.DTM
                 _Log.Error("DeviceDTMBase :: CreateDataset : The device registry has no device definition", LogType.FILE);
                 return false;
             }
-            _DtmInfo.Name = dtmName;
+            _DtmInfo.Name = _DeviceDefinition.Name;
 
             IDataSource dataSource = CreateOnlineDataSource();
             ServerDevice device = new ServerDevice(_DeviceDefinition, _Container, dataSource) { OperationMode = OperationMode.Online };
@@ -547,7 +547,8 @@ namespace DPI.DTM
         }
 
         /// <summary>
-        /// The GetInformation document with the DTM's FDT version.
+        /// The GetInformation document with the DTM's FDT version and the icon of its device type
+        /// (the first definition of the registry), beside the package.
         /// </summary>
         protected virtual string HandleGetInformation()
         {
@@ -557,6 +558,12 @@ namespace DPI.DTM
             {
                 _Log.Error("DeviceDTMBase :: HandleGetInformation : Failed to build the DTM information", LogType.FILE);
                 return string.Empty;
+            }
+            DeviceDefinition definition = _DeviceRegistry.GetDeviceDefinitions().FirstOrDefault();
+            if (definition != null)
+            {
+                _SmallIconPath = _Package.GetFileAbsoultePath(definition.ImagePath);
+                information.UpdateAttribute("path", _SmallIconPath, information.GetElement("fdt:DeviceIcon"));
             }
             return information.Build();
         }

@@ -48,6 +48,7 @@ namespace SOLRELIO.Tests
                 identification = ((IDtmInformation2)dtm).GetDeviceIdentificationInformation(string.Empty, EnumUtility.GetEnumDescription(Protocols.HART));
             }, series: "2000");
             Assert.Contains("<DtmDeviceType deviceTypeId=\"57632\">", info);
+            Assert.True(File.Exists((string)XDocument.Parse(info).Descendants().Single(E => E.Name.LocalName == "DeviceIcon").Attribute("path")));
             Assert.Equal(new[] { "2", "3", "4", "5" }, XDocument.Parse(identification).Descendants()
                 .Where(E => E.Name.LocalName == "DeviceIdentification").Select(E => (string)E.Attribute("softwareRevision")));
         }
@@ -165,6 +166,7 @@ namespace SOLRELIO.Tests
             }
             Assert.Contains("<Function functionId=\"About\" applicationId=\"About\" />", output.ToString());
             Assert.Contains("control: ZENDAZO.DTM2000.UI.V1 (DTM2000.DTM2000ActiveXControl)", output.ToString());
+            Assert.Contains("DtmName: Zendazo Series 2000 HART", output.ToString());
             Assert.Contains("<Mode>Online</Mode><ApplicationID>OnlineParameterize</ApplicationID><Menu>MainMenuGroup</Menu>", output.ToString());
         }
 

@@ -54,6 +54,7 @@ namespace SOLRELIO.Tests
             Run((dtm, frame) => info = dtm.GetInformation());
             Assert.Equal(new[] { "40", "45", "50" }, System.Xml.Linq.XDocument.Parse(info).Descendants()
                 .Where(E => E.Name.LocalName == "DtmDeviceType").Select(E => (string)E.Attribute("subDeviceType")));
+            Assert.All(System.Xml.Linq.XDocument.Parse(info).Descendants().Where(E => E.Name.LocalName == "DeviceIcon"), E => Assert.True(File.Exists((string)E.Attribute("path"))));
         }
 
         [Theory]
@@ -138,10 +139,13 @@ namespace SOLRELIO.Tests
             Run((dtm, frame) =>
             {
                 Assert.True(dtm.GoOnline("c"));
-                Assert.True(dtm.UploadRequest("u"));
-                Assert.True(frame.Finished.WaitOne(60000));
                 if (onlineWrite != null)
+                {
+                    // A fresh dataset holds the transmitter's own values; the upload makes the dataset the device's.
+                    Assert.True(dtm.UploadRequest("u"));
+                    Assert.True(frame.Finished.WaitOne(60000));
                     Assert.Equal(0, Program.Write(dtm, true, onlineWrite.Split(' ').ToList()));
+                }
                 compare = dtm.Compare();
             });
             Assert.Contains(expected, compare);
@@ -202,7 +206,8 @@ namespace SOLRELIO.Tests
         public void AuditTrailReachesTheFrame()
         {
             string printed = Run((dtm, frame) => Assert.Equal(0, Program.Audit(dtm, false, new List<string> { "PVDamping=4" })));
-            Assert.Contains("event: audit trail: <FDT xmlns=\"x-schema:DTMAuditTrailSchema.xml\"><AuditTrail><VariableEvents><VariableEvent name=\"PVDamping\" oldValue=\"0.5\" newValue=\"4\" />", printed);
+            Assert.Contains("event: audit trail: <FDT xmlns=\"x-schema:DTMAuditTrailSchema.xml\">", printed);
+            Assert.Contains("<VariableEvent name=\"PVDamping\" oldValue=\"0.5\" newValue=\"4\" />", printed);
         }
     }
 }

@@ -14,12 +14,16 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Xml.Linq;
 using DPI.DTM;
 using HartTransmitter;
 using Jigfdt.Fdt100;
+using SOLRELIO;
 using SOLRELIO.Common;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
+using SOLRELIO.Device;
+using SOLRELIO.DeviceRegister;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 
 namespace Frame
@@ -111,6 +115,7 @@ namespace Frame
                         string progId = dtm.GetActiveXProgId(function);
                         Type control = FindProgId(appDir, progId);
                         Console.WriteLine("control: {0} ({1})", progId, control == null ? "not found" : control.FullName);
+                        Console.WriteLine("DtmName: {0}", dtm.GetDTMData("DtmName", string.Empty));
                         Console.WriteLine(dtm.GetDTMData("ActiveXViewDefinition", function));
                         break;
                     default:
@@ -219,9 +224,9 @@ namespace Frame
 
         /// <summary>
         /// Does what the DTM's user interface does when the user applies values (the interface
-        /// can't run here): writes them inside an audit sequence and hands the DTM the changed
-        /// variables, old and new value, as a VariableAuditTrail entry, which the DTM passes on to
-        /// the frame.
+        /// can't run here): writes them inside an audit sequence and hands the changed variables,
+        /// old and new value, to the series' UI device, which builds the VariableAuditTrail entry
+        /// and passes it to the DTM, which passes it on to the frame.
         /// </summary>
         public static int Audit(GenericDeviceDTM2 dtm, bool online, List<string> assignments)
         {
@@ -229,13 +234,39 @@ namespace Frame
             Read(dtm, online, assignments.Select(A => A.Substring(0, A.IndexOf('='))).ToList(), out before);
             dtm.StartAuditSequence();
             int result = Write(dtm, online, assignments);
-            XNamespace fdt = "x-schema:DTMAuditTrailSchema.xml";
             if (result == 0)
-                dtm.AuditTrailEvent(new XElement(fdt + "FDT", new XElement(fdt + "AuditTrail", new XElement(fdt + "VariableEvents",
-                    before.Select((value, index) => new XElement(fdt + "VariableEvent", new XAttribute("name", value.Name), new XAttribute("oldValue", value.Value ?? string.Empty),
-                        new XAttribute("newValue", assignments[index].Substring(assignments[index].IndexOf('=') + 1))))))).ToString(SaveOptions.DisableFormatting));
+                BuildUIDevice(dtm).LogAuditTrailVaraibleEvents(before.Select((value, index) =>
+                    new VariableAuditTrailData(value.Name, assignments[index].Substring(assignments[index].IndexOf('=') + 1), value.Value ?? string.Empty)).ToList());
             dtm.EndAuditSequence();
             return result;
+        }
+
+        /// <summary>
+        /// The series' UI device, built as ActivexBase.BuildDevice builds it (the DTM's package, the
+        /// registry's definition of the DTM's device and the client device type it names) and given
+        /// the DTM and the logger that writes through it, as the series' control gives them.
+        /// </summary>
+        private static IClientDevice BuildUIDevice(GenericDeviceDTM2 dtm)
+        {
+            Type dtmType = dtm.GetType();
+            ILogger log = (ILogger)Activator.CreateInstance(dtmType.Assembly.GetType(dtmType.Namespace + "." + dtmType.Namespace + "Logger"), dtm);
+            AssemblyPackageInformation packageInfo = (AssemblyPackageInformation)dtmType.GetMethod("GetPackageAssemblyInfo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dtm, null);
+            DPIPackage package = new DPIPackage(packageInfo, log);
+            package.Load();
+            TypeLoader loader = new TypeLoader(package, log);
+            SOLRELIOContainer container = new SOLRELIOContainer(log);
+            container.RegisterInstanceWithLifetimeManager<IDPIContainer>(container);
+            container.RegisterInstanceWithLifetimeManager<IDPIPackage>(package);
+            container.RegisterInstanceWithLifetimeManager<ITypeLoader>(loader);
+            container.RegisterInstanceWithLifetimeManager<ILogger>(log);
+            DeviceRegistry registry = container.Resolve<DeviceRegistry>();
+            registry.Load();
+            DeviceDefinition definition = registry.GetDeviceDefinition(dtm.GetDTMData("DtmName", string.Empty));
+            container.RegisterInstance<DeviceDefinition>(definition);
+            container.RegisterTypeWithLifetimeManager(typeof(IClientDevice), loader.LoadType(definition.ClientDeviceDefinition.Type));
+            IClientDevice device = container.Resolve<IClientDevice>();
+            device.GetType().GetProperty("DtmBO").SetValue(device, dtm);
+            return device;
         }
 
         private static string Context(bool online)
