@@ -4,7 +4,8 @@
  * on revision 5 devices). The last row is the fixed end point FreeTankValuesXDummy/YDummy, and the
  * row count, end point included, is the device's TankLinearizationSteps. The table publishes its
  * rows to the controller as "FreeTankDataItem". The tank linearization mediator fills it from the
- * values its methods read, and has it insert or delete a row, or write it back to the device.
+ * values its methods read, and has it insert or delete a row, or write it back to the device; a
+ * committed edit of a row leaves that write pending and activates the page again.
  */
 using System;
 using System.Collections.Generic;
@@ -38,6 +39,7 @@ namespace SOLRELIO.Controls
             Columns.Add(new DataGridTextColumn { Header = "X", Binding = new Binding("XValueItem.Value") });
             Columns.Add(new DataGridTextColumn { Header = "Y", Binding = new Binding("YValueItem.Value") });
             ItemsSource = _Rows;
+            RowEditEnding += OnRowEditEnding;
         }
 
         public ControlDefinition Definition { get; set; }
@@ -199,6 +201,25 @@ namespace SOLRELIO.Controls
         {
             Controller = null;
             Device = null;
+        }
+
+        /// <summary>
+        /// Leaves the write of the table pending and, once the row's values are committed, activates
+        /// the page again as ContentControlWidget.UpdateActiveWidget does, so that the mediator
+        /// writes them.
+        /// </summary>
+        private void OnRowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
+        {
+            if (e.EditAction == DataGridEditAction.Commit && Controller != null)
+            {
+                FreeTankTableHelper.FreeTankTableMethodName = "WriteMethod";
+                IWidgetController controller = Controller;
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    controller.Deactivate();
+                    controller.Activate();
+                }));
+            }
         }
 
         private void FillRows(List<string> xNames, List<string> yNames, ItemValueResultCollection values)
