@@ -38,9 +38,10 @@ namespace DPI.DTM
         private const string LanguageFile = "_1033.Application.lang";
 
         /// <summary>
-        /// The menu group the parameter views open with.
+        /// The menu groups the online and the offline parameter view open with.
         /// </summary>
         private const string MainMenu = "MainMenuGroup";
+        private const string OfflineMenu = "OfflineMenuGroup";
         #endregion
 
         #region Members
@@ -92,7 +93,7 @@ namespace DPI.DTM
         /// </summary>
         private static readonly Dictionary<string, ActiveXViewDefinition> _Functions = new Dictionary<string, ActiveXViewDefinition>
         {
-            { "OfflineParameterize", new ActiveXViewDefinition { Mode = OperationMode.Offline, ApplicationID = "OfflineParameterize", Menu = MainMenu } },
+            { "OfflineParameterize", new ActiveXViewDefinition { Mode = OperationMode.Offline, ApplicationID = "OfflineParameterize", Menu = OfflineMenu } },
             { "OnlineParameterize", new ActiveXViewDefinition { Mode = OperationMode.Online, ApplicationID = "OnlineParameterize", Menu = MainMenu } },
             { "About", new ActiveXViewDefinition { Mode = OperationMode.Offline, ApplicationID = "About", Menu = string.Empty } }
         };

@@ -194,8 +194,13 @@ namespace SOLRELIO.Tests
             Assert.All(menuItems, M => Assert.IsType<WidgetDefinition>(ui.GetWidgetDefinition(M.Name)));
             foreach (IConfigurationElement widget in ui.GetSection("widgetSection").Children)
             {
-                Assert.All(all(widget).OfType<ButtonDefinition>(), B => Assert.IsType<MethodWidgetDefinition>(ui.GetWidgetDefinition(
-                    ((MethodOperationDefinition)widget.GetElement("EventSubscription").GetElement(B.Action).Children.Single()).Widget)));
+                foreach (IConfigurationElement operation in all(widget).OfType<ButtonDefinition>().Select(B => widget.GetElement("EventSubscription").GetElement(B.Action).Children.Single()))
+                {
+                    if (operation is PopUpOperationDefinition)
+                        Assert.IsType<WidgetDefinition>(ui.GetWidgetDefinition(((PopUpOperationDefinition)operation).Widget));
+                    else
+                        Assert.IsType<MethodWidgetDefinition>(ui.GetWidgetDefinition(((MethodOperationDefinition)operation).Widget));
+                }
             }
             var elements = ui.GetSection("widgetSection").Children.SelectMany(W => all(W)).ToList();
             Assert.All(elements.OfType<ControlDefinition>().Where(C => !(C is ViewDefinition)), C => Assert.Contains(((ConfigurationElement)C).TypeOf, templates));

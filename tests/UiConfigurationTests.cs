@@ -35,43 +35,53 @@ namespace SOLRELIO.Tests
         }
 
         /// <summary>
-        /// From the menu items (and the header widgets the view names), through the methods their buttons
-        /// launch, UI4000.xml names every method page and mediator of Device4000BL, and every control it
-        /// uses has a data template in Controls4000.xaml.
+        /// From the menu items of the online and the offline view (and the header widgets the view names),
+        /// through the methods and popups their buttons launch, UI4000.xml names every method page and
+        /// mediator of Device4000BL, each view only its own mode's mediators, and every control it uses has
+        /// a data template in Controls4000.xaml.
         /// </summary>
         [Fact]
-        public void Menu_tree_reaches_every_method_page_and_mediator_of_Device4000BL()
+        public void Menu_trees_reach_every_method_page_and_mediator_of_Device4000BL_once_per_mode()
         {
             var log = new CoreTests.Log();
             var package = PackageTests.Package(log);
             var ui = new UIConfiguration(new TypeLoader(package, log), log);
             Assert.True(ui.Load("UI4000.xml"));
 
-            var open = new Queue<string>(Descendants(ui.GetMenuGroupDefinition()).Where(m => m.TypeOf != "Menu").Select(m => m.Name)
-                .Concat(new[] { "HeaderWidget4000", "HeaderWidget4000TT", "HeaderWidget4000DP" }));
-            var seen = new HashSet<string>();
             var reached = new List<ConfigurationElement>();
-            while (open.Count > 0)
+            Func<string, List<string>> reach = menuGroup =>
             {
-                string name = open.Dequeue();
-                ControlDefinition widget = ui.GetWidgetDefinition(name);
-                Assert.True(widget != null, name);
-                if (!seen.Add(name))
+                var open = new Queue<string>(Descendants(ui.GetMenuGroupDefinition(menuGroup)).Where(m => m.TypeOf != "Menu").Select(m => m.Name)
+                    .Concat(new[] { "HeaderWidget4000", "HeaderWidget4000TT", "HeaderWidget4000DP" }));
+                var seen = new HashSet<string>();
+                var elements = new List<ConfigurationElement>();
+                while (open.Count > 0)
                 {
-                    continue;
-                }
-                reached.Add(widget);
-                foreach (ConfigurationElement element in Descendants(widget))
-                {
-                    reached.Add(element);
-                    var launch = element as MethodOperationDefinition;
-                    if (launch != null)
+                    string name = open.Dequeue();
+                    ControlDefinition widget = ui.GetWidgetDefinition(name);
+                    Assert.True(widget != null, name);
+                    if (!seen.Add(name))
                     {
-                        open.Enqueue(launch.Widget);
+                        continue;
+                    }
+                    elements.Add(widget);
+                    foreach (ConfigurationElement element in Descendants(widget))
+                    {
+                        elements.Add(element);
+                        if (element is MethodOperationDefinition || element is PopUpOperationDefinition)
+                        {
+                            open.Enqueue(element is MethodOperationDefinition ? ((MethodOperationDefinition)element).Widget : ((PopUpOperationDefinition)element).Widget);
+                        }
                     }
                 }
-            }
-            var named = reached.Select(e => e.Type).Where(t => t != null && t.EndsWith(", Device4000BL")).Select(t => t.Split(',')[0]).Distinct();
+                reached.AddRange(elements);
+                return elements.Select(e => e.Type).Where(t => t != null && t.EndsWith(", Device4000BL")).Select(t => t.Split(',')[0]).Distinct().ToList();
+            };
+            List<string> online = reach("MainMenuGroup"), offline = reach("OfflineMenuGroup");
+            Assert.Empty(online.Intersect(new[] { "Device4000BL.OffLineBacklightEnumMediator", "Device4000BL.OfflineReadOutVariableEnumMediator" }));
+            Assert.Empty(offline.Intersect(new[] { "Device4000BL.BacklightEnumMediator", "Device4000BL.ReadOutVariableEnumMediator" }));
+            var named = online.Union(offline);
+            Assert.All(new[] { "HumanInterfaceWidget", "OfflineHumanInterfaceWidget" }, w => Assert.Equal(5, Descendants(ui.GetWidgetDefinition(w)).Count(c => c.TypeOf == "Select" || c.TypeOf == "ValueText")));
 
             Type[] types;
             try
