@@ -172,7 +172,8 @@ namespace SOLRELIO.Tests
 
         /// <summary>
         /// The menu tree reaches every page, every button launches a method widget, every page, mediator and
-        /// method page type loads, and every element has its data template and every data item its variable.
+        /// method page type loads, every element has its data template and every data item its variable, and
+        /// every string and status or device icon the controls name is in the package.
         /// </summary>
         [Fact]
         public void UserInterfaceConfigurationJoinsPagesMethodsAndTypes()
@@ -214,6 +215,12 @@ namespace SOLRELIO.Tests
                 Assert.All(pages.Where(P => P.NextPage != null), P => Assert.Contains(pages, N => N.Name == P.NextPage));
                 Assert.All(pages.Where(P => P.Type != null), P => Assert.True(typeof(IMethodPage).IsAssignableFrom(types.LoadType(P.Type)), P.Type));
             }
+
+            var strings = new ResourceProvider(log, package);
+            Assert.True(strings.Load("_1033.Application.lang"));
+            Assert.All(new[] { "res_ApplyMsgbox", "res_TransmitterRejected", "res_Parameter", "res_EmptyValueisNotAllowed", "res_EmptyValueNotAllowed",
+                "res_Error", "res_Value_Changed", "res_Insecure_Value", "res_Dynamic_Value", "res_Warning" }, K => Assert.NotEqual(K, strings.GetString(K)));
+            Assert.All(new[] { "Error.ico", "Edit.ico", "Warning.ico", "onload.ico", "onread.ico", "device4000small.ico" }, I => Assert.NotNull(package.GetFileStream(I)));
         }
     }
 }

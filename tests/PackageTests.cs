@@ -4,16 +4,22 @@ namespace SOLRELIO.Tests
     using System.Globalization;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
     using System.Threading;
+    using System.Xml.Linq;
     using SOLRELIO.Common;
     using SOLRELIO.Core;
     using SOLRELIO.Data;
+    using SOLRELIO.Device;
     using SOLRELIO.DeviceRegister;
     using SOLRELIO.HART;
     using SOLRELIO.Localization;
     using SOLRELIO.Network;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
+    using SOLRELIO.Validators;
     using Xunit;
 
     public class PackageTests
@@ -31,6 +37,53 @@ namespace SOLRELIO.Tests
             var package = new DPIPackage(new AssemblyPackageInformation(name, version, token, Dir), log);
             Assert.True(package.Load());
             return package;
+        }
+
+        /// <summary>A client device that answers each property with the given value of its type.</summary>
+        class Device : RealProxy
+        {
+            readonly object[] _Values;
+
+            public Device(params object[] values) : base(typeof(IClientDevice)) { _Values = values; }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                object value = _Values.FirstOrDefault(v => ((MethodInfo)call.MethodBase).ReturnType.IsInstanceOfType(v));
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>
+        /// Every variable a Text control edits lists validators; each resolves, as TextControl asks the device for it,
+        /// by its type name through the validatorSection, and together they pass a good value and refuse a bad one.
+        /// </summary>
+        [Theory]
+        [InlineData("4000", "1.0.2", "1c16dc678a8257c3", "Tag", "pt-101", "PT-101-AB")]
+        [InlineData("4000", "1.0.2", "1c16dc678a8257c3", "UpdatePeriod_1", "3600", "3601")]
+        [InlineData("2000", "1.0.1", "5e5db293d40fc81e", "AnalogValueDacZero", "3.98", "25")]
+        public void Edited_variables_resolve_their_validators_which_refuse_a_value_out_of_range(string series, string version, string token, string variable, string good, string bad)
+        {
+            var log = new CoreTests.Log();
+            var package = Package(log, "Device" + series + "Package", version, token);
+            var types = new TypeLoader(package, log);
+            var fda = new FDADeviceConfiguration(types, log);
+            Assert.True(fda.Load("FDA" + series + ".xml"));
+            foreach (XElement text in XDocument.Load(package.GetFileStream("UI" + series + ".xml")).Descendants("Text"))
+            {
+                Assert.True(fda.GetVariableDefinition((string)text.Attribute("dataItem")).Children.OfType<ValidatorDefinition>().Any(), (string)text.Attribute("dataItem"));
+            }
+
+            var validators = new ValidatorManager((IClientDevice)new Device(fda, types).GetTransparentProxy(), log);
+            Assert.True(validators.InitializeValidator());
+            Func<string, bool> valid = value => fda.GetVariableDefinition(variable).Children.OfType<ValidatorDefinition>().All(d =>
+            {
+                IValidator validator = validators.GetValidator(d.Type);
+                validator.Definition = d;
+                return validator.isValid(value);
+            });
+            Assert.True(valid(good));
+            Assert.False(valid(bad));
         }
 
         [Fact]
