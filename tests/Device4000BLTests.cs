@@ -45,7 +45,8 @@ namespace SOLRELIO.Tests
                 _Transmitter = transmitter;
             }
 
-            public HartConfiguration Configuration { get { return _Configuration; } }
+            /// <summary>The largest HART byte count sent or answered: request data, or reply data with response code and device status.</summary>
+            public int MaxByteCount;
 
             public override IAsyncResult ExecuteCommand(IChannelQuery query)
             {
@@ -53,6 +54,7 @@ namespace SOLRELIO.Tests
                 int header = request[0] == 0x1F ? 3 : 1;
                 int command = header == 3 ? (request[1] << 8) | request[2] : request[0];
                 HartReply reply = _Transmitter.Transact(command, request.Skip(header).ToArray());
+                MaxByteCount = Math.Max(MaxByteCount, Math.Max(request.Length - 1, reply.Data.Length + 2));
                 return new AsyncQueryResult { IsCompleted = true, Response = new ChannelResponse { Data = reply.Data, StatusCode = new StatusCode(reply.ResponseCode) } };
             }
 
@@ -161,7 +163,7 @@ namespace SOLRELIO.Tests
         }
 
         [Fact]
-        public void Tank_table_write_sends_only_the_rows_of_its_step_count_and_reads_back_by_index()
+        public void Tank_table_write_sends_only_the_rows_of_its_step_count_and_reads_back_in_frames()
         {
             var log = new CoreTests.Log();
             Channel source = Channel.Open(log);
@@ -169,17 +171,13 @@ namespace SOLRELIO.Tests
             {
                 source.Write(new ItemValue("TankLinearizationSteps", 1), new ItemValue("FreeTankValuesX0", 10f),
                              new ItemValue("FreeTankValuesY0", 1f), new ItemValue("FreeTankValuesX1", 50f));
+                Assert.Equal(new[] { "FreeTankValuesX0=10", "FreeTankValuesY0=1", "FreeTankValuesX1=0", "TankLinearizationSteps=1" },
+                             source.Read("FreeTankValuesX0", "FreeTankValuesY0", "FreeTankValuesX1", "TankLinearizationSteps"));
 
-                var definition = source.Configuration.GetSection("commandSection").GetElement("ReadTankTable") as HartCommandDefinition;
-                var command = new IndexBasedReadCommand(source, definition, source.Configuration, log);
-                Assert.True(command.Initialize());
-                var items = new ItemCollection { new Item("FreeTankValuesX0"), new Item("FreeTankValuesY0"), new Item("FreeTankValuesX1") };
-                ItemValueResultCollection values;
-                DiagnosticInfoCollection diagnostics;
-                Assert.True(StatusCode.IsGood(command.Read(new OperationContext(), items, out values, out diagnostics)));
-                Assert.Equal(new[] { "FreeTankValuesX0=10", "FreeTankValuesY0=1", "FreeTankValuesX1=0" },
-                             values.Select(v => v.Name + "=" + Convert.ToString(v.Value, CultureInfo.InvariantCulture)));
-                Assert.Equal(new[] { "TankLinearizationSteps=1" }, source.Read("TankLinearizationSteps"));
+                var table = Enumerable.Range(0, 71).SelectMany(i => new[] { new ItemValue("FreeTankValuesX" + i, (float)i), new ItemValue("FreeTankValuesY" + i, i / 2f) }).ToArray();
+                source.Write(table.Concat(new[] { new ItemValue("TankLinearizationSteps", 71) }).ToArray());
+                Assert.Equal(table.Select(v => v.Name + "=" + v.Value), source.Read(table.Select(v => v.Name).ToArray()));
+                Assert.InRange(source.MaxByteCount, 1, 255);
             }
             finally
             {

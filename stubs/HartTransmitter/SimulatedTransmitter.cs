@@ -4,9 +4,11 @@
  * fields and the request fields a write stores. Transact decodes a request by its command number,
  * stores what is written and answers from its state; a write's reply echoes the stored fields. The
  * encodings are those of SOLRELIO.HART.HartParameter, all big-endian. Each write increments the
- * configuration change counter (ConfigChangeCounter). An unknown command is answered with
- * response code 64, a request too short for any field it stores with 5. The identity (manufacturer,
- * device type, revision) is data too, so another data file simulates another device.
+ * configuration change counter (ConfigChangeCounter). A command answered in chunks (indexAt) takes
+ * the chunk whose index is the request byte at that position. An unknown command is answered with
+ * response code 64, an unknown chunk with 2, a request too short for any field it stores with 5.
+ * The identity (manufacturer, device type, revision) is data too, so another data file simulates
+ * another device.
  */
 using System;
 using System.Collections.Generic;
@@ -65,6 +67,17 @@ namespace HartTransmitter
             {
                 reply.ResponseCode = 64;
                 return reply;
+            }
+            XAttribute indexAt = definition.Attribute("indexAt");
+            if (indexAt != null)
+            {
+                int at = (int)indexAt;
+                definition = definition.Elements("chunk").FirstOrDefault(c => at < requestData.Length && (int)c.Attribute("index") == requestData[at]);
+                if (definition == null)
+                {
+                    reply.ResponseCode = 2;
+                    return reply;
+                }
             }
 
             XElement request = definition.Element("request");
