@@ -141,7 +141,7 @@ namespace SOLRELIO.Tests
                 Assert.True(dtm.GoOnline("c"));
                 if (onlineWrite != null)
                 {
-                    // A fresh dataset holds the transmitter's own values; the upload makes the dataset the device's.
+                    // The equal case compares the fresh dataset, which holds the transmitter's own values.
                     Assert.True(dtm.UploadRequest("u"));
                     Assert.True(frame.Finished.WaitOne(60000));
                     Assert.Equal(0, Program.Write(dtm, true, onlineWrite.Split(' ').ToList()));
