@@ -1,3 +1,7 @@
+// Mono's runtime can crash (SIGSEGV while loading assemblies) when several test classes load
+// the packages at once, so the test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SOLRELIO.Tests
 {
     using System;
