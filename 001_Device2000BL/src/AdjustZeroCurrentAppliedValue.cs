@@ -47,11 +47,13 @@ namespace Device2000BL
                 if (readResponse == null || readResponse.ResultCollection == null)
                 {
                     _Log.Error("AdjustZeroCurrentAppliedValue :: Enter : readResponse or  readResponse.ResultCollection is Null.", LogType.FileAndServer);
+                    Wizard.SetActionButtonState(MethodPageButtonState.DoneEnabled);
                     return;
                 }
                 if (StatusCode.IsError(readResponse.Status))
                 {
                     _Log.Error(string.Format("AdjustZeroCurrentAppliedValue :: Enter : Read is Failed , Response code : {0}", readResponse.Status.Code), LogType.FileAndServer);
+                    Wizard.SetActionButtonState(MethodPageButtonState.DoneEnabled);
                     return;
                 }
                 // Get the pressure value
@@ -223,11 +225,15 @@ namespace Device2000BL
                             if (readResponse == null || readResponse.ResultCollection == null)
                             {
                                 _Log.Error("AdjustZeroCurrentAppliedValue :: Enter : readResponse or  readResponse.ResultCollection is Null.", LogType.FileAndServer);
+                                Wizard.RemoveAllPages();
+                                Wizard.AddMethodPage(Device2000Common.MethodCancelledPage);
+                                callback.Invoke();
                                 return;
                             }
                             if (StatusCode.IsError(readResponse.Status))
                             {
                                 _Log.Error(string.Format("AdjustZeroCurrentAppliedValue :: Enter : Read is Failed , Response code : {0}", readResponse.Status.Code), LogType.FileAndServer);
+                                Wizard.LoadAbortOrErrorPageAfterReadFail(readResponse, string.Empty, Device2000Common.ReturnToMantRvpAbortPage, Device2000Common.ErrorPage, callback);
                                 return;
                             }
                             // Get the pressure value
