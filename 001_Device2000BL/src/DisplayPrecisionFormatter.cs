@@ -106,6 +106,7 @@ namespace Device2000BL
                     return;
                 }
 
+                _StringFormat = string.Empty;
                 switch (_SensorType)
                 {
                     #region SensorType = 1
