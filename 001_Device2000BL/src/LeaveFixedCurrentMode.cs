@@ -200,8 +200,11 @@ namespace Device2000BL
                 // In case abort is pressed while command execution
                 if (writeResponse.Status.Code == 5100)
                 {
-                    Wizard.AddMethodPage("MethodCancelledPage");
-                    _Callback();
+                    if (null != _Callback)
+                    {
+                        Wizard.AddMethodPage("MethodCancelledPage");
+                        _Callback();
+                    }
                     return;
                 }
 
