@@ -80,8 +80,12 @@ namespace Device2000BL
                     {
                         ItemValueResultCollection readResults = null;
                         DiagnosticInfoCollection readDiagnosticInfo = null;
-                        status = _DataSource.Read(context, additionalItemsCollection, out readResults, out readDiagnosticInfo);
-                        if (StatusCode.IsGood(status))
+                        StatusCode readStatus = _DataSource.Read(context, additionalItemsCollection, out readResults, out readDiagnosticInfo);
+                        if (!StatusCode.IsGood(readStatus))
+                        {
+                            return readStatus;
+                        }
+                        if (StatusCode.IsGood(readStatus))
                         {
                             foreach (IParameter parameter in _Requests)
                             {
@@ -101,7 +105,11 @@ namespace Device2000BL
                             _Responses.Add(parameter);
                         }
                     }
-                    status = ExecuteCommand();
+                    StatusCode commandStatus = ExecuteCommand();
+                    if (StatusCode.IsGood(status))
+                    {
+                        status = commandStatus;
+                    }
                 }
             }
             return status;
@@ -124,7 +132,11 @@ namespace Device2000BL
             foreach (ConfigurationElement element in GetTransactionCollection())
             {
                 _Responses = GetReplyParameters(element);
-                status = ExecuteCommand();
+                StatusCode commandStatus = ExecuteCommand();
+                if (StatusCode.IsGood(status))
+                {
+                    status = commandStatus;
+                }
                 foreach (var item in itemsToRead)
                 {
                     IParameter parameter = _Responses.Where(I => I.Name.Equals(item.Name)).FirstOrDefault();
@@ -133,7 +145,7 @@ namespace Device2000BL
                         ItemValueResult tempResult = new ItemValueResult();
                         tempResult.Name = parameter.Name;
                         tempResult.Value = parameter.Value;
-                        tempResult.StatusCode = status;
+                        tempResult.StatusCode = commandStatus;
                         values.Add(tempResult);
                     }
                 }
