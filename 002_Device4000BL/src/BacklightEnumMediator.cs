@@ -79,6 +79,7 @@ namespace Device4000BL
                     backlightTimeout = 0;
                     break;
                 case 1:
+                    backlightModeValue = 1;
                     backlightTimeout = 1;
                     break;
                 case 2:
