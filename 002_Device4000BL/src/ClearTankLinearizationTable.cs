@@ -76,6 +76,7 @@ namespace Device4000BL
                 {
                     _Log.Error("ClearTankLinearizationTable :: OnNext : readResponse or  readResponse.ResultCollection is Null.", LogType.INTERNAL);
                     Wizard.AddMethodPage("MethodCancelledPage");
+                    callback();
                     return;
                 }
                 if (StatusCode.IsError(readResponse.Status))
@@ -99,6 +100,7 @@ namespace Device4000BL
                 {
                     _Log.Error("ClearTankLinearizationTable :: OnNext : itemValueResult or  itemValueResult.Value is Null.", LogType.INTERNAL);
                     Wizard.AddMethodPage("MethodCancelledPage");
+                    callback();
                     return;
                 }
                 ItemValueCollection writeCollection = new ItemValueCollection();
@@ -146,6 +148,8 @@ namespace Device4000BL
                     if (writeResponse == null || writeResponse.Status == null)
                     {
                         _Log.Error("ClearTankLinearizationTable :: OnNext : writeResponse or  writeResponse.Status is Null.", LogType.INTERNAL);
+                        Wizard.AddMethodPage("MethodCancelledPage");
+                        callback();
                         return;
                     }
 
@@ -180,6 +184,7 @@ namespace Device4000BL
                         {
                             _Log.Error("ClearTankLinearizationTable :: OnNext : readResponse or  readResponse.ResultCollection is Null.", LogType.INTERNAL);
                             Wizard.AddMethodPage("MethodCancelledPage");
+                            callback();
                             return;
                         }
                         if (StatusCode.IsError(readVariablesResponse.Status))
