@@ -81,7 +81,7 @@ namespace Device4000BL
                     loopCurrentObject.SetValue(roundReadValue);
 
                     }
-                    else if (roundReadValue.Equals(userValue) || TruncatedReadValue != null)
+                    else if (roundReadValue.Equals(userValue) || TruncatedReadValue.Equals(userValue))
                     {
                         loopCurrentObject.SetValue(roundReadValue);
                     }
