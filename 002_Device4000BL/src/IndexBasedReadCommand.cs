@@ -60,6 +60,7 @@ namespace Device4000BL
             StatusCode result = StatusCode.Good;
             values = new ItemValueResultCollection();
             diagnosticInfo = null;
+            _TransactionElements.Clear();
 
             var collection = GetTransactionCollection();
             foreach (var item in itemsToRead)
@@ -76,7 +77,7 @@ namespace Device4000BL
                     if (_Responses == null)
                     {
                         _Log.Error("ReadCommandWithDynamicResponse :: Read : Failed to read parameters. Response or Parameters is Null.", LogType.FILE);
-                        return result;
+                        return StatusCode.Bad;
                     }
 
                     var reply = _Responses.Where(P => P.Name == itemName).FirstOrDefault();
@@ -98,15 +99,19 @@ namespace Device4000BL
             {
                 if (transactionDefinition != null)
                 {
-                    result = ProcessTransaction(transactionDefinition);
+                    StatusCode transactionResult = ProcessTransaction(transactionDefinition);
                     #region IVS 192 issue Fix
 
-                    if (result.Code == (uint)ResponseCodes.UNPACKFAILED)//Internal status code which comes when COMM_RESP_CODE is '0'(Success)
+                    if (transactionResult.Code == (uint)ResponseCodes.UNPACKFAILED)//Internal status code which comes when COMM_RESP_CODE is '0'(Success)
                     {
-                        result = StatusCode.Good;
+                        transactionResult = StatusCode.Good;
                     }
 
                     #endregion
+                    if (transactionResult.Code != StatusCode.Good.Code)
+                    {
+                        result = transactionResult;
+                    }
                     foreach (Item item in itemsToRead)
                     {
                         var reply = _Responses.Find(p => p.Name == item.Name);
@@ -121,7 +126,7 @@ namespace Device4000BL
                             {
                                 iv.Value = reply.Value;
                             }
-                            iv.StatusCode = StatusCode.Good;
+                            iv.StatusCode = transactionResult;
                             values.Add(iv);
                         }
                     }
