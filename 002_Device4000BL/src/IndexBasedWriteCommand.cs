@@ -71,19 +71,24 @@ namespace Device4000BL
                         {
                             ItemValueResultCollection readValues = null;
                             DiagnosticInfoCollection dia = null;
-                            result = _DataSource.Read(context, itemsToRead, out readValues, out dia);
+                            var readResult = _DataSource.Read(context, itemsToRead, out readValues, out dia);
                             #region IVS Bug 192 Fix
-                            if (result.Code == (uint)ResponseCodes.UNPACKFAILED)//Internal status code which comes when COMM_RESP_CODE is '0'(Success)
+                            if (readResult.Code == (uint)ResponseCodes.UNPACKFAILED)//Internal status code which comes when COMM_RESP_CODE is '0'(Success)
                             {
-                                result = StatusCode.Good;
+                                readResult = StatusCode.Good;
                             }
                             #endregion
+                            if (readResult.Code != StatusCode.Good.Code) return readResult;
                             if (requestCollection[0].Value == null)
                             {
                                 _Log.Error("IndexBasedWriteCommand :: Write : Linearization step parameter value is null", LogType.FILE);
-                                return result;
+                                return StatusCode.Bad;
                             }
-                            int.TryParse(requestCollection[0].Value.ToString(), out linearizationNumber);
+                            if (!int.TryParse(requestCollection[0].Value.ToString(), out linearizationNumber))
+                            {
+                                _Log.Error("IndexBasedWriteCommand :: Write : Linearization step parameter value is invalid", LogType.FILE);
+                                return StatusCode.Bad;
+                            }
                             int indexOfLinearization;
                             indexOfLinearization = (linearizationNumber * 2) + 4;
                             for (int i = requestCollection.Count - 1; i >= indexOfLinearization; i--)
@@ -99,7 +104,8 @@ namespace Device4000BL
                             }
                         }
                         _Requests = requestCollection;
-                        result = ExecuteCommand();
+                        var commandResult = ExecuteCommand();
+                        if (result.Code == StatusCode.Good.Code) result = commandResult;
                     }
                 }
             }
