@@ -53,11 +53,13 @@ namespace Device4000BL
         {
             if (args != null && args.Value != null)
             {
-                if (!int.TryParse(args.Value.ToString(), out DTM4000DeviceFinder._SoftwareRevision))
+                int revision;
+                if (!int.TryParse(args.Value.ToString(), out revision))
                 {
                     _Log.Error("Is4000Device :: OnSoftwareRevisionChanged : Failed to convert the revision parameter", LogType.INTERNAL);
                     return;
                 }
+                DTM4000DeviceFinder._SoftwareRevision = revision;
             }
         }
 
