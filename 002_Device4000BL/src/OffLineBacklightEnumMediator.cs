@@ -53,7 +53,8 @@ namespace Device4000BL
                  case 0: backlightmodeValue = 1;
                          backlightTimeoutValue = 0;
                             break;
-                 case 1: backlightTimeoutValue = 1;
+                 case 1: backlightmodeValue = 1;
+                         backlightTimeoutValue = 1;
                          
                             break;
                  case 2: backlightmodeValue = 0; 
