@@ -49,6 +49,7 @@ namespace Device4000BL
                 if (readResponse == null || readResponse.ResultCollection == null)
                 {
                     _Log.Error("OfflineUpdateRatePrintItem :: Read :  readResponse or readResponse.ResultCollection is Null", LogType.INTERNAL);
+                    callback(readResponse != null ? readResponse.Status : _Status);
                     return;
                 }
 
