@@ -92,6 +92,7 @@ namespace Device4000BL
                     ItemValueResultCollection readValues = null;
                     DiagnosticInfoCollection dia = null;
                     result = _DataSource.Read(context, itemsToRead, out readValues, out dia);
+                    if (!StatusCode.IsGood(result)) return result;
                     if (StatusCode.IsGood(result))
                     {
                         foreach (var item in _Requests)
@@ -113,6 +114,7 @@ namespace Device4000BL
                     }
                 }
                 result = ExecuteCommand();
+                if (!StatusCode.IsGood(result)) return result;
                 
             }
             return result;
