@@ -68,6 +68,8 @@ namespace Device4000BL
                 if (null == readResponse || null == readResponse.ResultCollection)
                 {
                     _Log.Error("ReadLinearizationTableMethod :: OnNext : readResponse or ResultCollection is null", LogType.FILE);
+                    Wizard.AddMethodPage(WizardDefs.MethodPage.ErrorPage);
+                    callback.Invoke();
                     return;
                 }
                 if (SOLRELIO.Common.StatusCode.IsError(readResponse.Status))
@@ -150,6 +152,8 @@ namespace Device4000BL
                     if (null == readVariablesResponse || null == readVariablesResponse.ResultCollection)
                     {
                         _Log.Error("ReadLinearizationTableMethod :: OnNext : readVariablesResponse or ResultCollection is null", LogType.FILE);
+                        Wizard.AddMethodPage(WizardDefs.MethodPage.ErrorPage);
+                        callback.Invoke();
                         return;
                     }
                     if (SOLRELIO.Common.StatusCode.IsError(readVariablesResponse.Status))
