@@ -480,9 +480,9 @@ namespace Device4000BL
                         tankTableGrid.WriteTableVariables();
                     }
                 }
-                FreeTankTableHelper.FreeTankTableMethodName = string.Empty;
-                base.OnWidgetActivate();
             }
+            FreeTankTableHelper.FreeTankTableMethodName = string.Empty;
+            base.OnWidgetActivate();
         }
 
         /// <summary>
@@ -526,7 +526,7 @@ namespace Device4000BL
             foreach (string itemName in tankHeightsAndLevel)
             {
                 IDataItem resultedItem = _WidgetController.GetItem(itemName);
-                if (tankHeightsAndLevel.Contains(resultedItem.Name))
+                if (resultedItem != null && tankHeightsAndLevel.Contains(resultedItem.Name))
                 {
                     if (resultedItem.Value == null)
                     {
@@ -536,12 +536,12 @@ namespace Device4000BL
                     if (resultedItem == null || resultedItem.DeviceValue == null)
                     {
                         _Log.Error("TankLinearizationMediator :: AfterReadItems : Table value or DeviceValue is null", LogType.Both);
-                        return;
+                        continue;
                     }
                     if (!double.TryParse(resultedItem.DeviceValue.ToString(), out tankHeightvalue))
                     {
                         _Log.Error("TankLinearizationMediator :: AfterReadItems : Failed to convert user value of the Table value", LogType.Both);
-                        return;
+                        continue;
                     }
                     if (resultedItem.Name.Equals("LevelPercent"))
                     {
