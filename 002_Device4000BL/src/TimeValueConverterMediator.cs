@@ -64,20 +64,20 @@ namespace Device4000BL
             {
                 IDataItem updateRate = _WidgetController.GetItem(name);
 
-                if (ListOfwigets.Contains(updateRate.Name) && updateRate.Value != null)
+                if (updateRate != null && ListOfwigets.Contains(updateRate.Name) && updateRate.Value != null)
                 {
                     double val = 0;
 
                     if (updateRate == null || updateRate.DeviceValue == null)
                     {
                         _Log.Error("TimeValueConverterMediator :: AfterReadItems : updateRate or DeviceValue is null");
-                        return;
+                        continue;
                     }
 
                     if (!double.TryParse(updateRate.DeviceValue.ToString(), out val))
                     {
                         _Log.Error("TimeValueConverterMediator :: AfterReadItems : Failed to convert user value of the Update Rate");
-                        return;
+                        continue;
                     }
 
                     //Converting ticks (1 tick = 1/32 ms) to seconds
@@ -124,7 +124,7 @@ namespace Device4000BL
             {
                 IDataItem updateRate = _WidgetController.GetItem(name);
 
-                if (ListOfwigets.Contains(updateRate.Name) && updateRate.UserValue != null)
+                if (updateRate != null && ListOfwigets.Contains(updateRate.Name) && updateRate.UserValue != null)
                 {
                     double val = 0;
 
