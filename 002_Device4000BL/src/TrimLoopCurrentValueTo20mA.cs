@@ -111,6 +111,7 @@ namespace Device4000BL
             {
                 this._Log.Error("TrimLoopCurrentValueTo4mA :: OnNext : TotalizedVolumeValue or TotalizedVolumeValue.UserValue is Null", LogType.FileOnly);
                 this.Wizard.AddMethodPage("MethodCancelledPage");
+                callback();
                 return;
             }
 
