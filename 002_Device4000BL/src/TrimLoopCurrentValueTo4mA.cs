@@ -133,6 +133,7 @@ namespace Device4000BL
             {
                 _Log.Error("TrimLoopCurrentValueTo4mA :: OnNext : TotalizedVolumeValue or TotalizedVolumeValue.UserValue is Null");
                 Wizard.AddMethodPage("MethodCancelledPage");
+                callback();
                 return;
             }
 			
