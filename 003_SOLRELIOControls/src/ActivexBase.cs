@@ -316,6 +316,10 @@ namespace SOLRELIO.Controls
                      });
                  }
              }
+             else
+             {
+                 CleanUpActiveXControl(disposing);
+             }
          }
  
          #region Component Designer generated code
