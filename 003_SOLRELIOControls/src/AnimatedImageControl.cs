@@ -16,7 +16,7 @@ namespace SOLRELIO.Controls
         #region Fields
 
         public static readonly DependencyProperty GifSourceProperty =
-                DependencyProperty.Register("GifImageControl", typeof(string), typeof(AnimatedImageControl),
+                DependencyProperty.Register("GifSource", typeof(string), typeof(AnimatedImageControl),
                 new UIPropertyMetadata(string.Empty, GifSourceChanged));
 
         public static readonly DependencyProperty FrameIndexProperty =
@@ -139,7 +139,7 @@ namespace SOLRELIO.Controls
 
             using(var stream = Device.Package.GetFileStream(newSource))
             {
-                _Decoder = new GifBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                _Decoder = new GifBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
                 if (_Decoder != null)
                 {
                     this.Source = _Decoder.Frames[0];
