@@ -97,7 +97,7 @@ namespace SOLRELIO.Controls
 
                     foreach (EnumItem item in Enumeration)
                     {
-                        if (item.Value.ToString() == value.ToString())
+                        if (value != null && item.Value.ToString() == value.ToString())
                         {
                             CurrentEnumDataValue = item;
                             _UserValue = CurrentEnumDataValue.Value;
@@ -106,7 +106,7 @@ namespace SOLRELIO.Controls
                         }
                     }
 
-                    if (!evalueSuccess && Definition != null && Definition.DataType == "Bool")
+                    if (!evalueSuccess && value != null && Definition != null && Definition.DataType == "Bool")
                     {
                         try
                         {
@@ -153,6 +153,11 @@ namespace SOLRELIO.Controls
         public override void UpdateRelatedItem(ItemValueResult itemValueResult)
         {
             Guard.ArgumentNotNull(itemValueResult, "itemValueResult");
+
+            if (Enumeration == null)
+            {
+                return;
+            }
 
             foreach (EnumItem enumItem in Enumeration)
             {
