@@ -67,6 +67,14 @@ namespace SOLRELIO.Controls
                         }
                     }
 
+                    if (_EnumerationDefinition != null && !String.IsNullOrEmpty(_EnumerationDefinition.RememberableItem))
+                    {
+                        ItemValueCollection itemsValueWrite = new ItemValueCollection();
+                        itemsValueWrite.Add(new ItemValue(_EnumerationDefinition.RememberableItem, pushButtonItemValue));
+
+                        _Device.WriteAsync(new OperationContext { OperationMode = _Device.OperationMode }, itemsValueWrite, delegate { });
+                    }
+
                     if (_EnumerationDefinition != null)
                     {
                         foreach (var configurationElement in _EnumerationDefinition.Children)
@@ -96,6 +104,11 @@ namespace SOLRELIO.Controls
                                                 {
                                                     foreach (Item item in specialNames)
                                                     {
+                                                        if (item.Name != enumItemDefinition.SpecialEnumName)
+                                                        {
+                                                            continue;
+                                                        }
+
                                                         if (_EnumerationDefinition == null)
                                                         {
                                                             _Log.Error("BindableSpecialEnumVariable :: ReadAsync : EnumerationDefinition is Null", LogType.FileOnly);
@@ -163,14 +176,6 @@ namespace SOLRELIO.Controls
             if (CurrentEnumDataValue != null && !Enumeration.Contains(CurrentEnumDataValue))
             {
                 CurrentEnumDataValue = null;
-            }
-
-            if (!String.IsNullOrEmpty(_EnumerationDefinition.RememberableItem))
-            {
-                ItemValueCollection itemsValueWrite = new ItemValueCollection();
-                itemsValueWrite.Add(new ItemValue(_EnumerationDefinition.RememberableItem, pushButtonItemValue));
-
-                _Device.WriteAsync(new OperationContext { OperationMode = _Device.OperationMode }, itemsValueWrite, delegate { });
             }
         }
     }
