@@ -194,6 +194,8 @@ namespace SOLRELIO.Controls
         {
             // At this stage, just disable the button until the user action is executed.
             this.IsEnabled = false;
+            try
+            {
 
             if (Definition == null)
             {
@@ -223,7 +225,11 @@ namespace SOLRELIO.Controls
 			
             //Execute the command
 			Controller.ExecuteEvent(btnDefinition.Action);
-            this.IsEnabled = true;
+            }
+            finally
+            {
+                this.IsEnabled = true;
+            }
         }
 
         private void ResourceProviderLanguageChanged(string culture)
