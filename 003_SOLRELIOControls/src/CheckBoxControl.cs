@@ -306,7 +306,7 @@ namespace SOLRELIO.Controls
                 this.CheckBoxText.IsEnabled = false;
                 this.txtblock.IsEnabled = false;
             }
-            this.StatusImage.Visibility = this.Definition.Enabled ? Visibility.Visible : Visibility.Collapsed;
+            this.StatusImage.Visibility = this.Definition.Visible && this.Definition.Enabled ? Visibility.Visible : Visibility.Collapsed;
 
             this.Device.ResourceProvider.LanguageChanged += new SOLRELIO.Localization.LanguageChangedDelegate(this.ResourceProviderLanguageChanged);
         }
@@ -317,7 +317,16 @@ namespace SOLRELIO.Controls
                 _Log.Error(string.Format("CheckBox:: ResourceProviderLanguageChanged : Failed to get string {0} from resource provider. Device or Definition is Null", culture), LogType.FILE);
                 return;
             }
-            this.txtblock.Text = Device.ResourceProvider.GetString(Definition.Label);
+            var label = Definition.Label;
+            if (string.IsNullOrEmpty(label))
+            {
+                var variableDefinition = Device.GetVariableDefinition(this.Definition.Name);
+                label = variableDefinition != null ? variableDefinition.Label : label;
+            }
+            if (!string.IsNullOrEmpty(label))
+            {
+                this.txtblock.Text = Device.ResourceProvider.GetString(label);
+            }
         }
 
         /// <summary>
