@@ -526,6 +526,9 @@ namespace SOLRELIO.Controls
             // unlike Enabled, which waits.
             if (Dispatcher.CheckAccess())
             {
+                if (_WidgetStack == null)
+                    return;
+
                 foreach (IWidget widget in _WidgetStack)
                 {
                     if (widget == null)
