@@ -521,7 +521,7 @@ namespace SOLRELIO.Controls
         /// <returns></returns>
         public virtual string GetUnitFormatterType()
         {
-            if (Definition != null)
+            if (Definition != null && DataItem != null && DataItem.Definition != null)
             {
                 PropertyDefinition defPropertyUnit = DataItem.Definition.GetElement("Unit") as PropertyDefinition;
                 if (defPropertyUnit != null && defPropertyUnit.Value != null)
@@ -877,6 +877,10 @@ namespace SOLRELIO.Controls
         {
             if (disposable)
             {
+                if (this.Device != null && this.Device.ResourceProvider != null)
+                {
+                    Device.ResourceProvider.LanguageChanged -= new LanguageChangedDelegate(OnLanguageChanged);
+                }
                 if (_UnitDataItem != null)
                 {
                     _UnitDataItem.PropertyChanged -= new PropertyChangedEventHandler(_UnitDataItem_PropertyChanged);
