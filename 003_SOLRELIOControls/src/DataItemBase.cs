@@ -183,6 +183,10 @@ namespace SOLRELIO.Controls
                     {
                         Status = IOStatus.Edit;
                     }
+                    else if (_IsDynamicData)
+                    {
+                        Status = IOStatus.Online;
+                    }
                     else
                     {
                         Status = IOStatus.Virgin;
@@ -456,6 +460,7 @@ namespace SOLRELIO.Controls
             if (_Device == null || _Device.Package == null || string.IsNullOrEmpty(statusImage))
             {
                 Source = null;
+                StatusToolTip = statusToolTip;
                 return;
             }
 
@@ -465,7 +470,7 @@ namespace SOLRELIO.Controls
                 {
                     source = new BitmapImage();
                     source.BeginInit();
-                    source.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.None;
+                    source.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
                     source.StreamSource = resourceStream;
                     source.EndInit();
                     source.Freeze();
