@@ -383,15 +383,14 @@ namespace SOLRELIO.Controls
             }
 
             // DateTime.MinValue from GetCurrentDataItem is treated as "no current date". The else
-            // branch below is reached only when both the current date and the selection equal
-            // MinValue.
+            // branch below is reached when there is no current date or the selection equals it.
             DateTime currentValue = ((DateDataItem)this.DataItem).GetCurrentDataItem();
 
             // When Write (to device) Failed selectedDate and device datetime Changed as not Equal,
             // So user have to change the value later try to update device the value not updated and test failed.
             // So this update the selected datetime value as user value. 
             // Then try to write and device will update the value.  
-            if (currentValue != DateTime.MinValue || currentValue != dateTime)
+            if (currentValue != DateTime.MinValue && currentValue != dateTime)
             {
                 // This sets the user value when the device has no value yet, a user value exists
                 // and the selection differs. With DeviceValue null, the check below then logs and
@@ -416,14 +415,14 @@ namespace SOLRELIO.Controls
                 // continues. Two unparsable values would both be MinValue and compare as equal.
                 if (!DateTime.TryParse(this.DataItem.Value.ToString(), out dataItemValue))
                 {
-                    _Log.Error(string.Format("Date :: OnComboSelectionChanged : Combo Selection changed event failed. Failed to convert Date value to DateTime format.", this.DataItem.Value), LogType.Error);
+                    _Log.Error(string.Format("Date :: OnComboSelectionChanged : Combo Selection changed event failed. Failed to convert Date value {0} to DateTime format.", this.DataItem.Value), LogType.Error);
                 }
 
                 DateTime dataItemDeviceValue;
 
                 if (!DateTime.TryParse(this.DataItem.DeviceValue.ToString(), out dataItemDeviceValue))
                 {
-                    _Log.Error(string.Format("Date :: OnComboSelectionChanged : Combo Selection changed event failed. Failed to convert Date device value to DateTime format.", this.DataItem.DeviceValue), LogType.Error);
+                    _Log.Error(string.Format("Date :: OnComboSelectionChanged : Combo Selection changed event failed. Failed to convert Date device value {0} to DateTime format.", this.DataItem.DeviceValue), LogType.Error);
                 }
 
                 // When the item's value matches the device value again, the edit is cancelled:
@@ -506,7 +505,8 @@ namespace SOLRELIO.Controls
             if (Key.Back == e.Key || Key.Delete == e.Key)
             {
                 OnDataChanged();
-                this.DataItem.SetUserChangedValue(DateText.Text);
+                if (this.DataItem != null)
+                    this.DataItem.SetUserChangedValue(DateText.Text);
             }
         }
         #endregion
@@ -523,7 +523,8 @@ namespace SOLRELIO.Controls
                 if (!string.IsNullOrEmpty(clipboard))
                 {
                     OnDataChanged();
-                    this.DataItem.SetUserChangedValue(DateText.Text);
+                    if (this.DataItem != null)
+                        this.DataItem.SetUserChangedValue(DateText.Text);
                 }
             }
         }
@@ -536,6 +537,11 @@ namespace SOLRELIO.Controls
         private void DateText_LostFocus(object sender, RoutedEventArgs e)
         {
             DateTime val;
+
+            if (this.DataItem == null)
+            {
+                return;
+            }
 
             // This condition is added for when the text is cleared
             if (!DateTime.TryParse(sender.ToString(), out val))
