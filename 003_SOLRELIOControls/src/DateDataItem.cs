@@ -59,10 +59,11 @@ namespace SOLRELIO.Controls
                 if (secs == 0)
                 {
                     _Text = "None";
+                    return;
                 }
 
                 DateTime date = new DateTime(1996,1,1);
-                DateTime time = new DateTime(ts.Ticks);
+                DateTime time = date;
 
                 time = date + ts;
                 if (string.IsNullOrEmpty(_Format))
