@@ -122,7 +122,7 @@ namespace SOLRELIO.Controls
             // Get the type to value relationship
             Client.EnumItem typeValue =
                 (from E in Enumeration
-                 where E.Value == Value
+                 where E.Value != null && E.Value.ToString().Equals(Value.ToString())
                  select E).FirstOrDefault();
 
             _Text = typeValue == null ? Value.ToString() : typeValue.Text;
@@ -136,6 +136,11 @@ namespace SOLRELIO.Controls
             if (value == null || _Definition == null)
             {
                 return;
+            }
+
+            if (value is Client.EnumItem)
+            {
+                CurrentEnumDataValue = (Client.EnumItem)value;
             }
 
             // If value is not of EnumItem type then convert it
@@ -188,6 +193,11 @@ namespace SOLRELIO.Controls
             {
                 _Log.Info("EnumDataItem :: SetManualValue : value is Null.");
                 return;
+            }
+
+            if (value is Client.EnumItem)
+            {
+                CurrentEnumDataValue = (Client.EnumItem)value;
             }
 
             // If value is not of EnumItem type then convert it
@@ -349,7 +359,14 @@ namespace SOLRELIO.Controls
                         break;
                     }
                     int intValue = 0;
-                    int.TryParse(elementValue, out intValue);
+                    uint uintValue = 0;
+                    if (!int.TryParse(elementValue, out intValue)
+                        && dataType == "UInt32"
+                        && uint.TryParse(elementValue, out uintValue))
+                    {
+                        unitValue = uintValue;
+                        break;
+                    }
                     unitValue = intValue;
                     break;
                 case "String":
