@@ -264,7 +264,7 @@ namespace SOLRELIO.Controls
             }
 
             H1DataItem = Controller.GetOrCreateBindableDataItem(h1Item) as DataItem;
-            H1Description = Controller.ResourceProvider.GetString(H1DataItem.Definition.Description);
+            H1Description = H1DataItem == null ? null : Controller.ResourceProvider.GetString(H1DataItem.Definition.Description);
             
             if (_H1DataItem != null)
             {
@@ -281,7 +281,7 @@ namespace SOLRELIO.Controls
             }
 
             H2DataItem = Controller.GetOrCreateBindableDataItem(h2Item) as DataItem;
-            H2Description = Controller.ResourceProvider.GetString(H2DataItem.Definition.Description);
+            H2Description = H2DataItem == null ? null : Controller.ResourceProvider.GetString(H2DataItem.Definition.Description);
 
             if(_H2DataItem != null)
             {
@@ -298,7 +298,7 @@ namespace SOLRELIO.Controls
             }
 
             H3DataItem = Controller.GetOrCreateBindableDataItem(h3Item) as DataItem;
-            H3Description = Controller.ResourceProvider.GetString(H3DataItem.Definition.Description);
+            H3Description = H3DataItem == null ? null : Controller.ResourceProvider.GetString(H3DataItem.Definition.Description);
 
             if (_H3DataItem != null)
             {
@@ -315,7 +315,7 @@ namespace SOLRELIO.Controls
             }
 
             H4DataItem = Controller.GetOrCreateBindableDataItem(h4Item) as DataItem;
-            H4Description = Controller.ResourceProvider.GetString(H4DataItem.Definition.Description);
+            H4Description = H4DataItem == null ? null : Controller.ResourceProvider.GetString(H4DataItem.Definition.Description);
 
             if (_H4DataItem != null)
             {
@@ -332,7 +332,7 @@ namespace SOLRELIO.Controls
             }
 
             DDataItem = Controller.GetOrCreateBindableDataItem(dItem) as DataItem;
-            DDescription = Controller.ResourceProvider.GetString(DDataItem.Definition.Description);
+            DDescription = DDataItem == null ? null : Controller.ResourceProvider.GetString(DDataItem.Definition.Description);
 
             if (_DDataItem != null)
             {
@@ -349,7 +349,7 @@ namespace SOLRELIO.Controls
             }
 
             FhDataItem = Controller.GetOrCreateBindableDataItem(fhItem) as DataItem;
-            FhDescription = Controller.ResourceProvider.GetString(FhDataItem.Definition.Description);
+            FhDescription = FhDataItem == null ? null : Controller.ResourceProvider.GetString(FhDataItem.Definition.Description);
 
             if (_FhDataItem != null)
             {
@@ -384,7 +384,7 @@ namespace SOLRELIO.Controls
                     {
                         image = new BitmapImage();
                         image.BeginInit();
-                        image.CacheOption = BitmapCacheOption.None;
+                        image.CacheOption = BitmapCacheOption.OnLoad;
                         image.StreamSource = stream;
                         image.EndInit();
                         image.Freeze();
@@ -428,7 +428,7 @@ namespace SOLRELIO.Controls
                     {
                         image = new BitmapImage();
                         image.BeginInit();
-                        image.CacheOption = BitmapCacheOption.None;
+                        image.CacheOption = BitmapCacheOption.OnLoad;
                         image.StreamSource = stream;
                         image.EndInit();
                         image.Freeze();
@@ -561,7 +561,11 @@ namespace SOLRELIO.Controls
             if(!string.IsNullOrEmpty(textBox.Text))
             {
                 double parsedValue;
-                double.TryParse(textBox.Text.ToString(), out parsedValue);
+                if (!double.TryParse(textBox.Text.ToString(), out parsedValue))
+                {
+                    textBox.Text = _PreviousDataItemValue;
+                    return;
+                }
                 var result1 = string.Format("{0:0.000}", System.Math.Round(Convert.ToDouble(parsedValue), 3));
                 textBox.Text = result1;
             }
