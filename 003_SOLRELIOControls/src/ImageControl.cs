@@ -243,7 +243,7 @@ namespace SOLRELIO.Controls
             {
                 if (imageSourceStream != null)
                 {
-                    Source = BitmapFrame.Create(imageSourceStream);
+                    Source = BitmapFrame.Create(imageSourceStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     imageSourceStream.Close();
                 }
                 else
