@@ -132,7 +132,7 @@ namespace SOLRELIO.Controls
                         _Log.Error(String.Format("ImageState::GetImageSource:Failed to load Image Source. Unable to get stream object for the resource {0}", fileName));
                         return;
                     }
-                    _Icon.Source = BitmapFrame.Create(imageStream);
+                    _Icon.Source = BitmapFrame.Create(imageStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     imageStream.Close();
                 }
             }
@@ -197,9 +197,10 @@ namespace SOLRELIO.Controls
         {
             _ImageButton.IsEnabled = false;
 
-            if (Device == null || Controller == null || Controller.Device == null || Definition == null)
+            if (Device == null || Controller == null || Controller.Device == null || Definition == null || DataItem == null || DataItem.Definition == null)
             {
                 Logger.Error(String.Format("ImageState::OnClick:Image Button Click event failed. Device or Controller is null"));
+                _ImageButton.IsEnabled = true;
                 return;
             }
 
@@ -208,6 +209,7 @@ namespace SOLRELIO.Controls
             if (enumDefinition == null)
             {
                 _Log.Error(String.Format("ImageState::OnClick:Unable to initialize default image state, EnumItemDefinition is null for the DataItem {0}", DataItem.Definition.Name));
+                _ImageButton.IsEnabled = true;
                 return;
             }
 
