@@ -74,7 +74,7 @@ namespace SOLRELIO.Controls
             {
                 if (imageStream != null)
                 {
-                    _Icon.Source = BitmapFrame.Create(imageStream);
+                    _Icon.Source = BitmapFrame.Create(imageStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     imageStream.Close();
                 }
                 else
