@@ -105,7 +105,7 @@ namespace SOLRELIO.Controls
         {
             Label.Visibility = Visibility.Visible;
             Text.Visibility = Visibility.Visible;
-            Unit.Visibility = Visibility.Visible;
+            Unit.Visibility = Definition != null && !Definition.ShowUnit ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public override void OnCultureChanged(string culture)
