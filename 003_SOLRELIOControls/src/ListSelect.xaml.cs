@@ -233,7 +233,7 @@ namespace SOLRELIO.Controls
 
 			var definition = Device.GetVariableDefinition(Definition.Name);
 
-			if (Definition != null)
+			if (Definition != null && (!string.IsNullOrEmpty(Definition.Label) || DataItem != null))
 			{
 				label = !string.IsNullOrEmpty(Definition.Label) ? Definition.Label : DataItem.Definition.Label;
 			}
@@ -291,7 +291,7 @@ namespace SOLRELIO.Controls
 					if (listBoxItem == null)
 					{
 						_Log.Error(string.Format("ListSelect :: UpdateListItems: Failed to get EnumItem {0} item from listbox. ListBox item is Null", EnumItemName));
-						return;
+						continue;
 					}
 
 					if (DataItem == null || DataItem.DeviceValue == null)
@@ -419,7 +419,7 @@ namespace SOLRELIO.Controls
 
 			if (Definition == null || Controller == null)
 			{
-				_Log.Error(string.Format("ListSelect :: Listbox_SelectionChanged: Selection changed event failed for DataItem {0}. Definition or Controller is Null", DataItem.Name));
+				_Log.Error(string.Format("ListSelect :: Listbox_SelectionChanged: Selection changed event failed for DataItem {0}. Definition or Controller is Null", DataItem != null ? DataItem.Name : null));
 				return;
 			}
 		}
