@@ -97,7 +97,7 @@ namespace SOLRELIO.Controls
             {
                 if (resource != null)
                 {
-                    imgIcon.Source = System.Windows.Media.Imaging.BitmapFrame.Create(resource);
+                    imgIcon.Source = System.Windows.Media.Imaging.BitmapFrame.Create(resource, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
                     resource.Close();
                 }
                 else
