@@ -142,6 +142,9 @@ namespace SOLRELIO.Controls
                 return;
             }
 
+            if (PageDefinition.Children == null)
+                return;
+
             var collection = PageDefinition.Children.Where(C => C.GetType() == typeof(SubscriptionCollctionDefinition)).FirstOrDefault();
 
             if (collection != null)
