@@ -425,7 +425,8 @@ namespace SOLRELIO.Controls
         /// <param name="pageName">Page name.</param>
         public void AddFirst(string pageName)
         {
-            PageNode pageNode = this.GetPageNode(pageName);
+            LinkedListNode<PageNode> existingNode = this.GetNode(pageName);
+            PageNode pageNode = existingNode != null ? existingNode.Value : this.CreatePageNode(pageName);
 
             if (pageNode == null)
             {
@@ -792,7 +793,7 @@ namespace SOLRELIO.Controls
                     Logger.Debug("MethodWidget :: LoadErrorWarningPage : Item result is null.");
                     continue;
                 }
-                else if (string.IsNullOrEmpty(itemResult.StatusCode.Message))
+                else if (itemResult.StatusCode == null || string.IsNullOrEmpty(itemResult.StatusCode.Message) || string.IsNullOrEmpty(itemResult.StatusCode.Classification))
                 {
                     Logger.Debug(string.Format("MethodWidget :: LoadErrorWarningPage : {0} status message is empty.", itemResult.Name));
                     continue;
@@ -1290,13 +1291,13 @@ namespace SOLRELIO.Controls
                             {
                                 (_AbortMethod as AbortMethod).ExecuteAbortMethod(_AbortMethod, name, delegate(bool resultCallback)
                                 {
-                                    if (_AbortMethodCollection != null)
-                                    {
-                                        _AbortMethodCollection.Remove(name);
-                                    }
-
                                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                                     {
+                                        if (_AbortMethodCollection != null)
+                                        {
+                                            _AbortMethodCollection.Remove(name);
+                                        }
+
                                         callback(true);
                                     }));
                                 });
@@ -1310,6 +1311,11 @@ namespace SOLRELIO.Controls
         {
             if (isDisposable)
             {
+                if (this.Device != null && this.Device.ResourceProvider != null)
+                {
+                    this.Device.ResourceProvider.LanguageChanged -= new Localization.LanguageChangedDelegate(OnLanguageChanged);
+                }
+
                 if (btnBack != null)
                 {
                     btnBack.Click -= new RoutedEventHandler(BackClick);
