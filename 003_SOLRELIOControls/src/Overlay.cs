@@ -220,6 +220,9 @@ namespace SOLRELIO.Controls
             _ApplyLabel = _Device.ResourceProvider.GetString("res_Apply");
             _ApplyAllLabel = _Device.ResourceProvider.GetString("res_ApplyAll");
             _CloseLabel = _Device.ResourceProvider.GetString("res_Close");
+            OnPropertyChanged("ApplyLabel");
+            OnPropertyChanged("ApplyAllLabel");
+            OnPropertyChanged("CloseLabel");
         }
 
 
@@ -464,7 +467,7 @@ namespace SOLRELIO.Controls
                 // create the icon from the resource stream
                 if (resourceStream != null)
                 {
-                    _Icon = BitmapFrame.Create(resourceStream);
+                    _Icon = BitmapFrame.Create(resourceStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     resourceStream.Close();
                 }
                 else
@@ -577,6 +580,11 @@ namespace SOLRELIO.Controls
                if (writeResponse == null || writeResponse.ResultCollection == null)
                 {
                     _Log.Error(String.Format("Overlay::WriteWidgetItem: Failed to write widget items for {0}. Write response is Null", widget), LogType.FILE);
+                    _NoOfWidgetsBeingWritten--;
+                    if (_IsCloseRequestFired == true && _NoOfWidgetsBeingWritten == 0 && _CloseOverlay != null)
+                    {
+                        this.Dispatcher.BeginInvoke(_CloseOverlay);
+                    }
                     return;
                 }
 
@@ -585,7 +593,7 @@ namespace SOLRELIO.Controls
                 //// validate the write operation was properly performed by the comError handler                
                 widget.Controller.HandleErrorWarningMessages(writeResponse);
 
-                if (Dispatcher.CurrentDispatcher.CheckAccess() == true)
+                if (this.Dispatcher.CheckAccess() == true)
                 {
                     if (widget.IsDirty == false)
                     {
@@ -597,7 +605,7 @@ namespace SOLRELIO.Controls
                 }
                 else
                 {
-                    Dispatcher.CurrentDispatcher.BeginInvoke(new Action(
+                    this.Dispatcher.BeginInvoke(new Action(
                     delegate()
                     {
                         if (widget.IsDirty == false)
@@ -616,7 +624,7 @@ namespace SOLRELIO.Controls
                 {
                     if (_CloseOverlay != null)
                     {
-                        _CloseOverlay();
+                        this.Dispatcher.BeginInvoke(_CloseOverlay);
                     }
                 }                
 
@@ -725,7 +733,7 @@ namespace SOLRELIO.Controls
                 return;
             }           
 
-            if (Dispatcher.CurrentDispatcher.CheckAccess() == true)
+            if (this.Dispatcher.CheckAccess() == true)
             {
                 if (_SelectedLauncher != null && _SelectedLauncher.ActiveWidget != null)
                 {
@@ -734,13 +742,14 @@ namespace SOLRELIO.Controls
                     {
                         //apply button should be enabled only when widget is dirty
                         IsApplyButtonEnabled = selectedWidget.IsDirty;
+                        IsApplyAllButtonEnabled = _SelectedLauncher.IsDirty;
                         return;
                     }
                 }
             }
             else
             {
-                Dispatcher.CurrentDispatcher.BeginInvoke(new Action(
+                this.Dispatcher.BeginInvoke(new Action(
                     delegate()
                     {
                         SetButtonEnableStatus();
