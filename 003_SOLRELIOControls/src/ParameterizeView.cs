@@ -1061,6 +1061,7 @@ namespace SOLRELIO.Controls
         {
             bool result = false;
             errorMsg = new StringBuilder();
+            _ExceddedValueItemsOfApply = new List<IDataItem>();
 
             if (widgets == null)
             {
@@ -1074,6 +1075,7 @@ namespace SOLRELIO.Controls
                         (D as DataItem).IsInvalidData).ToList();
                     if (isUserValueItems != null)
                     {
+                        _ExceddedValueItemsOfApply.AddRange(isUserValueItems);
                         foreach (DataItem emptyItem in isUserValueItems)
                         {
                             if (emptyItem != null)
@@ -1490,7 +1492,7 @@ namespace SOLRELIO.Controls
                 e.Handled = true;
                 return;
             }
-            else if (Keyboard.Modifiers == ModifierKeys.Control && Keyboard.Modifiers == ModifierKeys.Shift && e.Key == Key.Tab)
+            else if (Keyboard.Modifiers == (ModifierKeys.Control | ModifierKeys.Shift) && e.Key == Key.Tab)
             {
                 e.Handled = true;
             }
@@ -2073,6 +2075,10 @@ namespace SOLRELIO.Controls
                 {
                     _Device.ShowOverlay -= new ShowOverlayDelegate(this.ShowOverlay);
                     _Device.ShowMethodOverlay -= new ShowMethodOverlayDelegate(this.ShowMethodOverlay);
+                    if (_Device.ResourceProvider != null)
+                    {
+                        _Device.ResourceProvider.LanguageChanged -= new LanguageChangedDelegate(OnLanguageChanged);
+                    }
                 }
                 if (_Overlay != null)
                 {
