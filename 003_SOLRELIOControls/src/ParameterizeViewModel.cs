@@ -65,7 +65,7 @@ namespace SOLRELIO.Controls
             set
             {
                 _MenuList = value;
-                OnPropertyChanged("Layout");
+                OnPropertyChanged("MenuList");
             }
         }
 
@@ -116,7 +116,7 @@ namespace SOLRELIO.Controls
 					{
 						bitImg= new BitmapImage();
 						bitImg.BeginInit();
-						bitImg.CacheOption = BitmapCacheOption.None;
+						bitImg.CacheOption = BitmapCacheOption.OnLoad;
 						bitImg.StreamSource = stream;
 						bitImg.EndInit();
 						bitImg.Freeze();
