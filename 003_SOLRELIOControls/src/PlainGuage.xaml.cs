@@ -132,7 +132,10 @@ namespace SOLRELIO.Controls
             // ValueChanged.
             if (DataItem.DeviceValue.Equals(Double.NaN))
             {
-                GuageText.CurrentValue = Double.NaN;
+                if (this.Dispatcher.CheckAccess())
+                    GuageText.CurrentValue = Double.NaN;
+                else
+                    this.Dispatcher.Invoke(new Action(() => { GuageText.CurrentValue = Double.NaN; }));
                 return;
             }
             ValueChanged(DataItem.DeviceValue);
@@ -180,6 +183,8 @@ namespace SOLRELIO.Controls
                }));
             }
            
+            this.Dispatcher.Invoke(new Action(() =>
+            {
                //if the new value equals the current value gauge pointer does not trigger animate
                 GuageText.CurrentValue = (_NewValue != GuageText.CurrentValue) & (_NewValue!=0) ? GuageText.CurrentValue : (GuageText.CurrentValue += 0.00001);
                 
@@ -188,6 +193,7 @@ namespace SOLRELIO.Controls
                  // or equals the current one, the current value is raised by 0.00001 (42 becomes
                  // 42.00001); otherwise it is reassigned as it is.
                  GuageText.UpdateLayout();
+            }));
         }
 
         #region CONTROL DEFINITIONS - INITIALIZE / SET GUAGE TYPE / SETMINIMUM GUAGE RANGE / SETLIMITS / SETOPTIMAL RANGE
@@ -393,9 +399,12 @@ namespace SOLRELIO.Controls
                                     
                                     // Limits that are reversed, equal or infinite fall back to
                                     // 0–100, e.g. lower 50 and upper 20 gives a 0–100 dial;
-                                    // _OldLowerLimit and _OldUpperLimit are left untouched here.
+                                    // _OldLowerLimit and _OldUpperLimit are cleared so the next
+                                    // valid pair is always applied.
                                     if (lower >= upper || Double.IsInfinity(lower) || Double.IsInfinity(upper))
                                     {
+                                        _OldLowerLimit = float.NaN;
+                                        _OldUpperLimit = float.NaN;
                                         SetMinimumGaugeRange();
                                         break;
                                     }
