@@ -80,7 +80,7 @@ namespace SOLRELIO.Controls
                 return;
             }
             DataContext = DataItem;
-            if (Definition == null || Device.ResourceProvider == null)
+            if (Definition == null || Device == null || Device.ResourceProvider == null)
             {
                 _Log.Error(string.Format("RadioButton:: Initialize : Failed to initialize for Definition {0}. Definition is Null", Definition), SOLRELIO.Util.LogType.Communication);
                 return;
@@ -123,7 +123,7 @@ namespace SOLRELIO.Controls
             }
             DataItem.PropertyChanged += DataItemPropertyChanged;
 
-            if (Definition.Visible)
+            if (Definition != null)
             {
                 radiobutton.Visibility = Definition.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                 StatusImage.Visibility = Definition.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
@@ -141,6 +141,7 @@ namespace SOLRELIO.Controls
             else
             {
                 txtblock.IsEnabled = false;
+                radiobutton.IsEnabled = false;
                 txtblock.Foreground = new System.Windows.Media.BrushConverter().ConvertFromString("#525252") as System.Windows.Media.SolidColorBrush;
                 if (ctrlDefinition != null && ctrlDefinition.ToolTip != null && !string.IsNullOrEmpty(ctrlDefinition.ToolTip))
                 {
@@ -166,6 +167,8 @@ namespace SOLRELIO.Controls
                     this.ToolTip = tooltip;
                 }
             }
+            if (!Definition.Visible)
+                StatusImage.Visibility = System.Windows.Visibility.Collapsed;
             DataItem.Status = SOLRELIO.Core.IOStatus.NotWrittenToHardware;
             Device.ResourceProvider.LanguageChanged += OnCultureChanged;
         }
@@ -334,11 +337,12 @@ namespace SOLRELIO.Controls
         /// <returns>bool</returns>
         public bool IsChecked()
         {
+            bool result = false;
             if (Dispatcher.CheckAccess())
                 return radiobutton.IsChecked.Value;
             else
-                Dispatcher.Invoke(new Action(delegate() { IsChecked(); }));
-            return false;
+                Dispatcher.Invoke(new Action(delegate() { result = IsChecked(); }));
+            return result;
         }
         /// <summary>
         /// To set radiobutton enabled or disabled based on passed value
@@ -389,7 +393,7 @@ namespace SOLRELIO.Controls
                     var ctrlDefinition = Definition as RadioButtonDefinition;
                     if (ctrlDefinition != null && ctrlDefinition.ToolTip != null && !string.IsNullOrEmpty(ctrlDefinition.ToolTip.ToString()))
                     {
-                        radiobutton.ToolTip = Device.ResourceProvider.GetString(ctrlDefinition.Description);
+                        radiobutton.ToolTip = Device.ResourceProvider.GetString(ctrlDefinition.ToolTip);
                     }
                 }
             }
