@@ -217,7 +217,7 @@ namespace SOLRELIO.Controls
             Enabled = Definition.Enabled;
             Combo.IsEnabled = Definition.Enabled;
 
-            if (DataItem == null || Device.ControlFactory == null || Controller == null)
+            if (DataItem == null || Device == null || Device.ControlFactory == null || Controller == null)
             {
                 _Log.Error(string.Format("SelectControl:: Initialize : Failed to initialize for Definition {0}. DataItem or Device or Controller is Null",Definition), LogType.ErrorLog);
 
@@ -607,6 +607,10 @@ namespace SOLRELIO.Controls
                 if (DataItem != null)
                 {
                     DataItem.PropertyChanged -= DataItemPropertyChanged;
+                }
+                if (Device != null && Device.ResourceProvider != null)
+                {
+                    Device.ResourceProvider.LanguageChanged -= this.OnLanguageChanged;
                 }
                 Combo.DropDownOpened -= OnComboDropDownOpened;
                 Combo.DataContextChanged -= OnComboDataContextChanged;
