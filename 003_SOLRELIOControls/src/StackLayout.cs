@@ -172,7 +172,7 @@ namespace SOLRELIO.Controls
             {
                 this.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
             }
-            else if (stackLayout.HorizontalAlignment.ToLower() == "right")
+            if (stackLayout.HorizontalAlignment.ToLower() == "right")
             {
                 this.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
             }
