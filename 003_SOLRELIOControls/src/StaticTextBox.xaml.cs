@@ -300,6 +300,10 @@ namespace SOLRELIO.Controls
             {
                 if (Device != null)
                 {
+                    if (Device.ResourceProvider != null)
+                    {
+                        Device.ResourceProvider.LanguageChanged -= new Localization.LanguageChangedDelegate(ResourceProviderLanguageChanged);
+                    }
                     Device = null;
                 }
             }
