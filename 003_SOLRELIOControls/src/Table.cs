@@ -72,11 +72,12 @@ namespace SOLRELIO.Controls
             {
                 if (!Dispatcher.CheckAccess())
                 {
-                    Dispatcher.Invoke(new Action(() => { _Enabled = value; }));
+                    Dispatcher.Invoke(new Action(() => { _Enabled = value; IsEnabled = value; }));
                 }
                 else
                 {
                     _Enabled = value;
+                    IsEnabled = value;
                 }
             }
         }
@@ -358,7 +359,7 @@ namespace SOLRELIO.Controls
             ObservableCollection<UIElement> columnData = new ObservableCollection<UIElement>();
             foreach (ControlDefinition dataGridcolumnDefinition in dataGridRowDefinition.Children)
             {
-                TableColumnDefinition tableColumnDefinition = (TableColumnDefinition)dataGridcolumnDefinition;
+                TableColumnDefinition tableColumnDefinition = dataGridcolumnDefinition as TableColumnDefinition;
                 if (tableColumnDefinition == null)
                 {
                     Logger.Error(string.Format("Table:: AddRow : Failed to get table Column definition from datagrid row definition {0} children. Table Column definition is Null", dataGridRowDefinition.Name));
