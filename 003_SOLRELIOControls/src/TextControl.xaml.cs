@@ -599,7 +599,7 @@ namespace SOLRELIO.Controls
             {
                 Text.ToolTip = Controller.ResourceProvider.GetString(Definition.Description);
             }
-            else if (variableDefinition != null && !string.IsNullOrEmpty(variableDefinition.Description))
+            else if (Controller != null && Controller.ResourceProvider != null && variableDefinition != null && !string.IsNullOrEmpty(variableDefinition.Description))
             {
                 Text.ToolTip = Controller.ResourceProvider.GetString(variableDefinition.Description);
             }
@@ -666,7 +666,7 @@ namespace SOLRELIO.Controls
         {
             if (string.IsNullOrEmpty(Definition.TextAlignment))
             {
-                if (DataItem.Definition.DataType == "String")
+                if (DataItem != null && DataItem.Definition.DataType == "String")
                 {
                     Text.TextAlignment = TextAlignment.Left;
                 }
@@ -851,7 +851,7 @@ namespace SOLRELIO.Controls
             {
                 Regex allowedRegex =
                    new Regex(String.Format("^[0-9]*(?:\\{0}[0-9]*)?$", separator));
-                isHandle = (allowedRegex.IsMatch(Text.Text + text) || allowedRegex.IsMatch(text)) ? false : isHandle;
+                isHandle = (allowedRegex.IsMatch(Text.Text + text) || allowedRegex.IsMatch(Text.Text.Remove(Text.SelectionStart, Text.SelectionLength).Insert(Text.SelectionStart, text))) ? false : isHandle;
             }
             return isHandle;
         }
@@ -861,6 +861,9 @@ namespace SOLRELIO.Controls
             bool isHandle = true;
             Regex allowedRegexForInt = new Regex("^[0-9]*$");
             isHandle = allowedRegexForInt.IsMatch(text) ? false : isHandle;
+            VariableDefinition varDef = Device.GetVariableDefinition(DataItem.Name);
+            bool isSigned = varDef != null && varDef.DataType != null && varDef.DataType.StartsWith("Int");
+            isHandle = (isSigned && text.StartsWith("-") && Text.CaretIndex == 0 && new Regex("^-[0-9]*$").IsMatch(text + Text.Text)) ? false : isHandle;
             return isHandle;
         }
 
