@@ -269,11 +269,11 @@ namespace SOLRELIO.Controls
 
         private void OnKeyUp(object sender, KeyEventArgs e)
         {
-            // Only an editable spinner counts: paste (V with IsControlKeyDown), cut (X with
+            // Only an editable spinner counts: paste (V with Control held), cut (X with
             // Control as the sole modifier) and Backspace/Delete each mark the item hot.
             if ((sender as DateTimeUpDown).IsEditable)
             {
-                if (System.Windows.Input.Key.V == e.Key && IsControlKeyDown == true)
+                if (System.Windows.Input.Key.V == e.Key && (System.Windows.Input.Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
                 {
                     OnDataChanged();
                 }
@@ -306,7 +306,7 @@ namespace SOLRELIO.Controls
                 IsControlKeyDown = false;
             }
 
-            if (IsControlKeyDown == true && System.Windows.Input.Key.V == e.Key)
+            if ((System.Windows.Input.Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control && System.Windows.Input.Key.V == e.Key)
             {
                 OnDataChanged();
             }
