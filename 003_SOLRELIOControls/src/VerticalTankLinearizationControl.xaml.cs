@@ -316,7 +316,7 @@ namespace SOLRELIO.Controls
             }
             // Assigning through the property raises PropertyChanged for H1DataItem.
             this.H1DataItem = this.Controller.GetOrCreateBindableDataItem(h1Item) as DataItem;
-            this.H1Description = this.Controller.ResourceProvider.GetString(this.H1DataItem.Definition.Description);
+            this.H1Description = this.H1DataItem == null ? null : this.Controller.ResourceProvider.GetString(this.H1DataItem.Definition.Description);
             // The handler is attached only when the lookup produced a DataItem, and Dispose
             // detaches it.
             if (_H1DataItem != null)
@@ -336,7 +336,7 @@ namespace SOLRELIO.Controls
                 return;
             }
             this.H2DataItem = this.Controller.GetOrCreateBindableDataItem(h2Item) as DataItem;
-            this.H2Description = this.Controller.ResourceProvider.GetString(this.H2DataItem.Definition.Description);
+            this.H2Description = this.H2DataItem == null ? null : this.Controller.ResourceProvider.GetString(this.H2DataItem.Definition.Description);
             if (_H2DataItem != null)
             {
                 _H2DataItem.PropertyChanged += OnH2DataItemPropertyChanged;
@@ -354,7 +354,7 @@ namespace SOLRELIO.Controls
                 return;
             }
             this.H3DataItem = this.Controller.GetOrCreateBindableDataItem(h3Item) as DataItem;
-            this.H3Description = this.Controller.ResourceProvider.GetString(this.H3DataItem.Definition.Description);
+            this.H3Description = this.H3DataItem == null ? null : this.Controller.ResourceProvider.GetString(this.H3DataItem.Definition.Description);
             if (_H3DataItem != null)
             {
                 _H3DataItem.PropertyChanged += OnH3DataItemPropertyChanged;
@@ -372,7 +372,7 @@ namespace SOLRELIO.Controls
                 return;
             }
             this.H4DataItem = this.Controller.GetOrCreateBindableDataItem(h4Item) as DataItem;
-            this.H4Description = this.Controller.ResourceProvider.GetString(this.H4DataItem.Definition.Description);
+            this.H4Description = this.H4DataItem == null ? null : this.Controller.ResourceProvider.GetString(this.H4DataItem.Definition.Description);
             if (_H4DataItem != null)
             {
                 _H4DataItem.PropertyChanged += OnH4DataItemPropertyChanged;
@@ -391,7 +391,7 @@ namespace SOLRELIO.Controls
                 return;
             }
             this.DDataItem = this.Controller.GetOrCreateBindableDataItem(dItem) as DataItem;
-            this.DDescription = this.Controller.ResourceProvider.GetString(this.DDataItem.Definition.Description);
+            this.DDescription = this.DDataItem == null ? null : this.Controller.ResourceProvider.GetString(this.DDataItem.Definition.Description);
             if (_DDataItem != null)
             {
                 _DDataItem.PropertyChanged += OnDDataItemPropertyChanged;
@@ -410,7 +410,7 @@ namespace SOLRELIO.Controls
                 return;
             }
             this.FhDataItem = this.Controller.GetOrCreateBindableDataItem(fhItem) as DataItem;
-            this.FhDescription = this.Controller.ResourceProvider.GetString(this.FhDataItem.Definition.Description);
+            this.FhDescription = this.FhDataItem == null ? null : this.Controller.ResourceProvider.GetString(this.FhDataItem.Definition.Description);
             if (_FhDataItem != null)
             {
                 _FhDataItem.PropertyChanged += OnFhDataItemPropertyChanged;
@@ -450,7 +450,7 @@ namespace SOLRELIO.Controls
                     {
                         icon = new BitmapImage();
                         icon.BeginInit();
-                        icon.CacheOption = BitmapCacheOption.None;
+                        icon.CacheOption = BitmapCacheOption.OnLoad;
                         icon.StreamSource = stream;
                         icon.EndInit();
                         // Freezing makes the bitmap read-only, so WPF can share it without change
