@@ -220,6 +220,10 @@ namespace SOLRELIO.Controls
                         child = null;
                     }
                 }
+                if (Controller != null && Controller.ResourceProvider != null)
+                {
+                    Controller.ResourceProvider.LanguageChanged -= new SOLRELIO.Localization.LanguageChangedDelegate(OnLanguageChanged);
+                }
                 this.WidgetDefinition = null;
             }
             base.Dispose(isDisposable);
