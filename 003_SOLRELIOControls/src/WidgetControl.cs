@@ -228,7 +228,10 @@ namespace SOLRELIO.Controls
         public virtual void Initialize()
         {
             Controller = CreateDeviceWidget();
-            Controller.WidgetHotStateChanged += OnWidgetHotStateChanged;
+            if (Controller != null)
+            {
+                Controller.WidgetHotStateChanged += OnWidgetHotStateChanged;
+            }
 
             if (Controller != null && Device != null)
             {
@@ -256,6 +259,7 @@ namespace SOLRELIO.Controls
         /// </summary>
         public virtual void ActivateWidget()
         {
+            _Closed = false;
             if (Controller != null)
             {
                 Controller.Activate();
@@ -310,7 +314,7 @@ namespace SOLRELIO.Controls
         /// </summary>
         public virtual void Close()
         {
-            if (_Closed && this == null)
+            if (_Closed)
             {
                 return;
             }
