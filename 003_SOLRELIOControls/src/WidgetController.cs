@@ -543,7 +543,10 @@ namespace SOLRELIO.Controls
                                         _RelatedItemToBindableItemMap[relatedItem.Name] = bindableDataItemList;
                                     }
                                 }
-                                bindableDataItemList.Add(bindableDataItem);
+                                if (!bindableDataItemList.Contains(bindableDataItem))
+                                {
+                                    bindableDataItemList.Add(bindableDataItem);
+                                }
                             }
                         }
                         subscription.DeviceSubscriptionEvent += this.Subscription_DeviceSubscriptionEvent;
@@ -815,7 +818,11 @@ namespace SOLRELIO.Controls
             {
                 if (_ControlDictionary.ContainsKey(control.Definition.Name))
                 {
-                    _ControlDictionary.Remove(control.Definition.Name);
+                    _ControlDictionary[control.Definition.Name].Remove(control);
+                    if (_ControlDictionary[control.Definition.Name].Count == 0)
+                    {
+                        _ControlDictionary.Remove(control.Definition.Name);
+                    }
                 }
 
             }
@@ -917,7 +924,7 @@ namespace SOLRELIO.Controls
                 {
                     if ((widget != null) && (widget.Controller != null))
                     {
-                        widget.Controller.RefreshControls();
+                        widget.Controller.RefreshFormattedValue();
                     }
                 }
             }
@@ -2120,14 +2127,14 @@ namespace SOLRELIO.Controls
                     {
                         OnAfterWrite(new ResultItemsEventArgs(writeResponse.Status, writeResponse.ResultCollection, writeResponse.DiagnosticInfoColleciton));
                         UpdateItemsWriteResult(writeResponse.ResultCollection, writeResponse.DiagnosticInfoColleciton);
+                        UpdateVariableCollection(valueCollection, writeResponse.ResultCollection);
                         if (callback != null)
                         {
                             {
-                                UpdateVariableCollection(valueCollection, writeResponse.ResultCollection);
                                 _Dispatcher.BeginInvoke(callback, writeResponse);
-                                OnWriteCompleted(writeResponse);
                             }
                         }
+                        OnWriteCompleted(writeResponse);
                     }
                 });
                 return asyncResult;
@@ -2640,7 +2647,7 @@ namespace SOLRELIO.Controls
                 }
             if (!string.IsNullOrEmpty(errorMessages.ToString()))
             {
-                _Device.ShowUserDialog(errorMessages.ToString(), "res_ApplicationTitle", MessageButtons.Ok, MessageType.Warning, MessageDefault.Second, true);
+                _Device.ShowUserDialog(errorMessages.ToString(), "res_ApplicationTitle", MessageButtons.Ok, MessageType.Error, MessageDefault.Second, true);
                 isErrorDisplayed = true;
             }
             if (!string.IsNullOrEmpty(warningMessages.ToString()))
@@ -2741,6 +2748,7 @@ namespace SOLRELIO.Controls
                 return status;
             }
 
+            status = true;
             foreach (IConfigurationElement operationElement in eventDef.Children)
             {
                 OperationDefinition operationDef = (OperationDefinition)operationElement;
