@@ -40,7 +40,11 @@ namespace SOLRELIO.Controls
                 }
                 if (currentApplication.Windows != null && currentApplication.Windows.Count > 0)
                 {
-                    Owner = currentApplication.Windows[0] as WindowControl;
+                    WindowControl ownerWindow = currentApplication.Windows[0] as WindowControl;
+                    if (ownerWindow != this)
+                    {
+                        Owner = ownerWindow;
+                    }
                 }
                 else
                 {
