@@ -181,7 +181,8 @@ namespace SOLRELIO.Client
                                     + " Prev Value : " + prevConfigValue + " Current Value = " + currentConfigValue, LogType.Application);
 
                         // Send event to UI and let the UI update the Config Counter
-                        bool isHandled = _OnDeviceConfigurtionChanged(itemResult.Name);
+                        DeviceConfigurationChangeEventDelegate handler = _OnDeviceConfigurtionChanged;
+                        bool isHandled = handler != null && handler(itemResult.Name);
                         if (isHandled)
                         {
                             configCounter.Value = currentConfigValue;
@@ -351,6 +352,9 @@ namespace SOLRELIO.Client
                     _ConfigChangeSubscription.DeviceSubscriptionEvent -= new DeviceSubscriptionEventDelegate(OnConfigChangeSubscription);
                     _ConfigChangeSubscription = null;
                 }
+
+                if (_Device != null)
+                    _Device.OnlineStateChangedEvent -= new OnlineStateChangeEventDelegate(OnOnlineStateChanged);
 
                 if (_ConfigCounterParameters != null)
                 {
