@@ -67,7 +67,7 @@ namespace SOLRELIO.Client
             if (that == null)
                 return 4;
             else
-                return (int)that._Priority;
+                return ((int)this._Priority).CompareTo((int)that._Priority);
         }
         /// <summary>
         /// Equalses the specified that.
@@ -481,7 +481,8 @@ namespace SOLRELIO.Client
             {
                 if (_ManualResetEvent != null)
                 {
-                    _ManualResetEvent.Reset();
+                    if (!this.IsCompleted)
+                        _ManualResetEvent.Reset();
                     return this._ManualResetEvent;
                 }
 
@@ -544,7 +545,12 @@ namespace SOLRELIO.Client
         /// <remarks>no specific remarks</remarks>
         public void Dispose()
         {
-            // No implementation required
+            // Closes and drops any wait handle that was handed out.
+            if (this._ManualResetEvent != null)
+            {
+                _ManualResetEvent.Close();
+                _ManualResetEvent = null;
+            }
         }
 
         #endregion
