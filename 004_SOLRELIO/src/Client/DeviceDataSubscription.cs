@@ -108,7 +108,7 @@ namespace SOLRELIO.Client
 			}
 		}
 
-		public string ToString ()
+		public override string ToString ()
 		{
 			string subscribedItemList = string.Empty;
 			if (_ItemsToSubscribeCollection != null)
