@@ -21,7 +21,7 @@ namespace SOLRELIO.Client
             int result = -1;
             if( !int.TryParse( devicedayValue.ToString(), out result ) )
             {
-                return result;
+                return actualDay;
             }
 
             if( result == 0 )
@@ -48,7 +48,7 @@ namespace SOLRELIO.Client
             int result = -1;
             if( !int.TryParse( deviceMonthValue.ToString(), out result ) )
             {
-                return result;
+                return actualMonth;
             }
 
             if( ( result == 0 ) || ( result > 12 ) )
@@ -71,14 +71,14 @@ namespace SOLRELIO.Client
         {
             Guard.ArgumentNotNull( deviceYearValue, "deviceYearValue" );
 
+            int actualYear = 1900;
             int adjYears = -1;
             //Getting the result value.
             if( !int.TryParse( deviceYearValue.ToString(), out adjYears ) )
             {
-                return adjYears;
+                return actualYear;
             }
 
-            int actualYear = 1900;
             actualYear += adjYears;
 
             return actualYear;
