@@ -143,7 +143,7 @@ namespace SOLRELIO.Client
                 
                 if (this.Name == that.Name)
                     return 0;
-                return -1;
+                return String.CompareOrdinal(this.Name, that.Name);
             }
             
            return -1;                
