@@ -282,7 +282,13 @@ namespace SOLRELIO.Common
         private Expression CreateEnumEqualExpression(EnumEqualExprDefinition expressionDefn)
         {
             Data.IVariable variable = _Device.GetOrCreateVariable(expressionDefn.VarName);
-            if (variable != null)
+            if (variable == null)
+            {
+                _Log.Debug("ConditionManager::CreateEnumEqualExpression : Variable " + expressionDefn.VarName + " is not available. ",
+                    LogType.Application);
+                return null;
+            }
+            else
             {
                 if (variable.Value == null)
                 {
