@@ -20,7 +20,7 @@ namespace SOLRELIO.Common
             DeviceIdentity deviceParam = new DeviceIdentity();
             foreach( string each in strCollection )
             {
-                string[] strPair = each.Split( '=' );
+                string[] strPair = each.Split( new[] { '=' }, 2 );
                 if( ( strPair != null ) && ( strPair.Length > 1 ) )
                 {
                     deviceParam[ strPair[ 0 ] ] = strPair[ 1 ];
@@ -54,7 +54,10 @@ namespace SOLRELIO.Common
         public DeviceIdentity( IDictionary<string, string> dictionary )
             : base( dictionary )
         {
-            Initialize();
+            if( !ContainsKey( "HOST" ) || string.IsNullOrEmpty( this[ "HOST" ] ) )
+                HostName = System.Net.Dns.GetHostName();
+            if( UID == Guid.Empty )
+                UID = Guid.NewGuid();
         }
 
         #endregion
@@ -259,7 +262,7 @@ namespace SOLRELIO.Common
             if( int.TryParse( this[ key ].ToString(), out val ) )
                 return val;
             else
-                return val;
+                return -1;
         }
 
         public bool GetValueAsBoolean( string key )
@@ -268,7 +271,7 @@ namespace SOLRELIO.Common
             if( bool.TryParse( this[ key ].ToString(), out val ) )
                 return val;
             else
-                return val;
+                return this[ key ] == "1";
         }
 
         public string GetValueAsString( string key )
