@@ -206,7 +206,7 @@ namespace SOLRELIO.Common
                 throw new FormatException("Invalid format string");
             }
 
-            return String.Format("{0}:{1}", AdditionalInfo, InnerDiagnosticInfo);           
+            return String.Format("{0}:{1:C}", AdditionalInfo, InnerDiagnosticInfo);           
         }
         #endregion
         
