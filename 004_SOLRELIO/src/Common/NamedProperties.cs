@@ -44,7 +44,7 @@ namespace SOLRELIO.Common
             NamedProperties param = new NamedProperties();
             foreach( string each in strCollection )
             {
-                string[] strPair = each.Split( '=' );
+                string[] strPair = each.Split( new[] { '=' }, 2 );
                 if( ( strPair != null ) && ( strPair.Length > 1 ) )
                 {
                     param[strPair[ 0 ]] = strPair[ 1 ];
@@ -337,7 +337,7 @@ namespace SOLRELIO.Common
             }
             bool result = false;
             bool.TryParse( strValue, out result );
-            return result;
+            return result || ( strValue == "1" );
         }
         
         /// <summary>
