@@ -872,9 +872,10 @@ namespace SOLRELIO.Common
 
             foreach (EnumItemDefinition itemDef in Children)
             {
-                if (itemDef.Value == name)
+                if (itemDef.Name == name)
                 {
-                    value = itemDef.Value;
+                    System.Reflection.PropertyInfo prop = string.IsNullOrEmpty(property) ? null : itemDef.GetType().GetProperty(property);
+                    value = prop != null ? Convert.ToString(prop.GetValue(itemDef, null)) : itemDef.Value;
                     break;
                 }
             }
