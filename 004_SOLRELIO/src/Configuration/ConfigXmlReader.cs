@@ -133,6 +133,7 @@ namespace SOLRELIO.Configuration
         /// <returns><seealso cref="ConfigXmlReader"/> object.</returns>
         public ConfigXmlReader GetInnerXmlConfigReader()
         {
+            int lineNumber = this.LineNumber;
             string rawXml = this.ReadOuterXml();
             if (rawXml == string.Empty)
             {
@@ -140,7 +141,7 @@ namespace SOLRELIO.Configuration
                 return null;
             }
 
-            ConfigXmlReader readerObj = new ConfigXmlReader(rawXml, _Filename, _LineOffset, _Log);
+            ConfigXmlReader readerObj = new ConfigXmlReader(rawXml, _Filename, lineNumber, _Log);
             rawXml = null;
             return readerObj;
         }
