@@ -159,7 +159,7 @@ namespace SOLRELIO.Configuration
                 return result;
             }
 
-            if (position == -1 || _Children.Count < position)
+            if (position < 0 || _Children.Count <= position)
             {
                 return result;
             }
