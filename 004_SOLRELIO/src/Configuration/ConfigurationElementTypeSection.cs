@@ -96,6 +96,12 @@ namespace SOLRELIO.Configuration
 							parentConfigElement = parentConfigElement.Parent;
 						}
 
+						if (parentConfigElement == null)
+						{
+							_Log.Error (string.Format ("ConfigurationElementTypeSection::ProcessDataItems: Failed to find parent element for the data item {0}", typeElement.Name), LogType.Application);
+							return;
+						}
+
 						if (parentConfigElement.ContainsElement(typeElement.Name))
 						{
 							parentConfigElement.RemoveElement (typeElement.Name);
