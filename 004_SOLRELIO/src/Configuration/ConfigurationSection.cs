@@ -81,7 +81,7 @@ namespace SOLRELIO.Configuration
                                     bool addSection = _Configuration.AddSection(tempSection);
                                     if (addSection == false)
                                     {
-                                        this._Log.Error(string.Format("ConfigurationSection :: Process : Failed to add section {0} to configuration", newSection.Name), LogType.Application);
+                                        this._Log.Error(string.Format("ConfigurationSection :: Process : Failed to add section {0} to configuration", tempSection.Name), LogType.Application);
                                     }
                                 }
                             }
