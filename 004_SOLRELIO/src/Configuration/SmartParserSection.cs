@@ -64,12 +64,14 @@ namespace SOLRELIO.Configuration
             if (elementTypeSection == null)
             {
                 this._Log.Error(string.Format("SmartParserSection :: CreateElementDefinition : Could not find configurationElementTypeSection section in the configuration file for the type {0}", typeOf), LogType.Application);
+                return element;
             }
 
             //check if the element type is in the section
             if (!elementTypeSection.ContainsElement(typeOf))
             {
                 this._Log.Error(string.Format("SmartParserSection :: CreateElementDefinition : Could not find typeof attribute definition for the {0} element", typeOf), LogType.Application);
+                return element;
             }
 
             //grab the element type definition
@@ -77,11 +79,13 @@ namespace SOLRELIO.Configuration
             if (basicElementDefinition == null)
             {
                 this._Log.Error(string.Format("SmartParserSection :: CreateElementDefinition : Could not find element definition for the {0} element", typeOf), LogType.Application);
+                return element;
             }
 
             if (basicElementDefinition.TargetType == null)
             {
                 this._Log.Error(string.Format("SmartParserSection :: CreateElementDefinition : Could not find class definition for the {0} element", typeOf), LogType.Application);
+                return element;
             }
          
             try
@@ -220,7 +224,7 @@ namespace SOLRELIO.Configuration
             Guard.ArgumentNotNull(configurationElement, "configurationElement");
 
             Type type = configurationElement.GetType();
-            if (type != null)
+            if (type == null)
             {
                 this._Log.Error("SmartParserSection :: ExtractElementDefinition2 : Failed to retrieve the Type for configuration element " + configurationElement.Name, LogType.Application);
                 return;
@@ -261,20 +265,20 @@ namespace SOLRELIO.Configuration
                         if (propertyType.Equals(typeof(int)))
                         {
                             int n = 0;
-                            Int32.TryParse(configXmlReader.Value, out n);
+                            Int32.TryParse(value, out n);
                             propertyInfo.SetValue(configurationElement, n, null);
                             continue;
                         }
                         else if (propertyType.Equals(typeof(Boolean)))
                         {
-                            bool b = Convert.ToBoolean(configXmlReader.Value);
+                            bool b = Convert.ToBoolean(value);
                             propertyInfo.SetValue(configurationElement, b, null);
                             continue;
                         }
                         else if (propertyType.Equals(typeof(float)))
                         {
                             float f = 0.0f;
-                            float.TryParse(configXmlReader.Value, out f);
+                            float.TryParse(value, out f);
                             propertyInfo.SetValue(configurationElement, f, null);
                         }
                         else
@@ -496,7 +500,12 @@ namespace SOLRELIO.Configuration
                         //new configuration branch
                         case "add":
                             {
-                                currentParsingConfigurationElement = CreateElementDefinition(typeOf);
+                                IConfigurationElement addedElement = string.IsNullOrEmpty(typeOf) ? null : CreateElementDefinition(typeOf);
+                                if (addedElement == null)
+                                {
+                                    continue;
+                                }
+                                currentParsingConfigurationElement = addedElement;
                                 currentParsingConfigurationElement.Parent = currentConfigurationElement;
                                 currentParsingConfigurationElement.Depth = configXmlReader.Depth;
 
@@ -528,7 +537,12 @@ namespace SOLRELIO.Configuration
                                 {
                                     this._Log.Debug(string.Format("SmartParserSection :: Parse : Element {0} is not defined before but refined in {1} at {2}", name, configXmlReader.Filename, configXmlReader.LineNumber), LogType.Application);
 
-                                    currentParsingConfigurationElement = CreateElementDefinition(typeOf);
+                                    IConfigurationElement refinedElement = string.IsNullOrEmpty(typeOf) ? null : CreateElementDefinition(typeOf);
+                                    if (refinedElement == null)
+                                    {
+                                        continue;
+                                    }
+                                    currentParsingConfigurationElement = refinedElement;
                                     currentParsingConfigurationElement.Parent = currentConfigurationElement;
                                     currentParsingConfigurationElement.Depth = configXmlReader.Depth;
 
@@ -558,7 +572,12 @@ namespace SOLRELIO.Configuration
                             break;
                     }
 
-                    currentParsingConfigurationElement = CreateElementDefinition(configXmlReader.Name);
+                    IConfigurationElement createdElement = CreateElementDefinition(configXmlReader.Name);
+                    if (createdElement == null)
+                    {
+                        continue;
+                    }
+                    currentParsingConfigurationElement = createdElement;
                     currentParsingConfigurationElement.Parent = currentConfigurationElement;
                     currentParsingConfigurationElement.Depth = configXmlReader.Depth;
 
@@ -627,7 +646,7 @@ namespace SOLRELIO.Configuration
                 return;
             }
 
-            this.Parse(this, configXmlReader);
+            this.Parse(newSection, configXmlReader);
         }
 
         /// <summary>
