@@ -348,6 +348,7 @@ namespace SOLRELIO.Core
             catch (Exception ex)
             {
                 _Log.Exception("DPIPackage::LoadDependentAssemblies: Exception occured while loading dependent Assembly", ex,LogType.Application);
+                return false;
             }   
             return true;
         }
