@@ -616,7 +616,7 @@ namespace SOLRELIO.Core
                         {
                             uint byteValue = 0x00000000;
 
-                            for (int counter = 1; counter < _Length; counter++)
+                            for (int counter = 0; counter < _Length; counter++)
                             {
                                 byteValue <<= 8;
                                 byteValue |= dataBuffer[counter];
@@ -632,7 +632,7 @@ namespace SOLRELIO.Core
                         {
                             UInt32 byteValue = 0x00000000;
 
-                            for (int counter = 1; counter < _Length; counter++)
+                            for (int counter = 0; counter < _Length; counter++)
                             {
                                 byteValue <<= 8;
                                 byteValue |= dataBuffer[counter];
@@ -642,8 +642,8 @@ namespace SOLRELIO.Core
                     }
 
 
-                    byte vals = 0;
-                    bool isDataParsed = Byte.TryParse(_Value.ToString(), out vals);
+                    UInt32 vals = 0;
+                    bool isDataParsed = UInt32.TryParse(_Value.ToString(), out vals);
                     if (!isDataParsed)
                     {
                         _Value = false;
@@ -707,7 +707,7 @@ namespace SOLRELIO.Core
                         resultUInt24Value |= dataBuffer[counter];
                     }
 
-                    _Value = resultUInt24Value;
+                    _Value = DataType == DatatType.Int24 ? (object)((int)(resultUInt24Value << 8) >> 8) : resultUInt24Value;
 
                     break;
 
@@ -721,7 +721,7 @@ namespace SOLRELIO.Core
                         resultUInt32Value |= dataBuffer[counter];
                     }
 
-                    _Value = resultUInt32Value;
+                    _Value = DataType == DatatType.Int32 ? (object)(int)resultUInt32Value : resultUInt32Value;
                     break;
 
                 case DatatType.Packed:
@@ -794,7 +794,7 @@ namespace SOLRELIO.Core
                     break;
 
                 case DatatType.Time:
-                    int hours = dataBuffer[0];
+                    long hours = dataBuffer[0];
                     int auxOffset = 1;
 
                     while (auxOffset < dataBuffer.Length)
@@ -803,7 +803,7 @@ namespace SOLRELIO.Core
                         auxOffset++;
                     }
 
-                    int localtimeInSeconds = hours / 32000;
+                    int localtimeInSeconds = (int)(hours / 32000);
 
                     var uauTime = DateTime.Now;
 
