@@ -6,7 +6,6 @@ namespace SOLRELIO.Core
     /// This enumeration determines the level of the priority assigned to 
     /// the subscribed item.
     /// </summary>
-    [Flags]
     public enum Priorities
     {
         Critical = 0,
