@@ -138,6 +138,8 @@ namespace SOLRELIO.Core
             {
                 if (upperRange == null)
                 {
+                    if (lowerRange == null)
+                        return true;
                     T lower = ConvertTo<T>(lowerRange);
                     if (value.CompareTo(lower) < 0)
                         return false;
