@@ -74,6 +74,8 @@ namespace SOLRELIO.Data
                 QualitySpecified = item.QualitySpecified;
                 Timestamp = item.Timestamp;
                 TimestampSpecified = item.TimestampSpecified;
+                Unit = item.Unit;
+                Label = item.Label;
             }
         }
 
