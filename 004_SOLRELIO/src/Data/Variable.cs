@@ -309,7 +309,7 @@ namespace SOLRELIO.Data
                                     if(string.IsNullOrEmpty(unitDefinition.SpecialUnit))
                                         return "Special";
                                     IVariable special =  Device.GetOrCreateVariable(unitDefinition.SpecialUnit);
-                                     if (special.Value !=null)
+                                     if (special != null && special.Value !=null)
                                      {
                                          var special_unit= special.Value.ToString();
                                          return special_unit;
@@ -367,6 +367,8 @@ namespace SOLRELIO.Data
         {
             get
             {
+                if (Definition == null)
+                    return "";
                 VariableDefinition unitDefinition = Device.GetVariableDefinition(Definition.Unit);
                 if (unitDefinition != null)
                 {
@@ -457,7 +459,7 @@ namespace SOLRELIO.Data
         {
             base.Initialize();
  
-            if (!string.IsNullOrEmpty(Definition.Enum))
+            if (Definition != null && !string.IsNullOrEmpty(Definition.Enum))
             {
                 Enumeration = Device.GetEnumeration(Definition.Enum);
             }
