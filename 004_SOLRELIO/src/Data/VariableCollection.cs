@@ -33,7 +33,7 @@ namespace SOLRELIO.Data
                         }
                     }
                 }
-                Items.Clear();
+                Clear();
             }
         }
 
