@@ -188,6 +188,12 @@ namespace SOLRELIO.Device
                 return null;
             }
 
+            if (_FDADeviceConfiguration == null)
+            {
+                _Log.Error("DeviceBase :: GetEnumeration : Failed to get enumeration Definition, FDADeviceConfiguration is null", SOLRELIO.Util.LogType.Application);
+                return null;
+            }
+
             return FDADeviceConfiguration.GetEnumeration(name);
         }
 
