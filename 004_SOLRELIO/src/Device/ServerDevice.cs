@@ -79,6 +79,7 @@ namespace SOLRELIO.Device
             if (!status)
             {
                 _Log.Error("ServerDevice::Initialize:Failed to initialize the features", LogType.Application);
+                return false;
             }
 
             status = InitializeFormatters();
