@@ -129,7 +129,7 @@ namespace SOLRELIO.Feature
                     case "Or":
                         if (stack.Count > 0)
                         {
-                            if (stack.Peek() == "And" || stack.Peek() == "Not")
+                            while (stack.Count > 0 && (stack.Peek() == "And" || stack.Peek() == "Not"))
                             {
                                 string subStack = stack.Pop();
                                 tempPrefixArray.Add(subStack);
