@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
@@ -34,18 +35,26 @@ namespace SOLRELIO.Feature
             Stack<string> optStack = new Stack<string>();
             Stack<Expression> exprStack = new Stack<Expression>();
 
-            foreach (string expr in exprArray)
+            foreach (string expr in exprArray.Reverse())
             {
                 switch(expr)
                 {
                     case "And":
-                        optStack.Push(expr);
+                        {
+                            Expression left = exprStack.Pop();
+                            Expression right = exprStack.Pop();
+                            exprStack.Push(Expression.AndAlso(left, right));
+                        }
                         continue;
                     case "Or":
-                        optStack.Push(expr);
+                        {
+                            Expression left = exprStack.Pop();
+                            Expression right = exprStack.Pop();
+                            exprStack.Push(Expression.OrElse(left, right));
+                        }
                         continue;
                     case "Not":
-                        optStack.Push(expr);
+                        exprStack.Push(Expression.Not(exprStack.Pop()));
                         continue;
                     default:
                         break;
