@@ -80,7 +80,7 @@ namespace SOLRELIO.Formatters
                 return formattedValue;
             }
 
-            string[] result = doublevalue.ToString().Split('.');
+            string[] result = doublevalue.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
 
             valueLength = int.Parse(result[0].Count().ToString());
             int precision;
@@ -101,7 +101,7 @@ namespace SOLRELIO.Formatters
             }
             else
             {
-                precision = result.Count() > 1 ? result[1].Length : 5;
+                precision = result.Count() > 1 ? Math.Min(result[1].Length, 15) : 5;
                 formattedValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(doublevalue), precision));
             }
 
