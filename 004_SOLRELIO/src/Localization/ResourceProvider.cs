@@ -45,7 +45,7 @@ namespace SOLRELIO.Localization
         public string LanguageChange
         {
             get { return _LanguageChange; }
-            set { _LanguageChange = value; OnLanguageChanged("LanguageChange"); }
+            set { _LanguageChange = value; OnLanguageChanged(value); }
         }
 
         /// <summary>
@@ -209,9 +209,9 @@ namespace SOLRELIO.Localization
         private string HtmlTidy(string text)
         {
             text = text.Replace("<UL>", "<ul>");
-            text = text.Replace("</UL>", "<ul>");
+            text = text.Replace("</UL>", "</ul>");
             text = text.Replace("<OL>", "<ul>");
-            text = text.Replace("</OL>", "<ul>");
+            text = text.Replace("</OL>", "</ul>");
             text = text.Replace("<LI>", "<li>");
             text = text.Replace("</LI>", "</li>");
 
