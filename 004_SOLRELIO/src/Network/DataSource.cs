@@ -205,6 +205,8 @@ namespace SOLRELIO.Network
                 if (queueItem != null)
                 {
                     Request request = queueItem.data;
+                    try
+                    {
                     if (request != null && request.AsyncResult != null)
                     {
                         if (request.AsyncResult.CancelRequest)
@@ -242,6 +244,13 @@ namespace SOLRELIO.Network
                                 request.AsyncResult.IsCompleted = true;
                             }
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        _Log.Exception("DataSource :: AsyncReadWrite: Exception has occured", ex, LogType.Application);
+                        if (request != null && request.AsyncResult != null)
+                            request.AsyncResult.IsCompleted = true;
                     }
 
 
@@ -476,6 +485,10 @@ namespace SOLRELIO.Network
                             {
                                 result.IsCompleted = true;
                                 result.CancelRequest = true;
+                                if (request.data is ReadRequest)
+                                    ((ReadRequest)request.data).Callback(GetDefaultReadResponse());
+                                else if (request.data is WriteRequest)
+                                    ((WriteRequest)request.data).Callback(GetDefaultWriteResponse());
                             }
                         }
                         request = null;
