@@ -160,7 +160,7 @@ namespace SOLRELIO.UI
                 }
             }
 
-            if (!string.IsNullOrEmpty(control.Definition.EnableIf))
+            if (!string.IsNullOrEmpty(control.Definition.EnableIf) && control.Device != null)
             {
                 control.Enabled = control.Device.IsFeatureSetMatch(control.Definition.EnableIf);
             }
