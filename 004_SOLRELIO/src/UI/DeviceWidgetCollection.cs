@@ -37,7 +37,7 @@ namespace SOLRELIO.UI
                     if (Widget == null) continue;
                     Widget.Dispose();
                 }
-                this.Items.Clear();
+                this.Clear();
             }
         }
     }
