@@ -48,6 +48,7 @@ namespace SOLRELIO.Util
 			// Get start time.
 			QueryPerformanceCounter(out _startTime);
 
+			_expiryTime = long.MaxValue;
 			_started = true;
 		}
 
