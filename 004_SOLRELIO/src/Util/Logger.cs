@@ -175,7 +175,7 @@ namespace SOLRELIO.Util
                     {
                         if (_TrafficLog.IsFatalEnabled)
                         {
-                            _TrafficLog.Fatal(message);
+                            _TrafficLog.Fatal(message, ex);
                         }
                     }
                 }
