@@ -68,9 +68,18 @@ namespace SOLRELIO.Validators
             if (_Device == null || _Device.FDADeviceConfiguration == null)
             {
                 _Log.Error("DynamicRangeValidator::InitializeValidator: Failed to initialize validator. Device or FDADeviceConfiguration is Null", LogType.Application);
+                _IsInitialized = true;
+                OnValidatorInitialized(true);
                 return;
             }
             _DynamicRangeSection = _Device.FDADeviceConfiguration.GetSection(_DynamicRangeSectionName);
+            if (_DynamicRangeSection == null)
+            {
+                _Log.Error("DynamicRangeValidator::InitializeValidator: Failed to initialize validator. Dynamic range section is Null", LogType.Application);
+                _IsInitialized = true;
+                OnValidatorInitialized(true);
+                return;
+            }
             ItemCollection dependentVariables = new ItemCollection();
 
             foreach (DynamicRangeDefinition dynamicRange in _DynamicRangeSection.Children)
@@ -157,6 +166,11 @@ namespace SOLRELIO.Validators
                                         _IsInitialized = true;
                                         OnValidatorInitialized(true);
                                     });
+            }
+            else
+            {
+                _IsInitialized = true;
+                OnValidatorInitialized(true);
             }
         }
 
