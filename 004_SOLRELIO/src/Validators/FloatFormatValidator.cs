@@ -2,6 +2,7 @@ using SOLRELIO.Device;
 using SOLRELIO.Common;
 using SOLRELIO.Util;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -51,12 +52,16 @@ namespace SOLRELIO.Validators
                 return retVal;
             }
 
-            var formattedStr = fValue.ToString ();
+            var formattedStr = fValue.ToString ("0.#############################################", CultureInfo.InvariantCulture);
             if (!formattedStr.Contains ('.')) {
                 formattedStr += ".0";
             }
 
             string[] formatOfValidator = _FormatValidatorDefn.format.Split (new char[] { '.' });
+            if (formatOfValidator.Length < 2) {
+                _Log.Error (string.Format ("FloatFormatValidator::isValid: Failed to validate. Float Format {0} has no decimal part for Value {1}", _FormatValidatorDefn.format, valueStr), SOLRELIO.Util.LogType.Application);
+                return retVal;
+            }
             string formatOfLeft = formatOfValidator [0];
             string formatOfRight = formatOfValidator [1];
             formatOfRight = formatOfRight.TrimEnd (new char[] { 'f', 'F' });
@@ -89,7 +94,7 @@ namespace SOLRELIO.Validators
                 return retVal;
             }
 
-            retVal = valueLeftString.Count () > validLength ? false : true;
+            retVal = valueLeftString.TrimStart ('-').Count () > validLength ? false : true;
             if (!retVal) {
                 return retVal;
             }
