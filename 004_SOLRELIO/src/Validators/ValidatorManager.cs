@@ -37,6 +37,16 @@ namespace SOLRELIO.Validators
         /// </summary>
         private ValidatorManagerInitializedDelegate _OnInitialized;
 
+        /// <summary>
+        /// Flag to indicate that the validators of the device are still being created and loaded
+        /// </summary>
+        private bool _IsLoadingValidators = false;
+
+        /// <summary>
+        /// Flag to indicate that a validator got initialized while the validators were still being loaded
+        /// </summary>
+        private bool _IsInitializedPending = false;
+
         #endregion
 
         #region Events
@@ -148,6 +158,7 @@ namespace SOLRELIO.Validators
             }
 
             // Loop thru all the validators declared in the device configuration xml
+            _IsLoadingValidators = true;
             foreach( ValidatorDefinition validatorDefinition in validatorSection.Children )
             {
                 if( validatorDefinition != null
@@ -157,6 +168,7 @@ namespace SOLRELIO.Validators
                     if( ( _Device == null ) || ( _Device.TypeLoader == null ) )
                     {
                         _Log.Error( string.Format( "ValidatorManager :: InitializeValidators : Failed to initialize validator - {0}, Typeloader is null", validatorDefinition.Name ), LogType.Application );
+                        _IsLoadingValidators = false;
                         return result;
                     }
                     // Using Type loader, load the type based upon the Name declared in the Device configuration
@@ -177,6 +189,7 @@ namespace SOLRELIO.Validators
                     catch( Exception exc )
                     {
                         _Log.Exception( string.Format( "ValidatorManager :: InitializeValidators : Failed to create Validator Type instance for the type {0}", validatorType ), exc, LogType.Application );
+                        _IsLoadingValidators = false;
                         return result;
                     }
 
@@ -184,6 +197,7 @@ namespace SOLRELIO.Validators
                     if( validator == null )
                     {
                         _Log.Error( string.Format( "ValidatorManager :: InitializeValidators : Failed to create Validator Type instance for the type {0}", validatorType ), LogType.Application );
+                        _IsLoadingValidators = false;
                         return result;
                     }
 
@@ -194,6 +208,13 @@ namespace SOLRELIO.Validators
                         validator.InitializeValidator();
                     }
                 }
+            }
+
+            _IsLoadingValidators = false;
+            if( _IsInitializedPending )
+            {
+                _IsInitializedPending = false;
+                Validator_ValidatorInitialized( true );
             }
 
             return ( result = true );
@@ -215,6 +236,12 @@ namespace SOLRELIO.Validators
                 // means that all validators in the Device are not initialized yet
                 if( result )
                 {
+                    if( _IsLoadingValidators )
+                    {
+                        _IsInitializedPending = true;
+                        return;
+                    }
+
                     _IsAllValidatorInitialized = ( _ValidatorDictionary.Values.Where( V => !V.IsInitialized ).FirstOrDefault() == null );
 
                     // If all validators are initialized, then let this class raise the OnInitialized event
