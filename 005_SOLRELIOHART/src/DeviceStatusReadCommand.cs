@@ -97,6 +97,7 @@ namespace SOLRELIO.HART
                 {
                     ItemValueResultCollection itemValueResultCollection = new ItemValueResultCollection();
                     retVal = _DataSource.Read(new OperationContext() { OperationMode = OperationMode.Sync }, itemCollection, out itemValueResultCollection, out diagnosticInfo);
+                    value.StatusCode = retVal;
                     foreach (DeviceStateDefinition stateDefinition in stateDefinitionCollection.OrderBy(p => p.Priority))
                     {
                         if (stateDefinition == null)
