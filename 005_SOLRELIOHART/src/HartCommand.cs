@@ -259,6 +259,8 @@ namespace SOLRELIO.HART
             else
             {
                 status.SpecErrorCode = asyncResult.Response.StatusCode.Code;
+                if (StatusCode.IsGood(asyncResult.Response.StatusCode))
+                    status.Code = StatusCode.Good.Code;
             }
 
             if (asyncResult.Response == null || asyncResult.Response.Data == null)
@@ -450,7 +452,8 @@ namespace SOLRELIO.HART
             {
                 _Log.Debug(string.Format("HartCommand::Write:Failed to parse the processItemvalue for the parameter {0}", param.Name));
             }
-            processingParameter.Value = param.ProcessItemValue;
+            if (processingParameter != null)
+                processingParameter.Value = param.ProcessItemValue;
             return value;
         }
 
