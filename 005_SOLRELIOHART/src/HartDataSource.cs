@@ -163,7 +163,12 @@ namespace SOLRELIO.HART
                         requestItems.Add(new Item(itemName));
                     }
                     ItemValueResultCollection requestValues;
-                    StatusCode cmdResult = _command.Read(context, requestItems, out requestValues, out diagnosticInfo);
+                    DiagnosticInfoCollection cmdDiagInfo;
+                    StatusCode cmdResult = _command.Read(context, requestItems, out requestValues, out cmdDiagInfo);
+                    if (cmdDiagInfo != null)
+                    {
+                        foreach (DiagnosticInfo d in cmdDiagInfo) diagnosticInfo.Add(d);
+                    }
                     if (StatusCode.IsError(cmdResult))
                     {
                         status = cmdResult;
