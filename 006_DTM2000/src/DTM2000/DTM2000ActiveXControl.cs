@@ -154,7 +154,7 @@ namespace DTM2000
                 return;
             }
 
-            if( _DtmBO.StartAuditSequence() )
+            if( !_DtmBO.StartAuditSequence() )
             {
                 _Log.Error( "DTM2000ActiveXControl :: InvokeActiveX : StarteAuditSequence is failed.", LogType.FILE );
             }
