@@ -127,7 +127,7 @@ namespace DTM2000
                 return;
             }
 
-            if (_ShowMethodOverlay == null)
+            if (_ShowOverlay == null)
             {
                 _Log.Error("DTM2000UIDevice :: LaunchPopup : Failed to load ShowMethodOverlay event", LogType.FileOnly);
                 return;
