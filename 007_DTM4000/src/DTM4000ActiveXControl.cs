@@ -159,7 +159,7 @@ namespace DTM4000
                 return;
             }
 
-            if(_DtmBO.StartAuditSequence())
+            if(!_DtmBO.StartAuditSequence())
             {
                 _Log.Error("DTM4000ActiveXControl :: InvokeActiveX : StarteAuditSequence is failed.");
             }
@@ -223,8 +223,8 @@ namespace DTM4000
             if (readResults[0].Value != null)
             {
                 int tmpUserLevel = 0;
-                int.TryParse(readResults[0].Value.ToString(), out tmpUserLevel);
-                DTM4000DeviceFinder._SoftwareRevision = tmpUserLevel;
+                if (int.TryParse(readResults[0].Value.ToString(), out tmpUserLevel))
+                    DTM4000DeviceFinder._SoftwareRevision = tmpUserLevel;
             }
 
             propertyValue = Serializer<DiagnosticInfoCollection>.Deserialize(strDiagnosticInfos);
