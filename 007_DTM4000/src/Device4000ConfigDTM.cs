@@ -318,6 +318,7 @@ namespace DTM4000
             regkey = regkeyAx.CreateSubKey(HARTProtocol, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
             regkey.SetValue("", Protocols.HART.ToString());
             regkey.Close();
+            regkeyAx.Close();
         }
 
         /// <summary>
@@ -331,6 +332,10 @@ namespace DTM4000
             keyBuilder.Replace(@"HKEY_CLASSES_ROOT\", "");
 
             Microsoft.Win32.RegistryKey regkey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(keyBuilder.ToString(), true);
+            if (regkey != null)
+            {
+                regkey.Close();
+            }
 
             // Deleting the whole class key tree also removes the category subkeys that ComRegister
             // created under it.
