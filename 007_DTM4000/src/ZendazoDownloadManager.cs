@@ -57,7 +57,7 @@ namespace DTM4000
             {
                 _Log.Error("UploadManager::Start:Failed to upload the data, Dtm or Device pointer is null", LogType.FILE);
                 CloseStatusBar();
-                _Dtm.OnUploadFinished(_InvokeId, false);
+                _Dtm.OnDownloadFinished(_InvokeId, false);
                 return;
             }
 
