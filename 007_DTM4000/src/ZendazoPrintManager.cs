@@ -71,7 +71,7 @@ namespace DTM4000
         {
             // This header-only document is returned on every early exit below, and it stays the
             // result until the last item's read callback replaces it.
-            var printXml = _DocInstanceParser.Build();
+            var printXml = _DocInstanceParser != null ? _DocInstanceParser.Build() : string.Empty;
             int totalNoOfItems = 0;
             int numOfItems = 0;
             if (_PrintDefn == null)
@@ -113,12 +113,11 @@ namespace DTM4000
                     if (result.Value != null)
                     {
                         int value;
-                        // If the text is not an integer, TryParse leaves 0, so the shared revision
-                        // becomes 0; when there are several results, the last non-null one wins.
-                        int.TryParse(result.Value.ToString(), out value);
+                        // Only an integer revision is kept; when there are several results, the last one wins.
                         // The revision is kept in a static on DTM4000DeviceFinder, and the upload
                         // manager writes the same field in the same way.
-                        DTM4000DeviceFinder._SoftwareRevision = value;
+                        if (int.TryParse(result.Value.ToString(), out value))
+                            DTM4000DeviceFinder._SoftwareRevision = value;
                     }
                 }
             }
@@ -135,6 +134,7 @@ namespace DTM4000
                 // until FeatureManager_OnAllFeaturesReadComplete clears this frame's Continue; the
                 // ExitFrame callback queued just before receives the same frame.
                 Dispatcher.PushFrame(_FeatureFrame);
+                _Device.FeatureManager.AllFeaturesReadComplete -= new SOLRELIO.Delegates.AllFeaturesReadCompleteDelegate(FeatureManager_OnAllFeaturesReadComplete);
             }
             _IsContinue = true;
             _FormatterFrame = new DispatcherFrame(exitWhenRequested: true);
@@ -147,6 +147,7 @@ namespace DTM4000
                 Dispatcher.CurrentDispatcher.BeginInvoke(
                     DispatcherPriority.Normal, new DispatcherOperationCallback(ExitFrame), _FormatterFrame);
                 Dispatcher.PushFrame(_FormatterFrame);
+                _Device.FormatterManager.OnAllFormattersReadComplete -= new SOLRELIO.Delegates.AllFormattersReadCompleteDelegate(FormatterManager_OnAllFormattersReadComplete);
             }
             _IsContinue = true;
             // One frame covers all item reads, and only the callback for the final read ends it.
@@ -229,6 +230,10 @@ namespace DTM4000
             }
             // The method waits on the shared frame until the last read callback clears Continue;
             // printXml then holds the report that the callback assigned.
+            if (totalNoOfItems == 0)
+            {
+                return printXml;
+            }
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(ExitFrame), frame);
             Dispatcher.PushFrame(frame);
             return printXml;
