@@ -102,6 +102,8 @@ namespace DTM4000
             {
                 _Log.Error("ZendazoUploadManager :: Start : Error occurred on reading the software revision parameter");
                 // A failed revision read ends Start here, before any group is uploaded.
+                CloseStatusBar();
+                _Dtm.OnUploadFinished(_InvokeId, false);
                 return;
             }
             foreach (var result in results)
@@ -109,10 +111,10 @@ namespace DTM4000
                 if (result.Value != null)
                 {
                     int value;
-                    // TryParse leaves 0 for text that is not an integer, and the last non-null
-                    // result wins; the print manager writes the same static.
-                    int.TryParse(result.Value.ToString(), out value);
-                    DTM4000DeviceFinder._SoftwareRevision = value;
+                    // Only an integer revision is kept, and the last one wins;
+                    // the print manager writes the same static.
+                    if (int.TryParse(result.Value.ToString(), out value))
+                        DTM4000DeviceFinder._SoftwareRevision = value;
                 }
             }
             foreach (var uploadItems in uploadItemsOrderMap)
@@ -149,11 +151,10 @@ namespace DTM4000
                     }
                     if (string.IsNullOrEmpty(uploadItemDef.IncludeIf) == false)
                     {
-                        // A name whose IncludeIf does not match ends collection for this group:
-                        // that name and every name after it are not read, while the names already
-                        // added are still read.
+                        // A name whose IncludeIf does not match is not read, while the other
+                        // names of the group are still read.
                         if (!_Dtm.OnlineDevice.IsFeatureSetMatch(uploadItemDef.IncludeIf))
-                            break;    
+                            continue;
                     }
                     localizedString.Append(GetLocalizedString(uploadItemDef.Label));
                     combinedItemsToRead.Add(new Item(uploadItemDef.Name));
@@ -210,8 +211,11 @@ namespace DTM4000
                     // A failed read is reported to the frame with the label of each item and marks
                     // the upload as failed, but the loop goes on with the next group.
                     StringBuilder builder = new StringBuilder("Read failed for the below Item(s)." + Environment.NewLine);
+                    if (valueResults != null)
                     foreach (ItemValue valueResult in valueResults)
                     {
+                        if (valueResult == null)
+                            continue;
                         VariableDefinition varDef = _Dtm.GetVariableDefinition(valueResult.Name);
                         builder.AppendLine(GetLocalizedString(varDef.Label));
                     }
