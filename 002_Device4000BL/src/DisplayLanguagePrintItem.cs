@@ -47,6 +47,7 @@ namespace Device4000BL
                     if (readResponse == null || readResponse.ResultCollection == null)
                     {
                         _Log.Error("DisplayLanguageMediator :: OnWidgetActivate : readResponse or readResponse.ResultCollection is Null.");
+                        callback(StatusCode.Bad);
                         return;
                     }
 
