@@ -21,7 +21,7 @@ namespace SOLRELIO.Client
             int result = -1;
             if( !int.TryParse( devicedayValue.ToString(), out result ) )
             {
-                return result;
+                return actualDay;
             }
             // Subtract off bits 5-6
             result = result & 0x1F;
@@ -50,7 +50,7 @@ namespace SOLRELIO.Client
             int result = -1;
             if( !int.TryParse( deviceMonthValue.ToString(), out result ) )
             {
-                return result;
+                return actualMonth;
             }
             //Two MSB in the month is used for representing the WEEKDAY from the DPI command caller.
             //So masking that 2 MSB(6 bits) for the month to make upto 12 valid months (from 1 to 12)
@@ -80,7 +80,7 @@ namespace SOLRELIO.Client
             //Getting the result value.
             if( !int.TryParse( deviceYearValue.ToString(), out actualYear ) )
             {
-                return actualYear;
+                return 2000;
             }
 
             // YY > 60 is 1900 and YY <= 60 is 2000
