@@ -36,7 +36,7 @@ namespace SOLRELIO.Data
                     }
                 }
 
-                this.Items.Clear();
+                this.Clear();
             }
         }
     }
