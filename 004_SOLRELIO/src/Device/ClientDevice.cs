@@ -1315,6 +1315,8 @@ namespace SOLRELIO.Device
                 if (itemPrio != null)
                 {
                     Request baseReq = itemPrio.data;
+                    try
+                    {
                     if (baseReq == null || baseReq.AsyncResult == null)
                     {
                         continue;
@@ -1351,6 +1353,13 @@ namespace SOLRELIO.Device
                     if (baseReq != null && baseReq.AsyncResult != null)
                     {
                         baseReq.AsyncResult.IsCompleted = true;					
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        _Log.Exception("ClientDevice :: AsyncReadWrite: Exception has occured", ex, LogType.Application);
+                        if (baseReq != null && baseReq.AsyncResult != null)
+                            baseReq.AsyncResult.IsCompleted = true;
                     }
                 }
             }
@@ -1401,6 +1410,10 @@ namespace SOLRELIO.Device
                             {
                                 result1.IsCompleted = true;
                                 result1.CancelRequest = true;
+                                if (req.data is ReadRequest)
+                                    ((ReadRequest)req.data).Callback(new ReadResponse(StatusCode.Bad, null, null));
+                                else if (req.data is WriteRequest)
+                                    ((WriteRequest)req.data).Callback(new WriteResponse(StatusCode.Bad, null, null));
                             }
                         }
                         req = null;
