@@ -130,6 +130,8 @@ namespace SOLRELIO.Tests
         [InlineData("Not A Or B", false)]
         [InlineData("B Or Not (A And C)", true)]
         [InlineData("A Or B And C", true)]
+        [InlineData("A And B Or C", false)]
+        [InlineData("A Or B And B And B", true)]
         public void Feature_expression_is_evaluated_over_configured_features(string expression, bool expected)
         {
             Assert.Equal(expected, Device().IsFeatureSetMatch(expression));
