@@ -134,7 +134,7 @@ namespace DTM4000
                 return;
             }
 
-            if (this._ShowMethodOverlay == null)
+            if (this._ShowOverlay == null)
             {
                 _Log.Error("DTM4000UIDevice :: LaunchPopup : Failed to load ShowMethodOverlay event");
                 return;
