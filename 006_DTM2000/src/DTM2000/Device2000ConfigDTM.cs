@@ -266,6 +266,7 @@ namespace DTM2000
             Microsoft.Win32.RegistryKey HARTKey = rootKey.CreateSubKey(progId, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
             HARTKey.SetValue("", Protocols.HART.ToString() );
             HARTKey.Close();
+            rootKey.Close();
         }
 
         [ComUnregisterFunction]
@@ -276,7 +277,11 @@ namespace DTM2000
             StringBuilder keyName = new StringBuilder(key);
             keyName.Replace("HKEY_CLASSES_ROOT\\", "");
 
-            Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(keyName.ToString(), true);
+            Microsoft.Win32.RegistryKey classKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(keyName.ToString(), true);
+            if (classKey != null)
+            {
+                classKey.Close();
+            }
             Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(keyName.ToString());
         }
 
