@@ -210,7 +210,7 @@ namespace SOLRELIO.HART
                             int param = 0;
                             if (_Bitmask != 0)
                             {
-                                param = (int)((value & _Bitmask) | ((int)tempByte << ShiftLeft));
+                                param = (value & _Bitmask) | (tempByte << ShiftLeft);
                             }
                             _ProcessItemValue = param;
                         }

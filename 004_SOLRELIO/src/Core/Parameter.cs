@@ -472,7 +472,7 @@ namespace SOLRELIO.Core
                             return buffer;
                         }
 
-                        int year = (int)dt;
+                        int year = dt;
 
                         int dec = year - 1900;
 
@@ -551,7 +551,7 @@ namespace SOLRELIO.Core
                             return buffer;
                         }
 
-                        second = (int)sec;
+                        second = sec;
 
                         int timeInSeconds = hours * 3600 + minutes * 60 + second;
 

@@ -193,8 +193,8 @@ namespace SOLRELIO.Formatters
                 return 0;
             }
             double truncatedValue = value;
-            double power = (double)Math.Pow(10, precision);
-            double temp = (double)(Math.Truncate(value * power));
+            double power = Math.Pow(10, precision);
+            double temp = Math.Truncate(value * power);
             truncatedValue = temp / power;
             return truncatedValue;
         }
