@@ -200,7 +200,7 @@ namespace SOLRELIO.Common
             {
                 try
                 {
-                    strList1.Add( Convert.ToString( input.Trim() ) );
+                    strList1.Add( input.Trim() );
                     continue;
                 }
                 catch( Exception ) { }

@@ -88,7 +88,7 @@ namespace SOLRELIO.Formatters
             {
                 if (doublevalue >= 0.000009999999747378752d && doublevalue <= 0.00009000000136438757d)
                 {
-                    formattedValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(doublevalue), 5));
+                    formattedValue = string.Format("{0:" + formatString + "}", Math.Round(doublevalue, 5));
                 }
                 else
                 {
@@ -102,7 +102,7 @@ namespace SOLRELIO.Formatters
             else
             {
                 precision = result.Count() > 1 ? Math.Min(result[1].Length, 15) : 5;
-                formattedValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(doublevalue), precision));
+                formattedValue = string.Format("{0:" + formatString + "}", Math.Round(doublevalue, precision));
             }
 
             return formattedValue; 

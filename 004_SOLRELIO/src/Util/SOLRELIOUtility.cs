@@ -23,11 +23,11 @@ namespace SOLRELIO.Util
                         if (dResult.ToString().Contains("e") || dResult.ToString().Contains("E"))
                         {
                             if (dResult >= 0.00001f && dResult <= 0.00009f)
-                                return String.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(dResult), 5));
+                                return String.Format("{0:" + formatString + "}", Math.Round(dResult, 5));
                             formattedText = dResult.ToString("e9");
                         }
                         else
-                            formattedText = String.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(dResult), 5));
+                            formattedText = String.Format("{0:" + formatString + "}", Math.Round(dResult, 5));
                         return formattedText;
                     }
                 }
