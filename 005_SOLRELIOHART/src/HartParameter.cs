@@ -161,8 +161,8 @@ namespace SOLRELIO.HART
                 switch (_DataType)
                 {
                     case "Bit":
-                        bool test1 = (bool)_Value;
-                        int param1 = test1 ? 1 : 0;
+                        bool bitValue = (bool)_Value;
+                        int param1 = bitValue ? 1 : 0;
                         int value = 0;
                         bool isParsed = Int32.TryParse(_ProcessItemValue.ToString(), out value);
                         if (!isParsed)
@@ -170,26 +170,26 @@ namespace SOLRELIO.HART
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to parse processItemValue for the Parameter {0}", _Name), Util.LogType.FILE);
                             break;
                         }
-                        int xyz1 = 1 << _BitPosition;
+                        int bitFlag = 1 << _BitPosition;
                         if (param1 == 1)
                         {
-                            param1 = value | xyz1;
+                            param1 = value | bitFlag;
                         }
                         else
                         {
-                            param1 = value & (~xyz1);
+                            param1 = value & (~bitFlag);
                         }
                         _ProcessItemValue = param1;
                         
                         break;
                     case "Bool":
-                        bool test = false;
-                        if (!Boolean.TryParse(_Value.ToString(), out test))
+                        bool boolValue = false;
+                        if (!Boolean.TryParse(_Value.ToString(), out boolValue))
                         {
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to bool type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                             return data;
                         }
-                        data[0] = test ? (byte)1 : (byte)0;
+                        data[0] = boolValue ? (byte)1 : (byte)0;
                         break;
                     case "Byte":
                         byte tempByte = 0;
@@ -226,9 +226,9 @@ namespace SOLRELIO.HART
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int8 type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                             return data; ;
                         }
-                        byte[] tempTempFloatBuffer = BitConverter.GetBytes((Int16)tempSByte);
-                        Array.Reverse(tempTempFloatBuffer);
-                        data[0] = tempTempFloatBuffer[1];
+                        byte[] valueBytes = BitConverter.GetBytes((Int16)tempSByte);
+                        Array.Reverse(valueBytes);
+                        data[0] = valueBytes[1];
                         break;
                     case "Float":
                         float tempFloat = -1;
@@ -248,9 +248,9 @@ namespace SOLRELIO.HART
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                             return data; ;
                         }
-                        tempTempFloatBuffer = BitConverter.GetBytes(tempInt24);
-                        Array.Reverse(tempTempFloatBuffer);
-                        Array.Copy(tempTempFloatBuffer, 1, data, 0, _Length);
+                        valueBytes = BitConverter.GetBytes(tempInt24);
+                        Array.Reverse(valueBytes);
+                        Array.Copy(valueBytes, 1, data, 0, _Length);
                         break;
                     case "UInt24":
                         uint tempUInt24 = 0;
@@ -259,9 +259,9 @@ namespace SOLRELIO.HART
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                             return data; ;
                         }
-                        tempTempFloatBuffer = BitConverter.GetBytes(tempUInt24);
-                        Array.Reverse(tempTempFloatBuffer);
-                        Array.Copy(tempTempFloatBuffer, 1, data, 0, _Length);
+                        valueBytes = BitConverter.GetBytes(tempUInt24);
+                        Array.Reverse(valueBytes);
+                        Array.Copy(valueBytes, 1, data, 0, _Length);
                         break;
                     case "Int32":
                         Int32 tempInt32 = -1;
@@ -270,9 +270,9 @@ namespace SOLRELIO.HART
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                             return data; ;
                         }
-                        tempTempFloatBuffer = BitConverter.GetBytes(tempInt32);
-                        Array.Reverse(tempTempFloatBuffer);
-                        Array.Copy(tempTempFloatBuffer, 0, data, 0, _Length);
+                        valueBytes = BitConverter.GetBytes(tempInt32);
+                        Array.Reverse(valueBytes);
+                        Array.Copy(valueBytes, 0, data, 0, _Length);
                         break;
                     case "UInt32":
                         uint tempUint32 = 0;
@@ -281,9 +281,9 @@ namespace SOLRELIO.HART
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to UInt32 type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                             return data; ;
                         }
-                        tempTempFloatBuffer = BitConverter.GetBytes(tempUint32);
-                        Array.Reverse(tempTempFloatBuffer);
-                        Array.Copy(tempTempFloatBuffer, 0, data, 0, _Length);
+                        valueBytes = BitConverter.GetBytes(tempUint32);
+                        Array.Reverse(valueBytes);
+                        Array.Copy(valueBytes, 0, data, 0, _Length);
                         break;
                     case "Int16":
                         Int16 tempInt16 = -1;
@@ -292,9 +292,9 @@ namespace SOLRELIO.HART
                             _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int16 type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                             return data; ;
                         }
-                        tempTempFloatBuffer = BitConverter.GetBytes(tempInt16);
-                        Array.Reverse(tempTempFloatBuffer);
-                        Array.Copy(tempTempFloatBuffer, 0, data, 0, _Length);
+                        valueBytes = BitConverter.GetBytes(tempInt16);
+                        Array.Reverse(valueBytes);
+                        Array.Copy(valueBytes, 0, data, 0, _Length);
                         break;
                     case "Packed":
                         {
@@ -410,9 +410,9 @@ namespace SOLRELIO.HART
                                 _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to UInt16 type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                                 return data; ;
                             }
-                            tempTempFloatBuffer = BitConverter.GetBytes(tempUint16);
-                            Array.Reverse(tempTempFloatBuffer);
-                            Array.Copy(tempTempFloatBuffer, 0, data, 0, _Length);
+                            valueBytes = BitConverter.GetBytes(tempUint16);
+                            Array.Reverse(valueBytes);
+                            Array.Copy(valueBytes, 0, data, 0, _Length);
                         }
                         break;
                     case "HexDecimal":
@@ -421,9 +421,9 @@ namespace SOLRELIO.HART
                             data = new byte[4];
                             Int64 tempInt64;
                             Int64.TryParse(temp, System.Globalization.NumberStyles.HexNumber, null, out tempInt64);
-                            tempTempFloatBuffer = BitConverter.GetBytes(tempInt64);
-                            Array.Reverse(tempTempFloatBuffer);
-                            Array.Copy(tempTempFloatBuffer, 4, data, 0, data.Length);
+                            valueBytes = BitConverter.GetBytes(tempInt64);
+                            Array.Reverse(valueBytes);
+                            Array.Copy(valueBytes, 4, data, 0, data.Length);
                         }
                         break;
                     case "Time":
