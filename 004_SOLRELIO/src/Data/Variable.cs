@@ -303,7 +303,7 @@ namespace SOLRELIO.Data
                                 int enumValue = 0;
                                 if(!int.TryParse(variable.Value.ToString(), out enumValue))
                                     return string.Empty;
-                                UnitCode = (int)enumValue;
+                                UnitCode = enumValue;
                                 if (UnitCode == 255 || UnitCode == 253)
                                 {
                                     if(string.IsNullOrEmpty(unitDefinition.SpecialUnit))
