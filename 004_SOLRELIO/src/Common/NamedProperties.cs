@@ -389,9 +389,7 @@ namespace SOLRELIO.Common
 
         public NamedProperties Clone()
         {
-            NamedProperties connectionProperties = new NamedProperties( this );
-
-            return connectionProperties;
+            return new NamedProperties( this );
         }
 
         #endregion

@@ -84,8 +84,7 @@ namespace SOLRELIO.Common
         }
         public static implicit operator StatusCode(int code)
         {
-            StatusCode statusCode = new StatusCode(code);
-            return statusCode;
+            return new StatusCode(code);
         }
         #endregion
         public static StatusCode Good

@@ -292,8 +292,7 @@ namespace SOLRELIO.Data
                     {
                             if (unitDefinition is FixedUnitVariableDefinition)
                             {
-                                string value = this.Device.ResourceProvider.GetString(unitDefinition.Value);
-                                return value;
+                                return this.Device.ResourceProvider.GetString(unitDefinition.Value);
                             }
                             else
                             {
@@ -311,15 +310,13 @@ namespace SOLRELIO.Data
                                     IVariable special =  Device.GetOrCreateVariable(unitDefinition.SpecialUnit);
                                      if (special != null && special.Value !=null)
                                      {
-                                         var special_unit= special.Value.ToString();
-                                         return special_unit;
+                                         return special.Value.ToString();
                                      }
                                 }
                                 else
                                 {
                                     var unit = Device.FDADeviceConfiguration.GetUnitText(Name, UnitCode);
-                                    var unitvalue = Device.ResourceProvider.GetString(unit);
-                                    return unitvalue;
+                                    return Device.ResourceProvider.GetString(unit);
                                 }
                             }
                     }
@@ -372,8 +369,7 @@ namespace SOLRELIO.Data
                 VariableDefinition unitDefinition = Device.GetVariableDefinition(Definition.Unit);
                 if (unitDefinition != null)
                 {
-                    string value = this.Device.ResourceProvider.GetString(unitDefinition.Description);
-                    return value;
+                    return this.Device.ResourceProvider.GetString(unitDefinition.Description);
                 }
                 return "";
             }

@@ -642,8 +642,7 @@ namespace SOLRELIO.Device
             }
             else
             {
-                DeviceDataIntervalSubscription subscription = new DeviceDataIntervalSubscription(name, this, sessionID);
-                return subscription;
+                return new DeviceDataIntervalSubscription(name, this, sessionID);
             }
         }
 

@@ -112,8 +112,7 @@ namespace SOLRELIO.Feature
             {
                 Expression entity = exprStack.Pop();
                 Expression<Func<bool>> expr = Expression.Lambda<Func<bool>>(entity);
-                bool retVal = expr.Compile()();
-                return retVal;
+                return expr.Compile()();
             }
         }
         public bool Evaluate(string expression)
