@@ -529,7 +529,7 @@ namespace SOLRELIO.Core
                             return buffer;
                         }
 
-                        DateTime time = (DateTime)timeValue;
+                        DateTime time = timeValue;
                         int hours, minutes, second;
 
                         if (!Int32.TryParse(time.Hour.ToString(), out hours))
