@@ -386,7 +386,7 @@ namespace SOLRELIO.Core
                         string ParamValue = (_Value != null) ? _Value.ToString() : string.Empty;
                         ParamValue = ParamValue.ToUpper();
 
-                        int loadMassParamCounter = (_Length * 8) / 6;
+                        int charsLeft = (_Length * 8) / 6;
                         byte[] paramBytes = new byte[ParamValue.Length];
                         char[] paramChars = ParamValue.ToCharArray();
                         int paramCounter = 0;
@@ -395,10 +395,10 @@ namespace SOLRELIO.Core
                             paramBytes[i] = (i < ParamValue.Length) ? (byte)paramChars[i] : (byte)32;
 
                         int loadSubCounter = 0;
-                        for (; loadMassParamCounter > 0; loadMassParamCounter -= 4)
+                        for (; charsLeft > 0; charsLeft -= 4)
                         {
                             uint loadInt = 0;
-                            for (int loadKeyCounter = 0; loadKeyCounter < 4; loadKeyCounter++)
+                            for (int charInGroup = 0; charInGroup < 4; charInGroup++)
                             {
                                 loadInt <<= 6;
                                 if (loadSubCounter < ParamValue.Length)
@@ -411,9 +411,9 @@ namespace SOLRELIO.Core
 
                             byte[] loadByte = BitConverter.GetBytes(loadInt);
 
-                            for (int keyloadcounter = 2; keyloadcounter >= 0; keyloadcounter--)
+                            for (int byteIndex = 2; byteIndex >= 0; byteIndex--)
                             {
-                                buffer[paramCounter] = loadByte[keyloadcounter];
+                                buffer[paramCounter] = loadByte[byteIndex];
                                 paramCounter++;
                             }
 
@@ -794,18 +794,18 @@ namespace SOLRELIO.Core
                     break;
 
                 case DatatType.Time:
-                    long hours = dataBuffer[0];
+                    long rawTime = dataBuffer[0];
                     int auxOffset = 1;
 
                     while (auxOffset < dataBuffer.Length)
                     {
-                        hours = ((hours << 8) | dataBuffer[auxOffset]);
+                        rawTime = ((rawTime << 8) | dataBuffer[auxOffset]);
                         auxOffset++;
                     }
 
-                    int localtimeInSeconds = (int)(hours / 32000);
+                    int localtimeInSeconds = (int)(rawTime / 32000);
 
-                    var uauTime = DateTime.Now;
+                    var currentDate = DateTime.Now;
 
                     int newtimeInSeconds = localtimeInSeconds;
                     int newhour = newtimeInSeconds / 3600;
@@ -822,7 +822,7 @@ namespace SOLRELIO.Core
                     newminutes = newminutes < 0 ? 0 : newminutes;
                     newseconds = newseconds < 0 ? 0 : newseconds;
 
-                    _Value = new DateTime(uauTime.Year, uauTime.Month, uauTime.Day, newhour, newminutes, newseconds);
+                    _Value = new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, newhour, newminutes, newseconds);
 
                     break;
 
