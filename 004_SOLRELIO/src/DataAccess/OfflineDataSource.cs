@@ -327,9 +327,9 @@ namespace SOLRELIO.DataAccess
                     i = 0;
                     for (j = 0; j < offlineDataValue.Length;)
                     {
-                        int temp = j + 3;
+                        int groupEnd = j + 3;
                         packVal = 0;
-                        for (; j < temp; j++)
+                        for (; j < groupEnd; j++)
                         {
                             packVal = packVal << 8;
                             // Each stored character is shifted in as 8 bits, and positions past
