@@ -43,7 +43,7 @@ namespace SOLRELIO.Formatters
                 return value.ToString();
             }
 
-            formattedValue = string.Format("{0:" + formatString.ToString() + "}", intValue);
+            formattedValue = string.Format("{0:" + formatString + "}", intValue);
             return formattedValue;
         }
   
