@@ -366,33 +366,31 @@ namespace SOLRELIO.HART
                                 _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                                 return data;
                             }
-                            DateTime tempDT = date;
 
-                            string temp1 = (tempDT.Day).ToString();
+                            string temp1 = (date.Day).ToString();
                             byte d;
                             if (!byte.TryParse(temp1, out d))
                             {
-                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", tempDT.Day, _Name), Util.LogType.FILE);
+                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), Util.LogType.FILE);
                                 return data;
                             }
                             data[0] = d;
-                            temp1 = (tempDT.Month).ToString();
+                            temp1 = (date.Month).ToString();
                             byte m;
                             if (!byte.TryParse(temp1, out m))
                             {
-                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", tempDT.Day, _Name), Util.LogType.FILE);
+                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), Util.LogType.FILE);
                                 return data;
                             }
                             data[1] = m;
                             int year = 0;
-                            temp1 = tempDT.Year.ToString();
+                            temp1 = date.Year.ToString();
                             if (!int.TryParse(temp1, out year))
                             {
-                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", tempDT.Year, _Name), Util.LogType.FILE);
+                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", date.Year, _Name), Util.LogType.FILE);
                                 return data;
                             }
-                            int yearTemp = year;
-                            int diffInYear = yearTemp - 1900;
+                            int diffInYear = year - 1900;
                             byte y;
                             if (!byte.TryParse(diffInYear.ToString(), out y))
                             {
@@ -439,28 +437,27 @@ namespace SOLRELIO.HART
                                 _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to DateTime type for the parameter {1}", _Value, _Name), Util.LogType.FILE);
                                 return data;
                             }
-                            DateTime tempDT = date;
 
-                            string temp = (tempDT.Hour).ToString();
+                            string temp = (date.Hour).ToString();
                             int hour;
                             if (!int.TryParse(temp, out hour))
                             {
-                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", tempDT.Day, _Name), Util.LogType.FILE);
+                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), Util.LogType.FILE);
                                 return data;
                             }
-                            temp = (tempDT.Minute).ToString();
+                            temp = (date.Minute).ToString();
                             int minute;
                             if (!int.TryParse(temp, out minute))
                             {
-                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", tempDT.Day, _Name), Util.LogType.FILE);
+                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Byte type for the parameter {1}", date.Day, _Name), Util.LogType.FILE);
                                 return data;
                             }
-                            temp = (tempDT.Second).ToString();
+                            temp = (date.Second).ToString();
                             int second = 0;
                                            
                             if (!int.TryParse(temp, out second))
                             {
-                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", tempDT.Year, _Name), Util.LogType.FILE);
+                                _Log.Error(string.Format("HartParameter:: Pack :Failed to convert value from {0} to Int32 type for the parameter {1}", date.Year, _Name), Util.LogType.FILE);
                                 return data;
                             }
                             int tempTimeValue = (hour * 3600 + minute * 60 + second);
