@@ -164,22 +164,22 @@ namespace SOLRELIO.Controls
                 return;
             }
 
-            if (!double.TryParse(margin[0].ToString(), out left))
+            if (!double.TryParse(margin[0], out left))
             {
                 _Log.Debug(string.Format("ButtonControl::SetMargin: Failed to set Margin for Control Definition {0}. Left margin data is invalid", margin[0]), LogType.FILE);
                 return;
             }
-            if (!double.TryParse(margin[1].ToString(), out top))
+            if (!double.TryParse(margin[1], out top))
             {
                 _Log.Debug(string.Format("ButtonControl::SetMargin: Failed to set Margin for Control Definition {0}. Top margin data is invalid", margin[1]), LogType.FILE);
                 return;
             }
-            if (!double.TryParse(margin[2].ToString(), out right))
+            if (!double.TryParse(margin[2], out right))
             {
                 _Log.Debug(string.Format("ButtonControl::SetMargin: Failed to set Margin for Control Definition {0}. Right margin data is invalid", margin[2]), LogType.FILE);
                 return;
             }
-            if (!double.TryParse(margin[3].ToString(), out bottom))
+            if (!double.TryParse(margin[3], out bottom))
             {
                 _Log.Debug(string.Format("ButtonControl::SetMargin: Failed to set Margin for Control Definition {0}. Bottom margin data is invalid", margin[3]), LogType.FILE);
                 return;

@@ -632,28 +632,28 @@ namespace SOLRELIO.Controls
                 return;
             }
 
-            var check = Double.TryParse(margin[0].ToString(), out left);
+            var check = Double.TryParse(margin[0], out left);
             if (!check)
             {
                 _Log.Debug(string.Format("DataControl::SetMargin: Failed to set Margin for Control Definition {0}. Left margin data {1} is invalid", ctrlDefinition.Name, margin[0]));
                 return;
             }
 
-            check = Double.TryParse(margin[1].ToString(), out top);
+            check = Double.TryParse(margin[1], out top);
             if (!check)
             {
                 _Log.Debug(string.Format("DataControl::SetMargin: Failed to set Margin for Control Definition {0}. Top margin data {1} is invalid", ctrlDefinition.Name, margin[1]));
                 return;
             }
 
-            check = Double.TryParse(margin[2].ToString(), out right);
+            check = Double.TryParse(margin[2], out right);
             if (!check)
             {
                 _Log.Debug(string.Format("DataControl::SetMargin: Failed to set Margin for Control Definition {0}. Right margin data {1} is invalid", ctrlDefinition.Name, margin[2]));
                 return;
             }
 
-            check = Double.TryParse(margin[3].ToString(), out bottom);
+            check = Double.TryParse(margin[3], out bottom);
             if (!check)
             {
                 _Log.Debug(string.Format("DataControl::SetMargin: Failed to set Margin for Control Definition {0}. Bottom margin data {1} is invalid", ctrlDefinition.Name, margin[3]));

@@ -147,25 +147,25 @@ namespace SOLRELIO.Controls
                 return;
             }
 
-            if (!Double.TryParse(data[0].ToString(), out left))
+            if (!Double.TryParse(data[0], out left))
             {
                 Logger.Debug(string.Format("GroupBoxLayout::SetMargin: Failed to set Margin. Left margin data {0} is invalid", data[0]));
                 return;
             }
 
-            if (!Double.TryParse(data[1].ToString(), out top))
+            if (!Double.TryParse(data[1], out top))
             {
                 Logger.Debug(string.Format("GroupBoxLayout::SetMargin: Failed to set Margin. Top margin data {0} is invalid", data[1]));
                 return;
             }
 
-            if (!Double.TryParse(data[2].ToString(), out right))
+            if (!Double.TryParse(data[2], out right))
             {
                 Logger.Debug(string.Format("GroupBoxLayout::SetMargin: Failed to set Margin. Right margin data {0} is invalid", data[2]));
                 return;
             }
 
-            if (!Double.TryParse(data[3].ToString(), out bottom))
+            if (!Double.TryParse(data[3], out bottom))
             {
                 Logger.Debug(string.Format("GroupBoxLayout::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", data[3]));
                 return;

@@ -523,7 +523,7 @@ namespace SOLRELIO.Controls
             if(!isNegativeNumber)
             {
                 double parsedValue;
-                var positiveParseResult = double.TryParse(textBox.Text.ToString(), out parsedValue);
+                var positiveParseResult = double.TryParse(textBox.Text, out parsedValue);
                 //set old value
                 if(positiveParseResult)
                 {
@@ -561,7 +561,7 @@ namespace SOLRELIO.Controls
             if(!string.IsNullOrEmpty(textBox.Text))
             {
                 double parsedValue;
-                if (!double.TryParse(textBox.Text.ToString(), out parsedValue))
+                if (!double.TryParse(textBox.Text, out parsedValue))
                 {
                     textBox.Text = _PreviousDataItemValue;
                     return;
@@ -608,7 +608,7 @@ namespace SOLRELIO.Controls
             if(!string.IsNullOrEmpty(textBox.Text))
             {
                 double parsedValue;
-                double.TryParse(textBox.Text.ToString(), out parsedValue);
+                double.TryParse(textBox.Text, out parsedValue);
 
                 if(parsedValue >= 50 && parsedValue <= 100)
                 {

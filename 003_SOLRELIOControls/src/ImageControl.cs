@@ -161,25 +161,25 @@ namespace SOLRELIO.Controls
                 return;
             }
 
-            if (!double.TryParse(marginData[0].ToString(), out left))
+            if (!double.TryParse(marginData[0], out left))
             {
                 Logger.Debug(String.Format("ImageControl::SetMargin: Failed to set Margin. Left margin data {0} is invalid", marginData[0]));
                 return;
             }
 
-            if (!double.TryParse(marginData[1].ToString(), out top))
+            if (!double.TryParse(marginData[1], out top))
             {
                 Logger.Debug(String.Format("ImageControl::SetMargin: Failed to set Margin. Top margin data {0} is invalid", marginData[1]));
                 return;
             }
 
-            if (!double.TryParse(marginData[2].ToString(), out right))
+            if (!double.TryParse(marginData[2], out right))
             {
                 Logger.Debug(String.Format("ImageControl::SetMargin: Failed to set Margin. Right margin data {0} is invalid", marginData[2]));
                 return;
             }
 
-            if (!double.TryParse(marginData[3].ToString(), out bottom))
+            if (!double.TryParse(marginData[3], out bottom))
             {
                 Logger.Debug(String.Format("ImageControl::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", marginData[3]));
                 return;

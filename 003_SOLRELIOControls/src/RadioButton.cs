@@ -236,19 +236,19 @@ namespace SOLRELIO.Controls
                 _Log.Debug(string.Format("RadioButton::SetMargin: Failed to set Margin for Control Definition {0}. Margin definition is invalid", ctrlDefinition.Name), SOLRELIO.Util.LogType.Communication);
                 return Margin;
             }
-            if (!Double.TryParse(margin[0].ToString(), out leftmargin))
+            if (!Double.TryParse(margin[0], out leftmargin))
             {
                 _Log.Debug(string.Format("RadioButton::SetMargin: Failed to set Margin for Control Definition {0}. Left margin data {1} is invalid", ctrlDefinition.Name, margin[0]), SOLRELIO.Util.LogType.Communication);
             }
-            if (!Double.TryParse(margin[1].ToString(), out topmargin))
+            if (!Double.TryParse(margin[1], out topmargin))
             {
                 _Log.Debug(string.Format("RadioButton::SetMargin: Failed to set Margin for Control Definition {0}. Top margin data {1} is invalid", ctrlDefinition.Name, margin[1]), SOLRELIO.Util.LogType.Communication);
             }
-            if (!Double.TryParse(margin[2].ToString(), out rightmargin))
+            if (!Double.TryParse(margin[2], out rightmargin))
             {
                 _Log.Debug(string.Format("RadioButton::SetMargin: Failed to set Margin for Control Definition {0}. Right margin data {1} is invalid", ctrlDefinition.Name, margin[2]), SOLRELIO.Util.LogType.Communication);
             }
-            if (!Double.TryParse(margin[3].ToString(), out bottommargin))
+            if (!Double.TryParse(margin[3], out bottommargin))
             {
                 _Log.Debug(string.Format("RadioButton::SetMargin: Failed to set Margin for Control Definition {0}. Bottom margin data {1} is invalid", ctrlDefinition.Name, margin[3]), SOLRELIO.Util.LogType.Communication);
             }
@@ -391,7 +391,7 @@ namespace SOLRELIO.Controls
                 if (Definition != null)
                 {
                     var ctrlDefinition = Definition as RadioButtonDefinition;
-                    if (ctrlDefinition != null && ctrlDefinition.ToolTip != null && !string.IsNullOrEmpty(ctrlDefinition.ToolTip.ToString()))
+                    if (ctrlDefinition != null && ctrlDefinition.ToolTip != null && !string.IsNullOrEmpty(ctrlDefinition.ToolTip))
                     {
                         radiobutton.ToolTip = Device.ResourceProvider.GetString(ctrlDefinition.ToolTip);
                     }

@@ -270,13 +270,13 @@ namespace SOLRELIO.Controls
                 return new System.Windows.Thickness(3, 0, 1, 0);
             }
 
-            if (!Double.TryParse(stringArr[0].ToString(), out left))
+            if (!Double.TryParse(stringArr[0], out left))
                 Logger.Debug(string.Format("StaticTextBlock::SetMargin: Failed to set Margin for Control Definition {0}. Left margin data {1} is invalid",ctrlDefinition.Name, stringArr[0]));
-            if (!Double.TryParse(stringArr[1].ToString(), out top))
+            if (!Double.TryParse(stringArr[1], out top))
                 Logger.Debug(string.Format("StaticTextBlock::SetMargin: Failed to set Margin for Control Definition {0}. Top margin data {1} is invalid", ctrlDefinition.Name, stringArr[1]));
-            if (!Double.TryParse(stringArr[2].ToString(), out right))
+            if (!Double.TryParse(stringArr[2], out right))
                 Logger.Debug(string.Format("StaticTextBlock::SetMargin: Failed to set Margin for Control Definition {0}. Right margin data {1} is invalid", ctrlDefinition.Name, stringArr[2]));
-            if (!Double.TryParse(stringArr[3].ToString(), out bottom))
+            if (!Double.TryParse(stringArr[3], out bottom))
                 Logger.Debug(string.Format("StaticTextBlock::SetMargin: Failed to set Margin for Control Definition {0}. Bottom margin data {1} is invalid", ctrlDefinition.Name, stringArr[3]));
             
             return new System.Windows.Thickness(left,top,right,bottom);

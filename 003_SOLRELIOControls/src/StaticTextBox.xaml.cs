@@ -265,22 +265,22 @@ namespace SOLRELIO.Controls
                 Logger.Debug("StaticTextBox::SetMargin: Failed to set Margin. Margin definition is invalid");
                 return;
             }
-            if (!Double.TryParse(stringArr[0].ToString(), out left)){
+            if (!Double.TryParse(stringArr[0], out left)){
                 Logger.Debug(string.Format("StaticTextBox::SetMargin: Failed to set Margin. Left margin data {0} is invalid", stringArr[0]));
                 return;
             }
-            if (!Double.TryParse(stringArr[1].ToString(), out top))
+            if (!Double.TryParse(stringArr[1], out top))
             {
                 Logger.Debug(string.Format("StaticTextBox::SetMargin: Failed to set Margin. Top margin data {0} is invalid", stringArr[1]));
                 return;
             }
-            if (!Double.TryParse(stringArr[2].ToString(), out right))
+            if (!Double.TryParse(stringArr[2], out right))
             {
                 Logger.Debug(string.Format("StaticTextBox::SetMargin: Failed to set Margin. Right margin data {0} is invalid", stringArr[2]));
                 return;
             }
 
-            if (!Double.TryParse(stringArr[3].ToString(), out bottom))
+            if (!Double.TryParse(stringArr[3], out bottom))
             {
                 Logger.Debug(string.Format("StaticTextBox::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", stringArr[3]));
                 return;

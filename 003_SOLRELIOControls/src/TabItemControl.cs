@@ -158,23 +158,23 @@ namespace SOLRELIO.Controls
                 this.Logger.Debug("TabItemControl::SetMargin: Failed to set Margin. Margin definition is invalid", LogType.FileAndConsole);
                 return;
             }
-            if (!double.TryParse(splitMargin[0].ToString(), out lMargin))
+            if (!double.TryParse(splitMargin[0], out lMargin))
             {
                 this.Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Left margin data {0} is invalid", splitMargin[0]), LogType.FileAndConsole);
                 return;
             }
-            if (!double.TryParse(splitMargin[1].ToString(), out tMargin))
+            if (!double.TryParse(splitMargin[1], out tMargin))
             {
                 this.Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Top margin data {0} is invalid", splitMargin[1]), LogType.FileAndConsole);
                 return;
             }
-            if (!double.TryParse(splitMargin[2].ToString(), out rMargin))
+            if (!double.TryParse(splitMargin[2], out rMargin))
             {
                 this.Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Right margin data {0} is invalid", splitMargin[2]), LogType.FileAndConsole);
                 return;
             }
 
-            if (!double.TryParse(splitMargin[3].ToString(), out bMargin))
+            if (!double.TryParse(splitMargin[3], out bMargin))
             {
                 this.Logger.Debug(string.Format("TabItemControl::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", splitMargin[3]), LogType.FileAndConsole);
                 return;

@@ -181,22 +181,22 @@ namespace SOLRELIO.Controls
             }
             else
             {
-                if (!double.TryParse(margins[0].ToString(), out leftMargin))
+                if (!double.TryParse(margins[0], out leftMargin))
                 {
                     Logger.Debug(string.Format("Table::SetMargin: Failed to set Margin. Left margin data {0} is invalid", margins[0]));
                     return;
                 }
-                if (!double.TryParse(margins[1].ToString(), out topMargin))
+                if (!double.TryParse(margins[1], out topMargin))
                 {
                     Logger.Debug(string.Format("Table::SetMargin: Failed to set Margin. Top margin data {0} is invalid", margins[1]));
                     return;
                 }
-                if (!double.TryParse(margins[2].ToString(), out rightMargin))
+                if (!double.TryParse(margins[2], out rightMargin))
                 {
                     Logger.Debug(string.Format("Table::SetMargin: Failed to set Margin. Right margin data {0} is invalid", margins[2]));
                     return;
                 }
-                if (!double.TryParse(margins[3].ToString(), out bottomMargin))
+                if (!double.TryParse(margins[3], out bottomMargin))
                 {
                     Logger.Debug(string.Format("Table::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", margins[3]));
                     return;

@@ -584,7 +584,7 @@ namespace SOLRELIO.Controls
             if (!setText)
             {
                 double convertedvalue;
-                if (Double.TryParse(txtbox.Text.ToString(), out convertedvalue))
+                if (Double.TryParse(txtbox.Text, out convertedvalue))
                 {
                     _OldDataItemValue = txtbox.Text;
                     return;
@@ -630,7 +630,7 @@ namespace SOLRELIO.Controls
             {
                 double convertedValue;
                 // If parsing fails, convertedValue is 0, so text left as "-" becomes "0.000".
-                Double.TryParse(txtbox.Text.ToString(), out convertedValue);
+                Double.TryParse(txtbox.Text, out convertedValue);
 
                 // For example, "12.3456" rounds to 12.346 and is shown as "12.346", and "7"
                 // becomes "7.000", using the current culture's decimal separator.
@@ -691,7 +691,7 @@ namespace SOLRELIO.Controls
                 double convertedValue;
                 // When parsing fails, convertedValue is 0, which is below the range, so the saved
                 // text is restored.
-                Double.TryParse(txtbox.Text.ToString(), out convertedValue);
+                Double.TryParse(txtbox.Text, out convertedValue);
 
                 // The range is checked before rounding: 49.96 is rejected even though it would
                 // display as "50.0", and 100.04 is rejected as well.

@@ -207,25 +207,25 @@ namespace SOLRELIO.Controls
                 return;
             }
 
-            if (!Double.TryParse(margins[0].ToString(), out marginLeft))
+            if (!Double.TryParse(margins[0], out marginLeft))
             {
                 Logger.Debug("WrapLayout::SetMargin: Failed to set Margin. Left margin data " + margins[0] + " is invalid");
                 return;
             }
 
-            if (!Double.TryParse(margins[1].ToString(), out marginTop))
+            if (!Double.TryParse(margins[1], out marginTop))
             {
                 Logger.Debug("WrapLayout::SetMargin: Failed to set Margin. Top margin data " + margins[1] + " is invalid");
                 return;
             }
 
-            if (!Double.TryParse(margins[2].ToString(), out marginRight))
+            if (!Double.TryParse(margins[2], out marginRight))
             {
                 Logger.Debug("WrapLayout::SetMargin: Failed to set Margin. Right margin data " + margins[2] + " is invalid");
                 return;
             }
 
-            if (!Double.TryParse(margins[3].ToString(), out marginBottom))
+            if (!Double.TryParse(margins[3], out marginBottom))
             {
                 Logger.Debug("WrapLayout::SetMargin: Failed to set Margin. Bottom margin data " + margins[3] + " is invalid");
                 return;
