@@ -566,7 +566,7 @@ namespace SOLRELIO.Controls
                     textBox.Text = _PreviousDataItemValue;
                     return;
                 }
-                var result1 = string.Format("{0:0.000}", System.Math.Round(Convert.ToDouble(parsedValue), 3));
+                var result1 = string.Format("{0:0.000}", System.Math.Round(parsedValue, 3));
                 textBox.Text = result1;
             }
             else
@@ -612,7 +612,7 @@ namespace SOLRELIO.Controls
 
                 if(parsedValue >= 50 && parsedValue <= 100)
                 {
-                    var result1 = string.Format("{0:0.0}", System.Math.Round(Convert.ToDouble(parsedValue), 1));
+                    var result1 = string.Format("{0:0.0}", System.Math.Round(parsedValue, 1));
                     textBox.Text = result1;
                 }
                 else

@@ -312,7 +312,7 @@ namespace SOLRELIO.Controls
                             }
                             // SetLimits also re-pushes the current device value and rescales the
                             // dial.
-                            SetLimits((float)lowerLimit, (float)upperLimit);
+                            SetLimits(lowerLimit, upperLimit);
 
                             break;
                         }
