@@ -566,8 +566,7 @@ namespace SOLRELIO.Controls
                     textBox.Text = _PreviousDataItemValue;
                     return;
                 }
-                var result1 = string.Format("{0:0.000}", System.Math.Round(parsedValue, 3));
-                textBox.Text = result1;
+                textBox.Text = string.Format("{0:0.000}", System.Math.Round(parsedValue, 3));
             }
             else
             {
@@ -612,8 +611,7 @@ namespace SOLRELIO.Controls
 
                 if(parsedValue >= 50 && parsedValue <= 100)
                 {
-                    var result1 = string.Format("{0:0.0}", System.Math.Round(parsedValue, 1));
-                    textBox.Text = result1;
+                    textBox.Text = string.Format("{0:0.0}", System.Math.Round(parsedValue, 1));
                 }
                 else
                 {

@@ -634,8 +634,7 @@ namespace SOLRELIO.Controls
 
                 // For example, "12.3456" rounds to 12.346 and is shown as "12.346", and "7"
                 // becomes "7.000", using the current culture's decimal separator.
-                var roundedValue = string.Format("{0:0.000}", Math.Round(convertedValue, 3));
-                txtbox.Text = roundedValue;
+                txtbox.Text = string.Format("{0:0.000}", Math.Round(convertedValue, 3));
             }
             else
             {
@@ -698,8 +697,7 @@ namespace SOLRELIO.Controls
                 if (convertedValue >= 50 && convertedValue <= 100)
                 {
                     // For example, "75.46" rounds to 75.5 and is shown as "75.5".
-                    var roundedValue = string.Format("{0:0.0}", Math.Round(convertedValue, 1));
-                    txtbox.Text = roundedValue;
+                    txtbox.Text = string.Format("{0:0.0}", Math.Round(convertedValue, 1));
                 }
                 else
                 {
