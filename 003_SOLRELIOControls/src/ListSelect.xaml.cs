@@ -303,16 +303,16 @@ namespace SOLRELIO.Controls
 					if (DataItem.Definition.DataType.ToLower() == "bool" || DataItem.DeviceValue.ToString().ToLower() == "true" || DataItem.DeviceValue.ToString().ToLower() == "false")
 					{
 						//Handles "bool" datatype
-						var truestr = "false";
-						short trues = 0;
+						var compareStr = "false";
+						short compareVal = 0;
 
 						if (DataItem.DeviceValue.ToString().ToLower() == "1" || DataItem.DeviceValue.ToString().ToLower() == "true")
 						{
-							truestr = "true";
-							trues = 1;
+							compareStr = "true";
+							compareVal = 1;
 						}
 
-						if (listItem.Value.ToString().ToLower() == truestr.ToLower() || listItem.Value.ToString().ToLower() == trues.ToString().ToLower())
+						if (listItem.Value.ToString().ToLower() == compareStr.ToLower() || listItem.Value.ToString().ToLower() == compareVal.ToString().ToLower())
 						{
 							listBoxItem.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
 						}

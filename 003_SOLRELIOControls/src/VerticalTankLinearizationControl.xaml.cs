@@ -541,7 +541,7 @@ namespace SOLRELIO.Controls
             }
             var digit = txtbox.Text;
             bool setText = false;
-            var exp = new Regex("[^0-9-.]+");
+            var regexSpecialCharacters = new Regex("[^0-9-.]+");
             // A lone "." is allowed while typing but is not stored as the last accepted text.
             if (txtbox.Text == "." && txtbox.Text.Contains('.'))
             {
@@ -549,7 +549,7 @@ namespace SOLRELIO.Controls
             }
             // The pattern matches any character other than a digit, '-' or '.', so the checks
             // inside run only for text made of those characters.
-            if (!exp.IsMatch(txtbox.Text))
+            if (!regexSpecialCharacters.IsMatch(txtbox.Text))
             {
                 // Counts decimal points: "1.5" passes here, while "1.5." falls through to the
                 // TryParse check below.
