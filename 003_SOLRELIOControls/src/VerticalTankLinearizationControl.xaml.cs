@@ -539,7 +539,6 @@ namespace SOLRELIO.Controls
             {
                 return;
             }
-            var digit = txtbox.Text;
             bool setText = false;
             var regexSpecialCharacters = new Regex("[^0-9-.]+");
             // A lone "." is allowed while typing but is not stored as the last accepted text.
