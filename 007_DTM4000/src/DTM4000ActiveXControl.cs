@@ -222,9 +222,9 @@ namespace DTM4000
             // updating the software revision
             if (readResults[0].Value != null)
             {
-                int tmpUserLevel = 0;
-                if (int.TryParse(readResults[0].Value.ToString(), out tmpUserLevel))
-                    DTM4000DeviceFinder._SoftwareRevision = tmpUserLevel;
+                int softwareRevision = 0;
+                if (int.TryParse(readResults[0].Value.ToString(), out softwareRevision))
+                    DTM4000DeviceFinder._SoftwareRevision = softwareRevision;
             }
 
             propertyValue = Serializer<DiagnosticInfoCollection>.Deserialize(strDiagnosticInfos);
