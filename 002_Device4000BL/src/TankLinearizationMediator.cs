@@ -545,11 +545,11 @@ namespace Device4000BL
                     }
                     if (resultedItem.Name.Equals("LevelPercent"))
                     {
-                        value = String.Format("{0:0.0}", Math.Round(Convert.ToDouble(tankHeightvalue), 1));
+                        value = String.Format("{0:0.0}", Math.Round(tankHeightvalue, 1));
                     }
                     else
                     {
-                        value = String.Format("{0:0.000}", Math.Round(Convert.ToDouble(tankHeightvalue), 3));
+                        value = String.Format("{0:0.000}", Math.Round(tankHeightvalue, 3));
                     }
 
                     if (_WidgetController != null && resultedItem.IsHot == false)

@@ -82,7 +82,7 @@ namespace Device4000BL
 
                     //Converting ticks (1 tick = 1/32 ms) to seconds
                     val = (val / 32)*1/1000;
-                    stringValue = string.Format("{0:0.000}", Math.Round(Convert.ToDouble(val),3));
+                    stringValue = string.Format("{0:0.000}", Math.Round(val,3));
 
                     if ((_WidgetController != null) && (!updateRate.IsHot))
                     {
