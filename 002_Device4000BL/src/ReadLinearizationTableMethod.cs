@@ -93,7 +93,7 @@ namespace Device4000BL
                     }
                     else
                     {
-                        index = (int)_NumberOfLineSteps;
+                        index = _NumberOfLineSteps;
                     }
 
                     for (int i = 0; i < index - 1; i++ )
@@ -120,7 +120,7 @@ namespace Device4000BL
                         }
                         else
                         {
-                            index = (int)_NumberOfLineSteps;
+                            index = _NumberOfLineSteps;
                         }
 
                         for (int i = 0; i < index - 1; i++)
