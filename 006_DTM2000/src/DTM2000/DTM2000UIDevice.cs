@@ -360,8 +360,7 @@ namespace DTM2000
             msgContent = localizedString == false ? _ResourceProvider.GetString(msgContent) : msgContent;
             string result = _DtmBO.ShowUserDialog(msgType.ToString(), title, msgContent, msgBoxBtn.ToString(), defaultBtn.ToString());
 
-            MessageBoxResult msgResultVal = (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), result);
-            return msgResultVal;
+            return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), result);
         }
 
         /// <summary>
