@@ -84,7 +84,7 @@ namespace DTM2000
         /// </summary>
         public override bool IsObserver()
         {
-            if (UserLevel == 0)
+            if (UserLevel == (int)FDTUserLevel.Observer)
             {
                 return true;
             }
