@@ -174,19 +174,19 @@ namespace DTM2000
 
             // Same state check as LaunchPopup: unparsable text counts as Offline, so the method is
             // not launched.
-            string dtmState = _DtmBO.GetDTMData("DtmState", "");
+            string dtmStateStr = _DtmBO.GetDTMData("DtmState", "");
             int i = (int)DTMState.Offline;
-            DTMState d = DTMState.Offline;
+            DTMState dtmState = DTMState.Offline;
 
-            if (int.TryParse(dtmState, out i))
+            if (int.TryParse(dtmStateStr, out i))
             {
-                d = (DTMState)i;
+                dtmState = (DTMState)i;
             }
             else
             {
                 _Log.Error("DTM2000UIDevice :: LaunchMethod : Failed to get dtmstate.", LogType.FileOnly);
             }
-            if (d == DTMState.Online)
+            if (dtmState == DTMState.Online)
             {
                 // The overlay is shown first, and then MethodProgress is set to true.
                 // OnOverlayClosed sets it back to false.
@@ -195,7 +195,7 @@ namespace DTM2000
             }
             else
             {
-                _Log.Info(string.Format("DTM2000UIDevice :: LaunchMethod : current dtm state is {0}", d), LogType.FileOnly);
+                _Log.Info(string.Format("DTM2000UIDevice :: LaunchMethod : current dtm state is {0}", dtmState), LogType.FileOnly);
             }
         }
 
