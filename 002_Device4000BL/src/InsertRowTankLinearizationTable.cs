@@ -38,7 +38,7 @@ namespace Device4000BL
                         return;
                     }
 
-                    if ((FreeTankTableHelper.FreeTankDataItem.Count == 71 && DTM4000.DTM4000DeviceFinder._SoftwareRevision == 40) || (FreeTankTableHelper.FreeTankDataItem.Count == 51 && DTM4000.DTM4000DeviceFinder._SoftwareRevision == 50))
+                    if ((FreeTankTableHelper.FreeTankDataItem.Count == 71 && DTM4000.DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000Device) || (FreeTankTableHelper.FreeTankDataItem.Count == 51 && DTM4000.DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000DPDevice))
                     {
                         insertRowMessage.SetLabelText(this.Controller.ResourceProvider.GetString("Table_Row_exceed_label"));
 

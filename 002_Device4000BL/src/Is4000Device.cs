@@ -72,13 +72,13 @@ namespace Device4000BL
             switch (name)
             {
                 case "IsDevice4000":
-                    enabled = DTM4000DeviceFinder._SoftwareRevision == 40 ? true : false;
+                    enabled = DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000Device ? true : false;
                     break;
                 case "IsDP4000Device":
-                    enabled = DTM4000DeviceFinder._SoftwareRevision == 50 ? true : false;
+                    enabled = DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000DPDevice ? true : false;
                     break;
                 case "IsTT4000Device":
-                    enabled = DTM4000DeviceFinder._SoftwareRevision == 45 ? true : false;
+                    enabled = DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000TTDevice ? true : false;
                     break;
             }
             return enabled;

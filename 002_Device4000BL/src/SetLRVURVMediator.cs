@@ -30,13 +30,13 @@ namespace Device4000BL
             }
             switch (DTM4000.DTM4000DeviceFinder._SoftwareRevision)
             {
-                case 40:
+                case SoftwareRevision.HART4000Device:
                     setCurrentPressureLRV.Label = _Device.ResourceProvider.GetString("set_current_pressure_lrv_label");
                     break;
-                case 45:
+                case SoftwareRevision.HART4000TTDevice:
                     setCurrentPressureLRV.Label = _Device.ResourceProvider.GetString("set_current_process_temp_lrv_label");
                     break;
-                case 50:
+                case SoftwareRevision.HART4000DPDevice:
                     setCurrentPressureLRV.Label = _Device.ResourceProvider.GetString("set_current__Delta_pressure_lrv_label");
                     break;
             }
@@ -49,13 +49,13 @@ namespace Device4000BL
             }
             switch (DTM4000.DTM4000DeviceFinder._SoftwareRevision)
             {
-                case 40:
+                case SoftwareRevision.HART4000Device:
                     setCurrentPressureURV.Label = _Device.ResourceProvider.GetString("set_current_pressure_urv_label");
                     break;
-                case 45:
+                case SoftwareRevision.HART4000TTDevice:
                     setCurrentPressureURV.Label = _Device.ResourceProvider.GetString("set_current_process_temp_urv_label");
                     break;
-                case 50:
+                case SoftwareRevision.HART4000DPDevice:
                     setCurrentPressureURV.Label = _Device.ResourceProvider.GetString("set_current_Delta_pressure_urv_label");
                     break;
             }
