@@ -38,7 +38,7 @@ namespace Device4000BL
                         return;
                     }
 
-                    if ((FreeTankTableHelper.FreeTankDataItem.Count == 71 && DTM4000.DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000Device) || (FreeTankTableHelper.FreeTankDataItem.Count == 51 && DTM4000.DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000DPDevice))
+                    if ((FreeTankTableHelper.FreeTankDataItem.Count == TableMaximumRowLimit.HART4000Device && DTM4000.DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000Device) || (FreeTankTableHelper.FreeTankDataItem.Count == TableMaximumRowLimit.HART4000DPDevice && DTM4000.DTM4000DeviceFinder._SoftwareRevision == SoftwareRevision.HART4000DPDevice))
                     {
                         insertRowMessage.SetLabelText(this.Controller.ResourceProvider.GetString("Table_Row_exceed_label"));
 

@@ -87,9 +87,9 @@ namespace Device4000BL
                          out _NumberOfLineSteps);
 
                     int index = 1;
-                    if (_NumberOfLineSteps > 71)
+                    if (_NumberOfLineSteps > TableMaximumRowLimit.HART4000Device)
                     {
-                        index = 71;
+                        index = TableMaximumRowLimit.HART4000Device;
                     }
                     else
                     {
@@ -114,9 +114,9 @@ namespace Device4000BL
                              out _NumberOfLineSteps);
 
                         int index = 1;
-                        if (_NumberOfLineSteps > 51)
+                        if (_NumberOfLineSteps > TableMaximumRowLimit.HART4000DPDevice)
                         {
-                            index = 51;
+                            index = TableMaximumRowLimit.HART4000DPDevice;
                         }
                         else
                         {
