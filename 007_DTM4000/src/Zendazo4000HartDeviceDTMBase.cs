@@ -326,9 +326,9 @@ namespace DTM4000
                 WaitForOnlineSignalEvent();
             }
 
-            // areValuesEqual becomes true when a difference is found; the "equal" status flag is
+            // areValuesDifferent becomes true when a difference is found; the "equal" status flag is
             // set only if it stays false.
-            bool areValuesEqual = false;
+            bool areValuesDifferent = false;
             int entryCount = 0;
             // With any status other than Connected, no item is read and the result carries only a
             // communication error.
@@ -455,7 +455,7 @@ namespace DTM4000
                                     // text counts as equal.
                                     if (!offlineValue.Equals(onlineTempValue))
                                     {
-                                        areValuesEqual = true;
+                                        areValuesDifferent = true;
                                         // In the message, the value from the collective read is
                                         // labelled Dtm and the value from the live read is
                                         // labelled Device.
@@ -483,7 +483,7 @@ namespace DTM4000
                     _Log.Error("DeviceDTMBase::IDtmOnlineDiagnosis_Compare: DTM doesn't have items to compare", LogType.FILE);
                 }
 
-                if (!areValuesEqual)
+                if (!areValuesDifferent)
                 {
                     onlineDiagCompare.SetStatusFlag("equal");
                     _Log.Debug("DeviceDTMBase::IDtmOnlineDiagnosis_Compare: Values are equal", LogType.FILE);
