@@ -318,10 +318,10 @@ namespace DTM2000
         {
             bool status = false;
 
-            string str = _DtmBO.GetDTMData( "UserLevel", "" );
+            string userLevel = _DtmBO.GetDTMData( "UserLevel", "" );
 
             int level = 0;
-            if( Int32.TryParse( str, out level ) )
+            if( Int32.TryParse( userLevel, out level ) )
             {
                 _UserLevel = ( FDTUserLevel )level;
             }
