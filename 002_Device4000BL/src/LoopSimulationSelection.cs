@@ -50,16 +50,16 @@ namespace Device4000BL
             int selectedOption = SelectCurrentOutput();
             switch (selectedOption)
             {
-                case 0:
+                case LoopTestConstants.Fix4mAOption:
                     this.FixOutputValue("4.0");
                     break;
-                case 1:
+                case LoopTestConstants.Fix20mAOption:
                     this.FixOutputValue("20.0");
                     break;
-                case 2:
+                case LoopTestConstants.OtherOption:
                     this.FixOutputValue("EnterCurrentOutput");
                     break;
-                case 3:
+                case LoopTestConstants.EndOption:
                     {
                         bool status;
                         bool.TryParse(this.Controller.GetObject("IsLoopCurrentModified").ToString(), out status);
@@ -158,24 +158,24 @@ namespace Device4000BL
             if (selectedItem != null && selectedItem.UserValue != null)
             {
                 if (selectedItem.UserValue.ToString() == "True")
-                    return 0;
+                    return LoopTestConstants.Fix4mAOption;
             }
 
             selectedItem = this.Controller.GetItem("Current20mAOption") as DataItem;
             if (selectedItem != null && selectedItem.UserValue != null)
             {
                 if (selectedItem.UserValue.ToString() == "True")
-                    return 1;
+                    return LoopTestConstants.Fix20mAOption;
             }
 
             selectedItem = this.Controller.GetItem("OtherOption") as DataItem;
             if (selectedItem != null && selectedItem.UserValue != null)
             {
                 if (selectedItem.UserValue.ToString() == "True")
-                    return 2;
+                    return LoopTestConstants.OtherOption;
             }
 
-            return 3;
+            return LoopTestConstants.EndOption;
         }
 
         /// <summary>
