@@ -160,7 +160,7 @@ namespace Device4000BL
             {
                 _ResponceCode = (StatusCode)writeResponse.Status.Code;
 
-                if (writeResponse.Status.Code == 5100)
+                if (writeResponse.Status.Code == ResponseCodes.UNPACKFAILED)
                 {
                     Wizard.AddMethodPage("MethodCancelledPage");
                     ((LoadNextCallback)_Callback)();
@@ -189,7 +189,7 @@ namespace Device4000BL
             {
                 _ResponceCode = (StatusCode)writeResponse.Status.Code;
 
-                if (writeResponse.Status.Code == 5100)
+                if (writeResponse.Status.Code == ResponseCodes.UNPACKFAILED)
                 {
                     _Log.Error("LeavFixedCurrentMode :: WriteOnEnterLoopCurrent : writeResponse status code is Bad");
                     return;
@@ -233,31 +233,31 @@ namespace Device4000BL
             switch (code)
             {
                 //Passed_Parameter_Too_Small
-                case 4:
+                case ResponseCodes.VALUE_WAS_TOO_LOW:
                     sTextBox.SetLabelText(Controller.ResourceProvider.GetString("passed_parameter_too_small"));
                     break;
                 //Passed_Parameter_Too_Large
-                case 3:
+                case ResponseCodes.VALUE_WAS_TOO_HIGH:
                     sTextBox.SetLabelText(Controller.ResourceProvider.GetString("passed_parameter_too_large"));
                     break;
                 //Too_Few_Data_bytes_Received
-                case 5:
+                case ResponseCodes.TOO_FEW_BYTES_RECEIVED:
                     sTextBox.SetLabelText(Controller.ResourceProvider.GetString("too_few_data_bytes_recieved"));
                     break;
                 //Xmtr_Specific_Command_Error
-                case 6:
+                case ResponseCodes.TRANSMITTER_SPECIFIC_COMMAND_ERROR:
                     sTextBox.SetLabelText(Controller.ResourceProvider.GetString("xmtr_specific_command_error"));
                     break;
                 //In_Write_Protect_Mode
-                case 7:
+                case ResponseCodes.IN_WRITE_PROTECT_MODE:
                     sTextBox.SetLabelText(Controller.ResourceProvider.GetString("in_write_protect_mode"));
                     break;
                 //In_Multidrop_Mode
-                case 11:
+                case ResponseCodes.IN_MULTIDROP_MODE:
                     sTextBox.SetLabelText(Controller.ResourceProvider.GetString("in_multidrop_mode"));
                     break;
                 //Access_Restricted
-                case 16:
+                case ResponseCodes.ACCESS_RESTRICTED:
                     sTextBox.SetLabelText(Controller.ResourceProvider.GetString("access_restricted"));
                     break;
             }
