@@ -146,7 +146,7 @@ namespace Device2000BL
                return;
             }
 
-            if ((writeResponse.Status.Code == 0x04) || (writeResponse.Status.Code == 0x03))
+            if ((writeResponse.Status.Code == ResponseCodes.VALUE_WAS_TOO_LOW) || (writeResponse.Status.Code == ResponseCodes.VALUE_WAS_TOO_HIGH))
             {
                Wizard.RemoveAllPages();
                Wizard.AddAbortMethod("LeaveFixedCurrentLoopPage", true);

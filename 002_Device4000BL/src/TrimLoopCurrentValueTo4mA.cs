@@ -173,7 +173,7 @@ namespace Device4000BL
                 }
 
                 //Passed parameter too large (3) or too small (4)
-                if (writeResponse.Status.Code == 3 || writeResponse.Status.Code == 4)
+                if (writeResponse.Status.Code == ResponseCodes.VALUE_WAS_TOO_HIGH || writeResponse.Status.Code == ResponseCodes.VALUE_WAS_TOO_LOW)
                 {
                     Wizard.RemoveAllPages();
                     Wizard.AddAbortMethod("LeaveFixedCurrentLoopPage", true);
