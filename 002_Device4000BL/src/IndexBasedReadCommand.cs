@@ -100,14 +100,12 @@ namespace Device4000BL
                 if (transactionDefinition != null)
                 {
                     StatusCode transactionResult = ProcessTransaction(transactionDefinition);
-                    #region IVS 192 issue Fix
 
                     if (transactionResult.Code == (uint)ResponseCodes.UNPACKFAILED)//Internal status code which comes when COMM_RESP_CODE is '0'(Success)
                     {
                         transactionResult = StatusCode.Good;
                     }
 
-                    #endregion
                     if (transactionResult.Code != StatusCode.Good.Code)
                     {
                         result = transactionResult;

@@ -72,12 +72,10 @@ namespace Device4000BL
                             ItemValueResultCollection readValues = null;
                             DiagnosticInfoCollection dia = null;
                             var readResult = _DataSource.Read(context, itemsToRead, out readValues, out dia);
-                            #region IVS Bug 192 Fix
                             if (readResult.Code == (uint)ResponseCodes.UNPACKFAILED)//Internal status code which comes when COMM_RESP_CODE is '0'(Success)
                             {
                                 readResult = StatusCode.Good;
                             }
-                            #endregion
                             if (readResult.Code != StatusCode.Good.Code) return readResult;
                             if (requestCollection[0].Value == null)
                             {

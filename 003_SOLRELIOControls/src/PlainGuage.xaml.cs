@@ -475,7 +475,6 @@ namespace SOLRELIO.Controls
             GuageText.MaxValue = MaximumValue;
 
             //if data item has a new value then update the gauge value.
-            //bug 854 in synergy.
             if (DataItem != null && DataItem.DeviceValue != null )
             {
                 // The current reading is pushed again so the pointer is repositioned against the

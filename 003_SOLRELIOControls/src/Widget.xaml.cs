@@ -185,7 +185,7 @@ namespace SOLRELIO.Controls
                         }
                         if (dataItem.IsHot)
                         {
-                            //SCR 7531.  this event is generally called before the current data is read.  So, I need to set 
+                            //This event is generally called before the current data is read.  So, I need to set 
                             //the data item back to the device value and clear the IsHot.  Then, when the data come back, the 
                             //UpdateUI function will update the control.
                             if (dataItem.DeviceValue != null)

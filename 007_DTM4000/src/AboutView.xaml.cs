@@ -67,11 +67,10 @@ namespace DTM4000
             return (bRet);
 
         }
-        //GP-153447 : To change DTM image while changing 4000 Device Model
+        //To change DTM image while changing 4000 Device Model
         #region GetDeviceTag
         private void GetDeviceTag()
         {
-            //GP-199188
             string DTMTAG = _Dtm.GetDTMData("DtmName", "");
             // Each model gets its own picture and margin, because the pictures differ in size and
             // placement: the base model sits at 70 left and 20 top, while the TT picture sits at
@@ -81,14 +80,14 @@ namespace DTM4000
                 image.Source =  new BitmapImage(new Uri("pack://application:,,,/DTM4000;component/DTM UI/4000Series_Device.png"));
                 image.Margin = new Thickness(70,20, 0, 0);
             }
-            //GP-250149: To check for 4000 dtm and add new series as TT
+            //To check for 4000 dtm and add new series as TT
             else if (DTMTAG.Equals("Zendazo Series TT-4000 HART"))
             {
                 image.Source = new BitmapImage(new Uri("pack://application:,,,/DTM4000;component/DTM UI/4000Device_IconTT.png"));
                 image.Margin = new Thickness(237, 5, 0, 0);
             }
 
-            //GP-250149: To check for 4000 dtm and add new series as DP
+            //To check for 4000 dtm and add new series as DP
             else if (DTMTAG.Equals("Zendazo Series DP-4000 HART"))
             {
                 image.Source = new BitmapImage(new Uri("pack://application:,,,/DTM4000;component/DTM UI/4000Device_IconDP.png"));
@@ -104,10 +103,9 @@ namespace DTM4000
         {
             bool bRet = false;
 
-            //GP-199188
             string DTMTAG = _Dtm.GetDTMData("DtmName", "");
 
-            //GP-199188 : To set the label to About View for 4000 dtm
+            //To set the label to About View for 4000 dtm
             if (DTMTAG.Equals("Zendazo Series 4000 HART"))
             {
                 // All three models share the res_Version key, and only the device-name key changes
@@ -116,14 +114,14 @@ namespace DTM4000
                 version.Text = _Dtm.GetDTMData("ParameterLabel", "res_Version");
                 bRet = true;
             }
-            //GP-250149 To --> get string for TT series
+            //To get string for TT series
             else if (DTMTAG.Equals("Zendazo Series TT-4000 HART"))
             {
                 deviceName.Text = _Dtm.GetDTMData("ParameterLabel", "res_DeviceNameTT");
                 version.Text = _Dtm.GetDTMData("ParameterLabel", "res_Version");
                 bRet = true;
             }
-            //GP-250149 To --> get string for DP series
+            //To get string for DP series
             else if (DTMTAG.Equals("Zendazo Series DP-4000 HART"))
             {
                 deviceName.Text = _Dtm.GetDTMData("ParameterLabel", "res_DeviceNameDP");

@@ -239,7 +239,6 @@ namespace DTM4000
         protected override void InitializeLogger()
         {
             //To resolve locked log file issue when multiple instances of dtm is used.
-            //Bug35707
             string dtmPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             // The directory is resolved the same way as in the constructor, and logConfig.xml is
             // read from it.
