@@ -252,8 +252,8 @@ namespace SOLRELIO.Controls
         }
         if (new ValueComparer(this._Definition.DataType, this._Log).Comapre(this._DeviceValue, value) != 0)
         {
-            this.OnDeviceValueChanged(this, new DataItemEventArgs(this));
             this.DeviceValue = value;
+            this.OnDeviceValueChanged(this, new DataItemEventArgs(this));
         }
         this.OnReadCompleted(this, new DataItemEventArgs(this));
     }
