@@ -159,5 +159,12 @@ namespace SOLRELIO.Tests
             validator.Definition = new RangeValidatorDefinition { minValue = "0", maxValue = "100" };
             Assert.Equal(expected, validator.isValid(value));
         }
+        [Fact]
+        public void Named_properties_keep_their_pairs_through_xml_serialization()
+        {
+            NamedProperties properties = NamedProperties.Split("Port=COM1;Address=0;Name=a=b");
+            NamedProperties back = Serializer<NamedProperties>.Deserialize(Serializer<NamedProperties>.Serialize(properties));
+            Assert.Equal(properties.ToString(), back.ToString());
+        }
     }
 }
