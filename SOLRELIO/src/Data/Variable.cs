@@ -6,6 +6,7 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Delegates;
 using System.Linq;
 using System;
+using System.Collections.Generic;
 using SOLRELIO.Util;
 #endregion
 
@@ -197,9 +198,11 @@ namespace SOLRELIO.Data
             if (OldValue != Value )
             {
                 LastReadTimeStamp = DateTime.Now;
-                if (Device != null && Device.PublishChangeNotificationQueue != null)
+                Queue<IVariable> queue = Device != null ? Device.PublishChangeNotificationQueue : null;
+                if (queue != null)
                 {
-                    Device.PublishChangeNotificationQueue.Enqueue(this);
+                    lock (queue)
+                        queue.Enqueue(this);
                 }
             }
         }

@@ -342,9 +342,12 @@ namespace SOLRELIO.Device
             //Check for the stop flag and iterate through the queue until empty.
             while (!_Isstopped)
             {
-                if (PublishChangeNotificationQueue != null && PublishChangeNotificationQueue.Count > 0)
+                Queue<IVariable> queue = PublishChangeNotificationQueue;
+                if (queue != null && queue.Count > 0)
                 {
-                    IVariable variable = PublishChangeNotificationQueue.Dequeue();
+                    IVariable variable;
+                    lock (queue)
+                        variable = queue.Count > 0 ? queue.Dequeue() : null;
                     if (variable != null)
                         _VariableChangeNotifyWorker.ReportProgress(0, variable);
 
@@ -1495,20 +1498,23 @@ namespace SOLRELIO.Device
                 }
                 if (_PublishChangeNotificationQueue != null)
                 {
-                    System.Collections.IEnumerator enumerator = _PublishChangeNotificationQueue.GetEnumerator();
-
-                    if (enumerator != null)
+                    lock (_PublishChangeNotificationQueue)
                     {
-                        while (enumerator.MoveNext())
-                        {
-                            IVariable variable = enumerator.Current as IVariable;
+                        System.Collections.IEnumerator enumerator = _PublishChangeNotificationQueue.GetEnumerator();
 
-                            if (variable != null)
-                                variable.Dispose();
+                        if (enumerator != null)
+                        {
+                            while (enumerator.MoveNext())
+                            {
+                                IVariable variable = enumerator.Current as IVariable;
+
+                                if (variable != null)
+                                    variable.Dispose();
+                            }
                         }
+                        _PublishChangeNotificationQueue.Clear();
+                        _PublishChangeNotificationQueue = null;
                     }
-                    _PublishChangeNotificationQueue.Clear();
-                    _PublishChangeNotificationQueue = null;
                 }
                 if (_UIConfiguration != null)
                 {
