@@ -173,7 +173,7 @@ namespace DTM4000
                 // separator for the folder to sit inside it.
                 string WirelessSchemaPath = string.Format("{0}{1}", _FrameSchemaPath, EnumUtility.GetEnumDescription(DPI.DTM.Protocols.NoHart).ToUpper().ToString());
                 // Schema files are copied only when the folder is first created; once it exists,
-                // the else branch uses _FrameSchemaPath itself rather than the wireless folder.
+                // the else branch uses the folder as it is.
                 if (!Directory.Exists(WirelessSchemaPath))
                 {
                     Directory.CreateDirectory(WirelessSchemaPath);
@@ -202,7 +202,7 @@ namespace DTM4000
                 }
                 else
                 {
-                    schemaPath = _FrameSchemaPath;
+                    schemaPath = WirelessSchemaPath;
                 }
 
             }
