@@ -99,7 +99,7 @@ namespace SOLRELIO.Tests
         }
 
         /// <summary>An interface whose calls are answered by one function of the member name and arguments.</summary>
-        class Fake<T> : RealProxy
+        internal class Fake<T> : RealProxy
         {
             Func<string, object[], object> _Answer;
 

@@ -3,7 +3,11 @@ namespace SOLRELIO.Tests
     using System;
     using System.Globalization;
     using System.Threading;
+    using SOLRELIO.Common;
+    using SOLRELIO.Core;
+    using SOLRELIO.Data;
     using SOLRELIO.HART;
+    using SOLRELIO.Network;
     using Xunit;
 
     public class HartTests
@@ -88,6 +92,26 @@ namespace SOLRELIO.Tests
             };
             parameter.Pack();
             Assert.Equal(expected, Convert.ToInt32(parameter.ProcessItemValue));
+        }
+        /// <summary>Write command that sends the requests set on it.</summary>
+        class SendCommand : HartCommand
+        {
+            public SendCommand(IDataSource dataSource) : base(dataSource, new HartCommandDefinition { Access = "Write" }, null, new CoreTests.Log()) { }
+            public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo) { throw new NotSupportedException(); }
+            public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo) { throw new NotSupportedException(); }
+            public StatusCode Send() { return ExecuteCommand(); }
+        }
+
+        [Fact]
+        public void A_request_that_fails_to_pack_is_not_sent()
+        {
+            int sent = 0;
+            var command = new SendCommand(Device4000BLTests.Fake<IDataSource>.Of((member, args) => { sent++; return new AsyncQueryResult { IsCompleted = true }; }));
+            // A flag of a status byte whose value is not known.
+            command.Requests.Add(new HartParameter("Flags", "Byte", 1, new CoreTests.Log()));
+            command.Requests.Add(new HartParameter("Flag", "Bit", 1, new CoreTests.Log()) { ProcessItemName = "Flags", Value = true });
+            Assert.False(StatusCode.IsGood(command.Send()));
+            Assert.Equal(0, sent);
         }
     }
 }

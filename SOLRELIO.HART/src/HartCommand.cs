@@ -209,6 +209,11 @@ namespace SOLRELIO.HART
         {
             StatusCode status = StatusCode.Bad;
             byte[] dataToWrite = Pack();
+            if (dataToWrite == null)
+            {
+                status.Message = "Failed to pack the request";
+                return status;
+            }
             ChannelQuery query = new ChannelQuery
             {
                 Context = _Context,
@@ -421,6 +426,7 @@ namespace SOLRELIO.HART
                 catch (Exception e)
                 {
                     _Log.Exception(string.Format("HartCommand::Pack:Failed to pack the parameter {0}", param.Name), e);
+                    return null;
                 }
             }
             return dataBuffer;
